@@ -1,0 +1,260 @@
+using System.Text.RegularExpressions;
+using TORBENIA.Util.Helpers;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// This class handles all functionality in the NameEntryUIScreen.
+/// </summary>
+public class NameEntryUI : UIScreen
+{
+    #region Private Constants
+    private const int MIN_PLAYER_NAME_LENGTH = 5;
+    private const int MAX_PLAYER_NAME_LENGTH = 25;
+    #endregion
+
+    #region UI Variables
+
+    public Button CloseButton;
+    public Button ApplyButton;
+
+    public Image ProfilePictureImage;
+    public GameObject BlueBgGameObject;
+
+    public Text PlayerNameFeedbackText;
+    public InputField DriverNameInputField;
+
+    #endregion
+    #region Member Variables
+    private NameState _nameState;
+    
+    private string _currentPlayerName;
+
+    private enum NameState
+    {
+        Valid,
+        Processing,
+        NotLoggedIn,
+        TooLong,
+        TooShort,
+        Inappropriate
+    }
+    #endregion
+
+    #region Monobehaviour Callbacks
+    private void Awake()
+    {
+        this.CheckReferenceSet(CloseButton);
+        this.CheckReferenceSet(ApplyButton);
+        this.CheckReferenceSet(BlueBgGameObject);
+        this.CheckReferenceSet(ProfilePictureImage);
+        this.CheckReferenceSet(DriverNameInputField);
+        this.CheckReferenceSet(PlayerNameFeedbackText);
+    }
+
+    private void OnEnable()
+    {
+        CloseButton.onClick.AddListener(OnCloseButtonClick);
+        MainBackgroundButton.onClick.AddListener(OnCloseButtonClick);
+
+        ApplyButton.onClick.AddListener(OnApplyButtonClick);
+        DriverNameInputField.onValueChanged.AddListener(OnDriverNameChange);
+    }
+
+    private void Update()
+    {
+        if (IsShowing)
+        {
+            ApplyButton.interactable = _nameState == NameState.Valid;
+            ProfilePictureImage.sprite = TORBENIASingleton<UIManager>.Instance.HomeScreenUIInstance.ProfilePictureButton.image.sprite;
+        }
+    }
+
+    private void OnDisable()
+    {
+        CloseButton.onClick.RemoveListener(OnCloseButtonClick);
+        ApplyButton.onClick.RemoveListener(OnApplyButtonClick);
+        MainBackgroundButton.onClick.RemoveListener(OnCloseButtonClick);
+        DriverNameInputField.onValueChanged.RemoveListener(OnDriverNameChange);
+    }
+    #endregion
+
+    #region Public Methods
+    public void Show(bool state)
+    {
+        if (IsShowing == state)
+        {
+            return;
+        }
+
+        IsShowing = state;
+        
+        MainBackgroundButton.gameObject.SetActive(state);
+
+        // This will stop the iPhoneX UI offset from messing with the inputfield
+        GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject, 0.825f);
+
+        // Show the current name of the player
+        _currentPlayerName = TORBENIASingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
+        DriverNameInputField.text = _currentPlayerName;
+        DriverNameInputField.ActivateInputField();
+        DriverNameInputField.interactable = PlayFab.PlayFabClientAPI.IsClientLoggedIn();
+        PlayerNameFeedbackText.text = PlayFab.PlayFabClientAPI.IsClientLoggedIn() ? string.Empty : "Need to login before changing name.";
+        _nameState = PlayFab.PlayFabClientAPI.IsClientLoggedIn() ? NameState.Valid : NameState.NotLoggedIn;
+    }
+    #endregion
+
+    #region Event Methods
+    private void OnDriverNameChange(string newDriverName)
+    {
+        Regex rgx = new Regex("[^a-zA-Z0-9\\s]");
+
+        if (rgx.IsMatch(newDriverName))
+        {
+            DriverNameInputField.text = _currentPlayerName;
+            return;
+        }
+
+        this._nameState = NameState.Processing;
+
+        _currentPlayerName = newDriverName.Trim();
+
+        PlayerNameFeedbackText.text = string.Empty;
+
+        bool tooShort = _currentPlayerName.Length < MIN_PLAYER_NAME_LENGTH;
+        if (tooShort)
+        {
+            PlayerNameFeedbackText.text = "Name too short";
+            this._nameState = NameState.TooShort;
+            return;
+        }
+
+        bool tooLong = _currentPlayerName.Length >= MAX_PLAYER_NAME_LENGTH;
+        if (tooLong)
+        {
+            PlayerNameFeedbackText.text = "Name is too long";
+            this._nameState = NameState.TooLong;
+            return;
+        }
+
+        bool isAppropriate = !Crosstales.BWF.BWFManager.Contains(_currentPlayerName, Crosstales.BWF.Model.ManagerMask.BadWord);
+        if(isAppropriate)
+        {
+            // check against all entered
+            foreach(TORBENIADriver driver in TORBENIASingleton<ApplicationManager>.Instance.RegisteredDrivers)
+            {
+                if(string.Equals(driver.RealName, newDriverName))
+                {
+                    isAppropriate = false;
+                    break;
+                }
+            }
+        }
+
+        if (!isAppropriate)
+        {
+            PlayerNameFeedbackText.text = "Name not appropriate";
+            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
+            this._nameState = NameState.Inappropriate;
+            return;
+        }
+
+        this._nameState = NameState.Valid;
+    }
+
+    private void OnApplyButtonClick()
+    {
+        if (PlayFab.PlayFabClientAPI.IsClientLoggedIn())
+        {
+            if (string.Equals(TORBENIASingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, _currentPlayerName))
+            {
+                // Same name, lets move on.
+                this.OnNameChangeCallback("Success");
+            }
+            else
+            {
+                TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
+                PlayerNameFeedbackText.text = "Updating player name...";
+                TORBENIASingleton<PlayFabManager>.Instance.SetPlayerDisplayName(_currentPlayerName, OnNameChangeCallback);
+            }
+        }
+    }
+
+    private void OnCloseButtonClick()
+    {
+        if (!PlayFab.PlayFabClientAPI.IsClientLoggedIn())
+        {
+            TORBENIA.Log.TORBENIADebug.LogWarningFormat("Not registering name change as player is not logged in.");
+        }
+
+        switch (_nameState)
+        {
+            case NameState.Inappropriate:
+                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                {
+                    { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.BadWord.ToString() }
+                }
+                );
+                break;
+            case NameState.TooShort:
+                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                {
+                    { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.TooShort.ToString() }
+                }
+                );
+                break;
+            case NameState.TooLong:
+                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                {
+                    { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.TooLong.ToString() }
+                }
+                );
+                break;
+        }
+
+        if (TORBENIASingleton<UIManager>.Instance.PreviousUIScreen == UIManager.UIScreen.HomeScreen)
+        {
+            TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.HomeScreen);
+        }
+        else
+        {
+            TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.AppSettingsScreen);
+        }
+
+        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
+    }
+
+    private void OnNameChangeCallback(string resultMessage)
+    {
+        if (resultMessage.Equals("Success"))
+        {
+            OnCloseButtonClick();
+            PlayerNameFeedbackText.text = string.Empty;
+            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.success);
+            TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                {
+                    { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.Success.ToString() }
+                }
+                );
+        }
+        else
+        {
+            if (resultMessage.ToLower().Contains("not available"))
+            {
+                PlayerNameFeedbackText.text = "Name not available. Try another one.";
+            }
+            else
+            {
+                PlayerNameFeedbackText.text = "Failed upating player name";
+            }
+            TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                {
+                    { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.PFFailed.ToString() }
+                }
+                );
+            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIScreen : MonoBehaviour
+{
+    /// <summary>
+    /// Shared screen state; subclasses set IsShowing in their Show methods.
+    /// </summary>
+    public bool IsShowing { get; protected set; }
+    protected bool IsAnimatingInOut = false;
+	protected float TimeBetweenRefresh = 0.05f;
+
+    public UnityEngine.UI.Button MainBackgroundButton;
+    public float TimeToShow = 2.0f;
+    public float TimeToHide = 1.0f;
+}
