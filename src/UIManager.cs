@@ -3,6 +3,7 @@ using UnityEngine.Events;
 using FSG.Log;
 using FSG.Util.Helpers;
 using FSG.Util.Extensions;
+using FSG.CF2FSG;
 
 /// <summary>
 /// This class is the main point for showing and hiding various UI's in the game 

@@ -1,0 +1,22 @@
+// Stands in for the vehicle physics' keyboard input (the game's patched build with throttle limits): Up/W raises
+// the player's throttle a quarter, Down/S lowers it, read through ControlFreak2; MinThrottle/MaxThrottle bound it.
+using ControlFreak2;
+using UnityEngine;
+
+namespace EVP
+{
+    public class VehicleStandardInput : MonoBehaviour
+    {
+        const float STEP = 0.25f;
+        public float MaxThrottle { get; set; } = 1f;
+        public float MinThrottle { get; set; }
+        public float throttleInput { get { return Mathf.Clamp(_level, MinThrottle, MaxThrottle); } }
+        float _level;
+
+        void Update()
+        {
+            if (CF2Input.GetKeyDown(KeyCode.UpArrow) || CF2Input.GetKeyDown(KeyCode.W)) _level = Mathf.Min(1f, _level + STEP);
+            if (CF2Input.GetKeyDown(KeyCode.DownArrow) || CF2Input.GetKeyDown(KeyCode.S)) _level = Mathf.Max(0f, _level - STEP);
+        }
+    }
+}

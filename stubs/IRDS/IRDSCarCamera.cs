@@ -1,0 +1,32 @@
+// Stands in for the racing AI's race camera: sits at one of the target car's views (the children of its
+// "CameraViews", named after the views) and steps to the next on changeView; the choice is kept in PlayerPrefs.
+using UnityEngine;
+
+public class IRDSCarCamera : MonoBehaviour
+{
+    const string VIEW_KEY = "IRDSCarCameraView";
+    public Transform target { get; set; }
+
+    public void ChangeToPlayerCar() { target = IRDSStatistics.CurrentCar.transform; }
+
+    public Transform changeView()
+    {
+        PlayerPrefs.SetInt(VIEW_KEY, PlayerPrefs.GetInt(VIEW_KEY, 0) + 1);
+        return CurrentView();
+    }
+
+    void LateUpdate()
+    {
+        Transform view = CurrentView();
+        if (view == null) return;
+        transform.position = view.position;
+        transform.rotation = view.rotation;
+    }
+
+    Transform CurrentView()
+    {
+        Transform views = target == null ? null : target.Find("CameraViews");
+        if (views == null || views.childCount == 0) return null;
+        return views.GetChild(PlayerPrefs.GetInt(VIEW_KEY, 0) % views.childCount);
+    }
+}
