@@ -29,6 +29,7 @@ public class BotController : MonoBehaviour
 
     private void StartBotRoutine(float waitTime)
     {
+        StartCoroutine(RunBot(waitTime));
     }
 
     private IEnumerator RunBot(float initWaitTime)

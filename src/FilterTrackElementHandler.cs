@@ -3,7 +3,7 @@ using FSG.Log;
 using FSG.MobileFramework.Analytics;
 using FSG.Util.Helpers;
 using FSG.Util.MonoBehaviourSingletons;
-using GameConstants;
+using static GameConstants;
 using UnityEngine;
 using UnityEngine.UI;
 using MonobehaviourHelpers = FSG.Util.Helpers.MonobehaviourHelpers;

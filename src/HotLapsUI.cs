@@ -226,7 +226,7 @@ public class HotLapsUI : UIScreen, InputManager.IInputHandler
         FSGSingleton<PlayerPreferencesManager>.Instance.SetAIQuantity(aiQuantity);
 
         // Any AI count above zero gives a race against AI; zero gives a solo run with no AI.
-        GameConstants.RaceType raceMode = aiQuantity > 0 ? GameConstants.RaceType.VersusAI : GameConstants.RaceType.NoAI;
+        GameConstants.RaceType raceMode = aiQuantity > 0 ? GameConstants.RaceType.SinglePlayer : GameConstants.RaceType.HotLaps;
         FSGSingleton<PlayerPreferencesManager>.Instance.SetRaceMode(raceMode);
 
         // The loading screen is shown before the race scene load is requested.

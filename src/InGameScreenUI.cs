@@ -153,7 +153,7 @@ public class InGameScreenUI : UIScreen
         VisorCountText.text = PlayerAPI.Instance.DirtScriptInstance.RemainingVisorUses.ToString();
 
         /// Non Career Races states.
-        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.TimeTrial)
+        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.HotLaps)
         {
             return;
         }
@@ -252,7 +252,7 @@ public class InGameScreenUI : UIScreen
             Mathf.Min(completedLap + 1, IRDSStatistics.totalLaps), IRDSStatistics.totalLaps);
         
         /// Lap Time Delta.
-        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.TimeTrial)
+        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.HotLaps)
         {
             // The delta is only shown once there is an earlier lap to compare with. It uses the
             // session best from before this lap, because that best is only updated at the end of
@@ -401,7 +401,7 @@ public class InGameScreenUI : UIScreen
         }
 
         /// Not a race, hide all position visuals.
-        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.TimeTrial)
+        if (PlayerPreferencesManager.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.HotLaps)
         {
             CurrentPositionText.text = string.Format("-/-");
             /// Everything is disabled, don't do a positions update.

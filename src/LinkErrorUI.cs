@@ -1,3 +1,4 @@
+using FSG.Util.Helpers;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using FSG.MobileFramework.Analytics;
 using FSG.Util.Helpers;
 using FSG.Util.MonoBehaviourSingletons;
-using GameConstants;
+using static GameConstants;
 using UnityEngine;
 using UnityEngine.UI;
 using MonobehaviourHelpers = FSG.Util.Helpers.MonobehaviourHelpers;
@@ -113,15 +113,15 @@ public class LobbyElementHandler : MonoBehaviour
 
         PadlockImage.enabled = RaceRoom.IsPrivate;
 
-        CarImage.sprite = FSGSingleton<UIManager>.Instance.GetSpriteForCarType(RaceRoom.Car, showCarOutline: false);
+        CarImage.sprite = FSGSingleton<UIManager>.Instance.GetSpriteForCarType(RaceRoom.Car, glowVersion: false);
         TrackImage.sprite =  FSGSingleton<UIManager>.Instance.GetSpriteForTrack(RaceRoom.Track, UIManager.TrackIconType.Transparent);
 
         // The button is disabled only when the counts are exactly equal. A room reporting more
         // players than its maximum stays joinable.
         JoinRoomButton.interactable = !(room.MaxPlayersInRoom == room.PlayersInRoom);
 
-        TimeImage1.sprite = FSGSingleton<UIManager>.Instance.GetPreferredDayTimeSprite(RaceRoom.Time, hasAlpha: false);
-        TimeImage2.sprite = FSGSingleton<UIManager>.Instance.GetPreferredDayTimeSprite(RaceRoom.Time, hasAlpha: true);
+        TimeImage1.sprite = FSGSingleton<UIManager>.Instance.GetPreferredDayTimeSprite(RaceRoom.Time, glow: false);
+        TimeImage2.sprite = FSGSingleton<UIManager>.Instance.GetPreferredDayTimeSprite(RaceRoom.Time, glow: true);
 
         LapCounterText.text = string.Format(LAP_COUNTER_TEXT, VARIABLE_TEXT_COLOR_HEX, RaceRoom.Laps);
         // This reads the interactable flag set above, so the label and the button always agree on

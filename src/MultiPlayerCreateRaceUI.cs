@@ -3,7 +3,7 @@ using System.Linq;
 using FSG.MobileFramework.Analytics;
 using FSG.Util.Helpers;
 using FSG.Util.MonoBehaviourSingletons;
-using GameConstants;
+using static GameConstants;
 using UnityEngine;
 using UnityEngine.UI;
 using MonobehaviourHelpers = FSG.Util.Helpers.MonobehaviourHelpers;

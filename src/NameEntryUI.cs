@@ -1,5 +1,5 @@
 using System.Text.RegularExpressions;
-using TORBENIA.Util.Helpers;
+using FSG.Util.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -66,7 +66,7 @@ public class NameEntryUI : UIScreen
         if (IsShowing)
         {
             ApplyButton.interactable = _nameState == NameState.Valid;
-            ProfilePictureImage.sprite = TORBENIASingleton<UIManager>.Instance.HomeScreenUIInstance.ProfilePictureButton.image.sprite;
+            ProfilePictureImage.sprite = FSGSingleton<UIManager>.Instance.HomeScreenUIInstance.ProfilePictureButton.image.sprite;
         }
     }
 
@@ -95,7 +95,7 @@ public class NameEntryUI : UIScreen
         GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject, 0.825f);
 
         // Show the current name of the player
-        _currentPlayerName = TORBENIASingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
+        _currentPlayerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
         DriverNameInputField.text = _currentPlayerName;
         DriverNameInputField.ActivateInputField();
         DriverNameInputField.interactable = PlayFab.PlayFabClientAPI.IsClientLoggedIn();
@@ -141,7 +141,7 @@ public class NameEntryUI : UIScreen
         if(isAppropriate)
         {
             // check against all entered
-            foreach(TORBENIADriver driver in TORBENIASingleton<ApplicationManager>.Instance.RegisteredDrivers)
+            foreach(FSGDriver driver in FSGSingleton<ApplicationManager>.Instance.RegisteredDrivers)
             {
                 if(string.Equals(driver.RealName, newDriverName))
                 {
@@ -154,7 +154,7 @@ public class NameEntryUI : UIScreen
         if (!isAppropriate)
         {
             PlayerNameFeedbackText.text = "Name not appropriate";
-            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
+            FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
             this._nameState = NameState.Inappropriate;
             return;
         }
@@ -166,16 +166,16 @@ public class NameEntryUI : UIScreen
     {
         if (PlayFab.PlayFabClientAPI.IsClientLoggedIn())
         {
-            if (string.Equals(TORBENIASingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, _currentPlayerName))
+            if (string.Equals(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, _currentPlayerName))
             {
                 // Same name, lets move on.
                 this.OnNameChangeCallback("Success");
             }
             else
             {
-                TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
+                FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
                 PlayerNameFeedbackText.text = "Updating player name...";
-                TORBENIASingleton<PlayFabManager>.Instance.SetPlayerDisplayName(_currentPlayerName, OnNameChangeCallback);
+                FSGSingleton<PlayFabManager>.Instance.SetPlayerDisplayName(_currentPlayerName, OnNameChangeCallback);
             }
         }
     }
@@ -184,27 +184,27 @@ public class NameEntryUI : UIScreen
     {
         if (!PlayFab.PlayFabClientAPI.IsClientLoggedIn())
         {
-            TORBENIA.Log.TORBENIADebug.LogWarningFormat("Not registering name change as player is not logged in.");
+            FSG.Log.FSGDebug.LogWarningFormat("Not registering name change as player is not logged in.");
         }
 
         switch (_nameState)
         {
             case NameState.Inappropriate:
-                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
                 {
                     { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.BadWord.ToString() }
                 }
                 );
                 break;
             case NameState.TooShort:
-                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
                 {
                     { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.TooShort.ToString() }
                 }
                 );
                 break;
             case NameState.TooLong:
-                TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+                FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
                 {
                     { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.TooLong.ToString() }
                 }
@@ -212,16 +212,16 @@ public class NameEntryUI : UIScreen
                 break;
         }
 
-        if (TORBENIASingleton<UIManager>.Instance.PreviousUIScreen == UIManager.UIScreen.HomeScreen)
+        if (FSGSingleton<UIManager>.Instance.PreviousUIScreen == UIManager.UIScreen.HomeScreen)
         {
-            TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.HomeScreen);
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.HomeScreen);
         }
         else
         {
-            TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.AppSettingsScreen);
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.AppSettingsScreen);
         }
 
-        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
+        FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
     }
 
     private void OnNameChangeCallback(string resultMessage)
@@ -230,8 +230,8 @@ public class NameEntryUI : UIScreen
         {
             OnCloseButtonClick();
             PlayerNameFeedbackText.text = string.Empty;
-            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.success);
-            TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+            FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.success);
+            FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
                 {
                     { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.Success.ToString() }
                 }
@@ -247,12 +247,12 @@ public class NameEntryUI : UIScreen
             {
                 PlayerNameFeedbackText.text = "Failed upating player name";
             }
-            TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
+            FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.OnNameChangeResult, new System.Collections.Generic.Dictionary<string, object>()
                 {
                     { AnalyticsConstants.State, AnalyticsConstants.NameChangeStates.PFFailed.ToString() }
                 }
                 );
-            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
+            FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
         }
     }
 

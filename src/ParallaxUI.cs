@@ -40,7 +40,7 @@ public class ParallaxUI : UIScreen
     private void Update()
     {
         // this panel is active before the UI is initialized.
-        if (TORBENIASingleton<UIManager>.Instance.ScrollableMainMenuInstance == null)
+        if (FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance == null)
         {
             return;
         }
@@ -57,7 +57,7 @@ public class ParallaxUI : UIScreen
             _isInit = true;
         }
 
-        float scrollPercentage = TORBENIASingleton<UIManager>.Instance.ScrollableMainMenuInstance.ScrollPercentage;
+        float scrollPercentage = FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.ScrollPercentage;
 
         if (Mathf.Approximately(scrollPercentage, _previousScrollValue))
         {

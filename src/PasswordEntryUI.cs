@@ -1,4 +1,4 @@
-using TORBENIA.Util.Helpers;
+using FSG.Util.Helpers;
 using UnityEngine.UI;
 
 public class PasswordEntryUI : UIScreen
@@ -10,7 +10,7 @@ public class PasswordEntryUI : UIScreen
     public InputField TextInputField;
     public Text FeedbackText;
 
-    private TORBENIARaceRoom _passwordProtectedRaceRoom;
+    private FSGRaceRoom _passwordProtectedRaceRoom;
 
     private const string PASSWORD_ERROR_TEXT = "Invalid Password";
     #endregion // Variables
@@ -47,12 +47,12 @@ public class PasswordEntryUI : UIScreen
     /// Set up the input box with the selected race room information.
     /// </summary>
     /// <param name="raceRoomDetails">Race information.</param>
-    public void SetupRaceRoom(TORBENIARaceRoom raceRoomDetails)
+    public void SetupRaceRoom(FSGRaceRoom raceRoomDetails)
     {
         _passwordProtectedRaceRoom = raceRoomDetails;
 
         // change screen
-        TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerPasswordEntry);
+        FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerPasswordEntry);
     }
 
     public void Show(bool state)
@@ -72,22 +72,22 @@ public class PasswordEntryUI : UIScreen
     {
         if (string.Compare(TextInputField.text, _passwordProtectedRaceRoom.Password) == 0)
         {
-            TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerLobby);
-            TORBENIAPunSingleton<PhotonManager>.Instance.JoinRoom(_passwordProtectedRaceRoom);
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerLobby);
+            FSGPunSingleton<PhotonManager>.Instance.JoinRoom(_passwordProtectedRaceRoom);
         }
         else
         {
             FeedbackText.text = PASSWORD_ERROR_TEXT;
         }
 
-        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
+        FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
     }
 
     private void OnCloseButtonClicked()
     {
         _passwordProtectedRaceRoom = null;
-        TORBENIASingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerLobby);
-        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
+        FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerLobby);
+        FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
     }
 
     private void OnInputFieldChanged(string data)

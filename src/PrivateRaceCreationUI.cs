@@ -1,4 +1,4 @@
-using TORBENIA.Util.Helpers;
+using FSG.Util.Helpers;
 using UnityEngine.UI;
 
 public class PrivateRaceCreationUI : UIScreen
@@ -73,16 +73,16 @@ public class PrivateRaceCreationUI : UIScreen
         string name = string.IsNullOrEmpty(NameFeedbackText.text) ? NameInputField.text : string.Empty;
         string password = string.IsNullOrEmpty(PasswordFeedbackText.text) ? PasswordInputField.text : string.Empty;
 
-        TORBENIASingleton<UIManager>.Instance.MultiPlayerCreateRaceUIInstance.SetNamePassword(name, password);
+        FSGSingleton<UIManager>.Instance.MultiPlayerCreateRaceUIInstance.SetNamePassword(name, password);
 
-        TORBENIASingleton<UIManager>.Instance.ShowPreviousScreen();
-        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
+        FSGSingleton<UIManager>.Instance.ShowPreviousScreen();
+        FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
     }
 
     private void OnCloseButtonClicked()
     {
-        TORBENIASingleton<UIManager>.Instance.ShowPreviousScreen();
-        TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
+        FSGSingleton<UIManager>.Instance.ShowPreviousScreen();
+        FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.close);
     }
 
     private void OnPasswordInputChanged(string pass)
@@ -104,7 +104,7 @@ public class PrivateRaceCreationUI : UIScreen
         if (!isAppropriate)
         {
             NameFeedbackText.text = NAME_BWF_ERROR;
-            TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
+            FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
         }
         else if (string.IsNullOrEmpty(name))
         {

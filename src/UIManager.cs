@@ -241,7 +241,7 @@ public class UIManager : FSGSingleton<UIManager>
         this.CheckChildComponentExists<StatisticsUI>(ref StatisticsUIInstance);
         this.CheckChildComponentExists<TopBarUI>(ref TopBarUIInstance);
         this.CheckChildComponentExists<AppSettingsUI>(ref AppSettingsUIInstance);
-        this.CheckChildComponentExists<LinkErrorUI>(ref LinkErrorUInstance);
+        this.CheckChildComponentExists<GenericWarningUI>(ref GenericWarningUIInstance);
 
         this.CheckChildComponentExists<ParallaxUI>(ref ParallaxUIInstance);
         this.CheckChildComponentExists<MultiPlayerWaitingRoomUI>(ref MultiPlayerWaitingRoomUIInstance);

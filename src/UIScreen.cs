@@ -13,4 +13,7 @@ public class UIScreen : MonoBehaviour
     public UnityEngine.UI.Button MainBackgroundButton;
     public float TimeToShow = 2.0f;
     public float TimeToHide = 1.0f;
+
+    public virtual void Show(bool state) { }
+    public virtual void SetFocus(bool state) { }
 }

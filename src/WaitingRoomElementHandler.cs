@@ -1,5 +1,5 @@
 using ExitGames.Client.Photon;
-using TORBENIA.Util.Helpers;
+using FSG.Util.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -64,7 +64,7 @@ public class WaitingRoomElementHandler : MonoBehaviour
             ReadyCheckState = (bool)photonPlayer.CustomProperties["RC"];
             if (ReadyCheckState && !ReadyStateCheckMarkImage.enabled)
             {
-                TORBENIASingleton<AudioManager>.Instance.PlaySound(SoundNames.multiplayerBell01);
+                FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.multiplayerBell01);
             }
 
             ReadyCheckButton.interactable = _isPlayer && ReadyCheckState == false;
@@ -94,7 +94,7 @@ public class WaitingRoomElementHandler : MonoBehaviour
 
             ReadyCheckButton.interactable = false;
             SetReadyCheckText();
-            TORBENIASingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.PressedReadyToStartMpRace);
+            FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.PressedReadyToStartMpRace, null);
         }
     }
     #endregion
@@ -108,7 +108,7 @@ public class WaitingRoomElementHandler : MonoBehaviour
     {
         ReadyStateCheckMarkImage.enabled = ReadyCheckState;
 
-        string readyString = string.Format("{0}{1}", _isPlayer ? PRESS_WHEN_READY_TEXT : WAITING_READY_TEXT, TORBENIASingleton<ApplicationManager>.Instance.GetEllipse());
+        string readyString = string.Format("{0}{1}", _isPlayer ? PRESS_WHEN_READY_TEXT : WAITING_READY_TEXT, FSGSingleton<ApplicationManager>.Instance.GetEllipse());
         ReadyCheckText.text = ReadyCheckState ? string.Empty : readyString;
     }
     #endregion
