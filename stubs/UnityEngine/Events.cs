@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine's UnityEvents: runtime listeners called in the order added.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    [Serializable]
+    public abstract class UnityEventBase { }
+
+    /// <summary>RemoveListener drops every copy of the listener; a listener added while the event runs is called from the next Invoke.</summary>
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> m_Calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Calls.RemoveAll(c => c == call); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in m_Calls.ToArray()) call();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Calls.RemoveAll(c => c == call); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in m_Calls.ToArray()) call(arg0);
+        }
+    }
+}
