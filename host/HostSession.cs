@@ -1,0 +1,217 @@
+// The host's command layer: boots the scenes and applies typed commands; tests drive it in simulated time.
+using System;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Commands: press PATH, type PATH TEXT, slide PATH VALUE, pick PATH INDEX, key KEYCODE, wait SECONDS, screen, quit.
+/// PATH is the name path from a scene root, e.g. UIManager/HomeScreenUI/StatsButton. Run returns what the command prints.
+/// </summary>
+public class HostSession
+{
+    public const float FRAME_TIME = 1f / 30f;
+
+    public void Boot()
+    {
+        EngineHost.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene(Scenes.START_SCENE);
+        EngineHost.Step(FRAME_TIME);
+    }
+
+    /// <summary>Runs one command; wait steps frames of FRAME_TIME without sleeping.</summary>
+    public string Run(string command)
+    {
+        string[] parts = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+        {
+            return "";
+        }
+        try
+        {
+            switch (parts[0])
+            {
+                case "press": return Press(parts[1]);
+                case "type": return Type(parts[1], parts.Length > 2 ? parts[2] : "");
+                case "slide": return Slide(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture));
+                case "pick": return Pick(parts[1], int.Parse(parts[2], CultureInfo.InvariantCulture));
+                case "key":
+                    EngineHost.PressKey(Enum.Parse<KeyCode>(parts[1], true));
+                    return "";
+                case "wait":
+                    Wait(float.Parse(parts[1], CultureInfo.InvariantCulture));
+                    return "";
+                case "screen": return Screen();
+                case "quit":
+                    EngineHost.Quit();
+                    return "";
+                default: return "error: unknown command '" + parts[0] + "'\n";
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+        {
+            return "error: cannot read '" + command.Trim() + "'\n";
+        }
+    }
+
+    public void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-4f; t += FRAME_TIME)
+        {
+            EngineHost.Step(FRAME_TIME);
+        }
+    }
+
+    private static string Press(string path)
+    {
+        GameObject go = EngineHost.Find(path);
+        if (go == null)
+        {
+            return "error: nothing at " + path + "\n";
+        }
+        Selectable control = go.GetComponent<Button>();
+        if (control == null)
+        {
+            control = go.GetComponent<Toggle>();
+        }
+        if (control == null)
+        {
+            return "error: " + path + " is not a button or toggle\n";
+        }
+        string blocked = Blocked(control, path);
+        if (blocked != null)
+        {
+            return blocked;
+        }
+        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        return "";
+    }
+
+    private static string Type(string path, string text)
+    {
+        InputField field = Control<InputField>(path, out string error);
+        if (field == null)
+        {
+            return error;
+        }
+        field.text = text;
+        field.onEndEdit.Invoke(field.text);
+        return "";
+    }
+
+    private static string Slide(string path, float value)
+    {
+        Slider slider = Control<Slider>(path, out string error);
+        if (slider != null)
+        {
+            slider.value = value;
+        }
+        return error ?? "";
+    }
+
+    private static string Pick(string path, int index)
+    {
+        Dropdown dropdown = Control<Dropdown>(path, out string error);
+        if (dropdown != null)
+        {
+            dropdown.value = index;
+        }
+        return error ?? "";
+    }
+
+    private static T Control<T>(string path, out string error) where T : Selectable
+    {
+        GameObject go = EngineHost.Find(path);
+        T control = go == null ? null : go.GetComponent<T>();
+        error = go == null ? "error: nothing at " + path + "\n"
+            : control == null ? "error: " + path + " is not a " + typeof(T).Name + "\n"
+            : Blocked(control, path);
+        return error == null ? control : null;
+    }
+
+    // What a pointer could not reach: an inactive or disabled control, one that is not interactable (itself or
+    // through a CanvasGroup), or one under a CanvasGroup that does not block raycasts.
+    private static string Blocked(Selectable control, string path)
+    {
+        if (!control.IsActive() || !control.IsInteractable())
+        {
+            return "error: " + path + " is not active or not interactable\n";
+        }
+        for (Transform t = control.transform; t != null; t = t.parent)
+        {
+            foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+            {
+                if (group.enabled && !group.blocksRaycasts)
+                {
+                    return "error: " + path + " does not take pointer input\n";
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0), one line each: path, kind, state.</summary>
+    public string Screen()
+    {
+        StringBuilder text = new StringBuilder();
+        foreach (GameObject root in EngineHost.Roots)
+        {
+            Describe(root.transform, root.name, text);
+        }
+        return text.Length == 0 ? "(nothing on screen)\n" : text.ToString();
+    }
+
+    private static void Describe(Transform t, string path, StringBuilder text)
+    {
+        if (!t.gameObject.activeInHierarchy)
+        {
+            return;
+        }
+        foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+        {
+            if (group.enabled && group.alpha <= 0)
+            {
+                return;
+            }
+        }
+        foreach (Component c in t.GetComponents<Component>())
+        {
+            string state = State(c);
+            if (state != null)
+            {
+                text.Append(path).Append("  ").Append(state).Append('\n');
+            }
+        }
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform child = t.GetChild(i);
+            Describe(child, path + "/" + child.name, text);
+        }
+    }
+
+    private static string State(Component c)
+    {
+        if (c is Behaviour b && !b.enabled)
+        {
+            return null;
+        }
+        CultureInfo inv = CultureInfo.InvariantCulture;
+        string off = c is Selectable s && !s.IsInteractable() ? " (not interactable)" : "";
+        switch (c)
+        {
+            case Text x: return "text \"" + x.text.Replace("\n", "\\n") + "\"";
+            case Image x: return "image" + (x.sprite != null ? " " + x.sprite.name : "") + (x.fillAmount < 1 ? " fill " + x.fillAmount.ToString("0.##", inv) : "");
+            case Button _: return "button" + off;
+            case Toggle x: return "toggle " + (x.isOn ? "on" : "off") + off;
+            case Slider x: return string.Format(inv, "slider {0} [{1}..{2}]{3}", x.value, x.minValue, x.maxValue, off);
+            case Scrollbar x: return string.Format(inv, "scrollbar {0}", x.value);
+            case InputField x: return "input \"" + x.text + "\"" + off;
+            case Dropdown x: return "dropdown " + x.value + (x.value < x.options.Count ? " \"" + x.options[x.value].text + "\"" : "") + off;
+            default: return null;
+        }
+    }
+}
