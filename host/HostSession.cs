@@ -56,6 +56,12 @@ public class HostSession
         {
             return "error: cannot read '" + command.Trim() + "'\n";
         }
+        catch (Exception e)
+        {
+            // As the engine's event system does: a script's exception is logged and the program goes on.
+            Debug.LogException(e);
+            return "";
+        }
     }
 
     public void Wait(float seconds)
@@ -80,7 +86,7 @@ public class HostSession
         }
         if (control == null)
         {
-            return "error: " + path + " is not a button or toggle\n";
+            return "error: " + path + " has no Button or Toggle\n";
         }
         string blocked = Blocked(control, path);
         if (blocked != null)
@@ -128,7 +134,7 @@ public class HostSession
         GameObject go = EngineHost.Find(path);
         T control = go == null ? null : go.GetComponent<T>();
         error = go == null ? "error: nothing at " + path + "\n"
-            : control == null ? "error: " + path + " is not a " + typeof(T).Name + "\n"
+            : control == null ? "error: " + path + " has no " + typeof(T).Name + "\n"
             : Blocked(control, path);
         return error == null ? control : null;
     }

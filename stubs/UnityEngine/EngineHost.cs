@@ -515,9 +515,10 @@ namespace UnityEngine
         }
 
         /// <summary>As a loaded scene arrives with its references set: each unset public field of a game script gets a value.
-        /// An engine component type gets the child named after the field (made if missing) with that component; a GameObject
-        /// field that child; an engine asset type (Sprite, Texture, Material, ...) a blank one named after the field; null
-        /// strings, arrays, lists and serializable classes (GUIStyle, AnimationCurve, ...) become empty ones.</summary>
+        /// An engine component type gets the nearest descendant named after the field (a new child if there is none) with
+        /// that component (added if missing); a GameObject field that object; an engine asset type (Sprite, Texture,
+        /// Material, ...) a blank one named after the field; null strings, arrays, lists and serializable classes
+        /// (GUIStyle, AnimationCurve, ...) become empty ones.</summary>
         static void Fill(MonoBehaviour b)
         {
             Type type = b.GetType();
@@ -559,13 +560,12 @@ namespace UnityEngine
                 return asset;
             }
             GameObject child = null;
-            foreach (Transform t in owner.GetComponentsInChildren<Transform>(true))
+            Queue<Transform> next = new Queue<Transform>(owner.m_Transform.m_Children);
+            while (child == null && next.Count > 0)
             {
-                if (t.name == name && t != owner.m_Transform)
-                {
-                    child = t.m_GameObject;
-                    break;
-                }
+                Transform t = next.Dequeue();
+                if (t.name == name) child = t.m_GameObject;
+                foreach (Transform c in t.m_Children) next.Enqueue(c);
             }
             if (child == null)
             {

@@ -94,7 +94,16 @@ namespace UnityEngine.SceneManagement
             go.m_Scene = scene.handle;
         }
 
-        internal static void RaiseActiveSceneChanged(Scene previous, Scene next) { activeSceneChanged?.Invoke(previous, next); }
+        internal static void RaiseActiveSceneChanged(Scene previous, Scene next)
+        {
+            if (activeSceneChanged == null) return;
+            foreach (UnityAction<Scene, Scene> handler in activeSceneChanged.GetInvocationList())
+            {
+                try { handler(previous, next); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
         internal static void ClearEvents() { activeSceneChanged = null; }
     }
 }
