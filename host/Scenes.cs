@@ -1,7 +1,6 @@
 // The scenes the game loads, built in code (there are no scene files): one builder per scene name, registered here.
 using GameTypes;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// A builder creates a scene's root objects with plain engine calls. While it runs no Awake/OnEnable is sent; afterwards
@@ -39,10 +38,5 @@ public static partial class Scenes
         InitLoadingUI loading = Add<InitLoadingUI>(null, "InitLoadingUI");
         loading.InitLoadingCanvasGroup = loading.gameObject.AddComponent<CanvasGroup>();
         loading.WaitThenLoadInstance = Add<WaitThenLoad>(null, "WaitThenLoad");
-    }
-
-    private static void BuildBootstrap()
-    {
-        Add<EventSystem>(null, "EventSystem");
     }
 }
