@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using FSG.CF2FSG;
+using FSG.Log;
 using FSG.Util.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,7 +18,7 @@ public static partial class Scenes
         typeof(PlayerPreferencesManager), typeof(ApplicationManager), typeof(AudioManager), typeof(AnalyticsManager),
         typeof(ExperienceManager), typeof(PlayerStatisticsManager), typeof(InputManager), typeof(CF2FSGManager),
         typeof(PlayFabManager), typeof(FacebookManager), typeof(LeaderboardManager), typeof(PhotonManager),
-        typeof(CareerModeManager), typeof(ImportSpreadSheetDataManager), typeof(LocalNotificationManager),
+        typeof(CareerModeManager), typeof(LocalNotificationManager),
         typeof(RateAppManager), typeof(FSGDebugManager), typeof(AutoTextTyper), typeof(InternetReachabilityVerifier),
     };
 
@@ -77,7 +79,7 @@ public static partial class Scenes
             Tab<MultiPlayerBarElement>(multiplayerTabs, action + "Toggle", action == 0).Action = action;
         }
         CareerUI career = AddScreen<CareerUI>(u, false);
-        career.CareerPositionElements = Rows<CareerRankingUIElement>(career, "CareerRankingsVerticalLayoutGroup", 8, Row);
+        career.CareerPositionElements = Rows<CareerRankingUIElement>(career, "CareerRankingsVerticalLayoutGroup", 9, Row);
         career.CareerMapRaceElements = Array.ConvertAll(TRACKS, track =>
         {
             CareerMapRaceElement element = Part<CareerMapRaceElement>(Part<Transform>(career, "MapParentGameObject"), track + "MapElement");
@@ -87,7 +89,10 @@ public static partial class Scenes
         });
         Hidden(career, "CompletedCareerSeriesGo", "CompletedCareerCloseButton");
 
-        CarToggles(Part<ToggleGroup>(AddScreen<CarSelectionUI>(u), "CarToggleGroupComponent"));
+        // Car selection turns its preferred car's toggle on when it opens, a change that shows the driver, so none starts on.
+        ToggleGroup carSelection = Part<ToggleGroup>(AddScreen<CarSelectionUI>(u), "CarToggleGroupComponent");
+        carSelection.allowSwitchOff = true;
+        CarToggles(carSelection, false);
         TrackSelectionUI trackSelection = AddScreen<TrackSelectionUI>(u);
         TrackToggles(Part<ToggleGroup>(trackSelection, "TrackSelectionToggleGroup"));
         ToggleGroup dayTimes = Part<ToggleGroup>(trackSelection, "TimeToggleGroup");
@@ -131,13 +136,13 @@ public static partial class Scenes
             Part<Transform>(aiBlock, name);
         }
         Slide(Part<Slider>(aiBlock, "AILevelSlider"), Enum.GetNames(typeof(AIDifficulty)).Length - 1);
-        Slide(Part<Slider>(aiBlock, "AIQuantitySlider"), 7);
+        Slide(Part<Slider>(aiBlock, "AIQuantitySlider"), 8);
         raceOptions.AlphaPingPongForInsane = Part<Image>(aiBlock, "AILevelBgImage").gameObject.AddComponent<AlphaPingPong>();
 
         EndOfGameUI endOfGame = AddScreen<EndOfGameUI>(u);
         Transform mainBg = Part<Transform>(endOfGame, "MainBg");
         endOfGame.HotLapsResultElements = Rows<HotLapsResultElement>(Part<Transform>(mainBg, "HotLapsEndOfRaceBgGo"), "Laps", 5);
-        endOfGame.SinglePlayerResultElements = Rows<SinglePlayerResultElement>(Part<Transform>(mainBg, "SinglePlayerEndOfRaceBgGo"), "Results", 8);
+        endOfGame.SinglePlayerResultElements = Rows<SinglePlayerResultElement>(Part<Transform>(mainBg, "SinglePlayerEndOfRaceBgGo"), "Results", 9);
         endOfGame.MultiPlayerResultElements = Rows<MultiPlayerResultElement>(Part<Transform>(mainBg, "MultiPlayerEndOfRaceBgGo"), "Results", 15, row =>
         {
             row.DriverNameTextOutline = Part<Outline>(row, "DriverNameText");
@@ -181,10 +186,9 @@ public static partial class Scenes
         Part<Transform>(support, "CloseCSBackgroundButton");
         Hidden(appSettings, "CreditsGameObject", "CreditsCloseButton");
 
-        CarRenderTexture car = Add<CarRenderTexture>(u, "CarRenderTexture");
-        Transform pivot = Part<Transform>(car, "CarPivot");
-        car.CarRenderers = Array.ConvertAll(CARS, type => (Renderer)Part<MeshRenderer>(pivot, type.ToString()));
-        ui.CarRenderTextureInstance = car;
+        ui.CarRenderTextureInstance = Add<CarRenderTexture>(u, "CarRenderTexture");
+        Transform pivot = Part<Transform>(ui.CarRenderTextureInstance, "CarPivot");
+        ui.CarRenderTextureInstance.CarRenderers = Array.ConvertAll(CARS, car => (Renderer)Part<MeshRenderer>(pivot, car.ToString()));
 
         // The remaining content objects of the screens go below their panels; the engine fills the fields from them.
         foreach (UIScreen screen in u.GetComponentsInChildren<UIScreen>(true))
@@ -309,11 +313,11 @@ public static partial class Scenes
         return MakeToggle(group, name, on).gameObject.AddComponent<T>();
     }
 
-    private static void CarToggles(ToggleGroup group)
+    private static void CarToggles(ToggleGroup group, bool firstOn = true)
     {
         foreach (CarTypes car in CARS)
         {
-            MakeToggle(group, car + "Toggle", car == 0).gameObject.AddComponent<CarTag>().Car = car;
+            MakeToggle(group, car + "Toggle", firstOn && car == 0).gameObject.AddComponent<CarTag>().Car = car;
         }
     }
 

@@ -160,18 +160,19 @@ public class HostSession
         return null;
     }
 
-    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0), one line each: path, kind, state.</summary>
+    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0) of the open screens (a UIScreen that is
+    /// not showing leaves out its own elements, not the screens below it), one line each: path, kind, state.</summary>
     public string Screen()
     {
         StringBuilder text = new StringBuilder();
         foreach (GameObject root in EngineHost.Roots)
         {
-            Describe(root.transform, root.name, text);
+            Describe(root.transform, root.name, true, text);
         }
         return text.Length == 0 ? "(nothing on screen)\n" : text.ToString();
     }
 
-    private static void Describe(Transform t, string path, StringBuilder text)
+    private static void Describe(Transform t, string path, bool open, StringBuilder text)
     {
         if (!t.gameObject.activeInHierarchy)
         {
@@ -184,7 +185,9 @@ public class HostSession
                 return;
             }
         }
-        foreach (Component c in t.GetComponents<Component>())
+        UIScreen screen = t.GetComponent<UIScreen>();
+        open = screen == null ? open : screen.IsShowing;
+        foreach (Component c in open ? t.GetComponents<Component>() : new Component[0])
         {
             string state = State(c);
             if (state != null)
@@ -195,7 +198,7 @@ public class HostSession
         for (int i = 0; i < t.childCount; i++)
         {
             Transform child = t.GetChild(i);
-            Describe(child, path + "/" + child.name, text);
+            Describe(child, path + "/" + child.name, open, text);
         }
     }
 

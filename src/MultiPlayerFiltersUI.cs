@@ -62,7 +62,7 @@ public class MultiPlayerFiltersUI : UIScreen
     {
         // Elements already in the hierarchy are collected before any are instantiated, so every
         // element is gathered exactly once and the track elements are not counted twice.
-        _filterElements.AddRange(ScrollViewParent.GetComponentsInChildren<FilterElementHandler>());
+        _filterElements.AddRange(ScrollViewParent.GetComponentsInChildren<FilterElementHandler>(true));
 
         for (int i = 0; i < TracksToFilter.Length; i++)
         {
