@@ -110,7 +110,7 @@ public class PlayerStatisticsManager : FSGSingleton<PlayerStatisticsManager>
     public Vector4 GetNormalizedWinPercentage() {
         float races = Statistics.TrackCarsPlayed.Sum(d => d.FinishingPlaces.Sum());
         if (races <= 0.0f) {
-            return Vector4.zero;
+            return new Vector4();
         }
         Func<int, float> share = place => Statistics.TrackCarsPlayed.Sum(d => d.FinishingPlaces[place]) / races;
         return new Vector4(share(1), share(2), share(3), share(0));
