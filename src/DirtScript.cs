@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Dirt thrown up while racing builds on the driver's view (the images of the UI's dirt canvas)
-/// and a visor tear-off wipes it. The car starts with max(MIN_NUMBER_OF_TEAR_OFFS,
+/// Dirt thrown up while racing builds on the local player's view (the images of the UI's dirt
+/// canvas) and a visor tear-off wipes it. The car starts with max(MIN_NUMBER_OF_TEAR_OFFS,
 /// laps / NUMBER_LAPS_TO_ADD_TEAR_OFF) tear-offs. Starts disabled; MPAPI enables it once the car
 /// is set up.
 /// </summary>
@@ -25,7 +25,7 @@ public class DirtScript : MonoBehaviour {
   }
 
   private void Update() {
-    if (IRDSStatistics.canRace) {
+    if (IRDSStatistics.canRace && IRDSStatistics.CurrentCar != null && IRDSStatistics.CurrentCar.gameObject == gameObject) {
       SetDirt(Mathf.Min(1f, _dirt + _rigidBody.velocity.magnitude * Time.deltaTime * DirtPerMetre));
     }
   }

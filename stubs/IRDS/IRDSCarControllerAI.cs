@@ -24,18 +24,18 @@ public class IRDSCarControllerAI : MonoBehaviour
     }
     /// <summary>Metres run from the line (negative on the grid).</summary>
     internal float distance;
-    /// <summary>Line crossings; the first starts lap 1, crossing totalLaps + 1 finishes.</summary>
+    /// <summary>Line crossings: the first is the start (lap 1 is timed from the green), crossing totalLaps + 1 finishes.</summary>
     internal int crossings;
     /// <summary>1-based order of finishing, 0 while racing.</summary>
     internal int finishOrder;
     internal int carIndex;
     int _gridPosition;
-    float _raceStart, _lapStart, _lastLapTime;
+    float _lapStart, _lastLapTime;
 
     public float GetEllapsedTime() { return _lastLapTime; }
-    public float GetCurrentLapTime() { return crossings == 0 ? 0f : IRDSStatistics.raceTime - _lapStart; }
+    public float GetCurrentLapTime() { return IRDSStatistics.raceTime - _lapStart; }
     public float GetFastestLapTime() { return fastestLapTime; }
-    public float GetCurrentTotalRaceTime() { return crossings == 0 ? 0f : IRDSStatistics.raceTime - _raceStart; }
+    public float GetCurrentTotalRaceTime() { return IRDSStatistics.raceTime; }
     public string GetDriverName() { return driverName; }
     public int GetLap() { return crossings; }
     public IRDSCarControllInput GetCarInputs() { return GetComponent<IRDSCarControllInput>(); }
@@ -52,16 +52,12 @@ public class IRDSCarControllerAI : MonoBehaviour
     {
         if (!enabled || finishOrder > 0 || distance < crossings * lapLength) return;
         crossings++;
-        if (crossings == 1)
-        {
-            _raceStart = IRDSStatistics.raceTime;
-        }
-        else
+        if (crossings > 1)
         {
             _lastLapTime = IRDSStatistics.raceTime - _lapStart;
+            _lapStart = IRDSStatistics.raceTime;
             if (fastestLapTime <= 0f || _lastLapTime < fastestLapTime) fastestLapTime = _lastLapTime;
         }
-        _lapStart = IRDSStatistics.raceTime;
         if (crossings > IRDSStatistics.totalLaps) finishOrder = ++IRDSStatistics.finishedCars;
         onLapCompletedValue?.Invoke(crossings);
         if (finishOrder > 0)
