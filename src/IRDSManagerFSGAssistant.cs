@@ -42,7 +42,7 @@ public class IRDSManagerFSGAssistant : FSGSingleton<IRDSManagerFSGAssistant> {
   /// </summary>
   public void OnCarCreated(GameObject car, bool isLocalPlayer) {
     PlayerPreferences prefs = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs;
-    GameConstants.CarTypes carType = prefs.Cars.LastPlayedCarType;
+    GameConstants.CarTypes carType = (GameConstants.CarTypes)Enum.Parse(typeof(GameConstants.CarTypes), FSGSingleton<ApplicationManager>.Instance.IRDSLoader.selectedCar);
 
     if (isLocalPlayer) {
       car.AddComponent<PlayerAPI>().SetTexturesTo(GameConstants.GetDriverResource(prefs.Cars.GetDriverForCarType(carType), carType));
@@ -74,22 +74,34 @@ public class IRDSManagerFSGAssistant : FSGSingleton<IRDSManagerFSGAssistant> {
   }
 
   /// <summary>
-  /// The player's car first (driver settings slot 0, last on the grid), then AIQuantity AI cars
-  /// with drivers of the car class other than the player's own livery, in random grid order.
+  /// The player's car first (driver settings slot 0, last on the grid), then the AI cars in random
+  /// grid order: a career race fields the series' drivers at the series' difficulty, any other race
+  /// AIQuantity drivers of the car class other than the player's own livery.
   /// </summary>
   private void CreateCars() {
     PlayerPreferences prefs = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs;
-    GameConstants.CarTypes carType = prefs.Cars.LastPlayedCarType;
-    GameConstants.Driver playerDriver = prefs.Cars.GetDriverForCarType(carType);
-    int aiQuantity = prefs.Tracks.AIQuantity;
     IRDSLevelLoadVariables loader = FSGSingleton<ApplicationManager>.Instance.IRDSLoader;
-    IRDSDriverSettings aiSettings = ImportSpreadSheetDataManager.Instance.GetDriverSettings(prefs.Tracks.LastPlayedTrack, carType, prefs.Tracks.AIDifficultyLevel);
-    List<GameConstants.Driver> drivers = GameConstants.GetDriversForCarType().Where(d => d != playerDriver).OrderBy(d => Random.value).ToList();
+    GameConstants.CarTypes carType = (GameConstants.CarTypes)Enum.Parse(typeof(GameConstants.CarTypes), loader.selectedCar);
+    GameConstants.Driver playerDriver = prefs.Cars.GetDriverForCarType(carType);
+    GameConstants.AIDifficulty difficulty = prefs.Tracks.AIDifficultyLevel;
+    IEnumerable<GameConstants.Driver> field = GameConstants.GetDriversForCarType().Where(d => d != playerDriver);
+    int aiQuantity = prefs.Tracks.AIQuantity;
 
+    if (prefs.Settings.LastRaceMode == GameConstants.RaceType.Career) {
+      GameConstants.CareerSeries series = CareerModeManager.Instance.PlayerCareerStatusDataInstance.SeriesId;
+      // The series standings hold the drivers' real names and "(Player)", which matches no driver.
+      field = CareerModeManager.Instance.CareerStagesDataInstance[series].CareerSeriesDriversAndScore.Keys
+        .Select(GameConstants.GetDriverDataFromRealName).Where(d => d != null).Select(d => d.DriverRef);
+      difficulty = (GameConstants.AIDifficulty)((int)series % 3);
+      aiQuantity = field.Count();
+    }
+
+    List<GameConstants.Driver> drivers = field.OrderBy(d => Random.value).Take(aiQuantity).ToList();
+    IRDSDriverSettings aiSettings = ImportSpreadSheetDataManager.Instance.GetDriverSettings(prefs.Tracks.LastPlayedTrack, carType, difficulty);
     IRDSStatistics.totalLaps = prefs.Settings.LastLapsCount;
-    loader.gridPosNumber = aiQuantity;
+    loader.gridPosNumber = drivers.Count;
 
-    for (int i = 0; i <= aiQuantity; i++) {
+    for (int i = 0; i <= drivers.Count; i++) {
       loader.driverSettings[i] = aiSettings;
       GameObject car = Instantiate(CarPrefabs[(int)carType]);
       IRDSCarControllerAI controller = car.GetComponent<IRDSCarControllerAI>();
