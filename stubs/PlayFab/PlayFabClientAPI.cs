@@ -35,6 +35,11 @@ namespace PlayFab
             return _playFabId != null;
         }
 
+        public static void ForgetAllCredentials()
+        {
+            _playFabId = null;
+        }
+
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             Call(d => Login(d, request.CustomId, request.CreateAccount, request.InfoRequestParameters, a => a.CustomId, (a, v) => a.CustomId = v), resultCallback, errorCallback);

@@ -148,6 +148,8 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.Reset();
             Analytics.Analytics.Recorded.Clear();
+            PlayFab.PlayFabClientAPI.ForgetAllCredentials();
+            Facebook.Unity.FB.LogOut();
             SceneManager.ClearEvents();
             EventSystem.current = null;
         }
