@@ -150,6 +150,7 @@ namespace UnityEngine
             Analytics.Analytics.Recorded.Clear();
             PlayFab.PlayFabClientAPI.ForgetAllCredentials();
             Facebook.Unity.FB.LogOut();
+            PhotonNetwork.Disconnect();
             SceneManager.ClearEvents();
             EventSystem.current = null;
         }
