@@ -1,0 +1,28 @@
+// Stands in for the maker's slider helpers (FSG.Util.Helpers).
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FSG.Util.Helpers
+{
+    public static class SliderHelpers
+    {
+        /// <summary>
+        /// Sets the value without raising onValueChanged.
+        /// </summary>
+        public static void SilentValueChange(this Slider slider, float value)
+        {
+            slider.SetValueWithoutNotify(value);
+        }
+
+        /// <summary>
+        /// The next step of a button that cycles a slider in tenths of its maximum: up to the next tenth,
+        /// and past the maximum back to 0.
+        /// </summary>
+        public static float GetNextValue(this float value, float maxValue)
+        {
+            float step = maxValue / 10f;
+            float next = (Mathf.Floor(value / step + 0.001f) + 1) * step;
+            return next > maxValue + 0.001f ? 0f : next;
+        }
+    }
+}
