@@ -22,11 +22,11 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
     public AsyncOperation SceneLoadingRoutine { get; private set; }
 
     /// <summary>
-    /// Notched screens of the iPhone X class, in either orientation.
+    /// The 2436x1125 screen, which InitLoadingUI also treats as the iPhone X.
     /// </summary>
     public bool IsIphoneX
     {
-        get { return (Screen.width == 2436 && Screen.height == 1125) || (Screen.width == 1125 && Screen.height == 2436); }
+        get { return Screen.width == 2436 && Screen.height == 1125; }
     }
 
     public string DeviceName

@@ -3,6 +3,7 @@ using UnityEngine.Events;
 using FSG.Log;
 using FSG.Util.Helpers;
 using FSG.Util.Extensions;
+using FSG.CF2FSG;
 
 /// <summary>
 /// This class is the main point for showing and hiding various UI's in the game 
@@ -241,7 +242,7 @@ public class UIManager : FSGSingleton<UIManager>
         this.CheckChildComponentExists<StatisticsUI>(ref StatisticsUIInstance);
         this.CheckChildComponentExists<TopBarUI>(ref TopBarUIInstance);
         this.CheckChildComponentExists<AppSettingsUI>(ref AppSettingsUIInstance);
-        this.CheckChildComponentExists<LinkErrorUI>(ref LinkErrorUInstance);
+        this.CheckChildComponentExists<GenericWarningUI>(ref GenericWarningUIInstance);
 
         this.CheckChildComponentExists<ParallaxUI>(ref ParallaxUIInstance);
         this.CheckChildComponentExists<MultiPlayerWaitingRoomUI>(ref MultiPlayerWaitingRoomUIInstance);
