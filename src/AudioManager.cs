@@ -93,7 +93,7 @@ public class AudioManager : FSGSingleton<AudioManager>
             _vehicleVolume = Mathf.MoveTowards(_vehicleVolume, targetVolume, Time.deltaTime / VEHICLE_FADE_TIME);
             foreach (AudioSource source in FindObjectsOfType<AudioSource>())
             {
-                if (!source.transform.IsChildOf(transform))
+                if (source.transform.parent != transform)
                     source.volume = _vehicleVolume;
             }
             yield return 0f;
@@ -108,7 +108,10 @@ public class AudioManager : FSGSingleton<AudioManager>
             GameObject soundObject = new GameObject(sound.ToString());
             soundObject.transform.SetParent(transform);
             source = soundObject.AddComponent<AudioSource>();
+            // A clip missing from Resources/Sounds plays as a blank clip of the sound's name.
             source.clip = Resources.Load<AudioClip>(SOUNDS_RESOURCE_FOLDER + sound);
+            if (source.clip == null)
+                source.clip = AudioClip.Create(sound.ToString(), 1, 1, 44100, false);
             source.loop = sound == SoundNames.music;
             _sources.Add(sound, source);
         }

@@ -46,7 +46,7 @@ namespace FSG.Log
         {
             string address = Environment.GetEnvironmentVariable("LOG_SERVICE_ADDRESS");
             string url = request.serviceURL.Replace(FIXED_SERVICE_ADDRESS, string.IsNullOrEmpty(address) ? "127.0.0.1:7777" : address);
-            request.logs = FSGDebug.Lines.ToArray();
+            request.logs = FSGDebug.Lines;
             StringContent content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
 
             _http.PostAsync(url, content).ContinueWith(task =>

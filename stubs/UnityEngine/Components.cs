@@ -6,7 +6,10 @@ namespace UnityEngine
     public class Sprite : Object { }
     public class Texture : Object { }
     public sealed class Texture2D : Texture { }
-    public sealed class AudioClip : Object { }
+    public sealed class AudioClip : Object
+    {
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name }; }
+    }
 
     public class TextAsset : Object
     {
@@ -99,10 +102,13 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool isPlaying { get; private set; }
+        bool m_Paused;
 
         public void Play() { Played.Add(clip); isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        public void PlayDelayed(float delay) { Play(); }
+        public void Pause() { m_Paused = isPlaying; isPlaying = false; }
+        public void UnPause() { isPlaying |= m_Paused; m_Paused = false; }
         public void PlayOneShot(AudioClip clip) { Played.Add(clip); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { Played.Add(clip); }
     }
