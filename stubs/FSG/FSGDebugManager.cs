@@ -30,12 +30,10 @@ namespace FSG.Log.Responses
 
 namespace FSG.Log
 {
-    public class FSGDebugManager
+    public class FSGDebugManager : FSGSingleton<FSGDebugManager>
     {
         // The address written into the game's service URL; LOG_SERVICE_ADDRESS replaces it.
         private const string FIXED_SERVICE_ADDRESS = "203.0.113.10:7777";
-
-        public static readonly FSGDebugManager Instance = new FSGDebugManager();
 
         private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
