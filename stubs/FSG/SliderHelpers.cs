@@ -15,12 +15,12 @@ namespace FSG.Util.Helpers
         }
 
         /// <summary>
-        /// The next step of a button that cycles a slider in tenths of its maximum: up to the next tenth,
-        /// and past the maximum back to 0.
+        /// The next step of a button that cycles a slider from 0 to its maximum in steps of a tenth of the
+        /// maximum (whole, at least 1): up to the next step, and past the maximum back to 0.
         /// </summary>
         public static float GetNextValue(this float value, float maxValue)
         {
-            float step = maxValue / 10f;
+            float step = Mathf.Max(1f, Mathf.Round(maxValue / 10f));
             float next = (Mathf.Floor(value / step + 0.001f) + 1) * step;
             return next > maxValue + 0.001f ? 0f : next;
         }

@@ -25,7 +25,7 @@ namespace Unity.Notifications.Android
         public static int SendNotification(AndroidNotification notification, string channelId)
         {
             Scheduled.Add(notification);
-            Console.WriteLine("notification scheduled for {0:u} on {1}: {2}", notification.FireTime, channelId, notification.Title);
+            Console.WriteLine("notification scheduled for {0:yyyy-MM-dd HH:mm} on {1}: {2}", notification.FireTime, channelId, notification.Title);
             return Scheduled.Count;
         }
 
