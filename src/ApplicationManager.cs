@@ -57,9 +57,9 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
     {
         base.Awake();
         RegisteredDrivers = JsonConvert.DeserializeObject<List<FSGDriver>>(Resources.Load<TextAsset>(DRIVER_PROFILES_RESOURCE).text);
+        // The race settings chosen on the menus live on this object, which outlasts the scene loads.
         if (IRDSLoader == null)
-            IRDSLoader = new GameObject("IRDSLoader").AddComponent<IRDSLevelLoadVariables>();
-        DontDestroyOnLoad(IRDSLoader.gameObject);
+            IRDSLoader = gameObject.AddComponent<IRDSLevelLoadVariables>();
     }
 
     public bool IsDefaultName()
