@@ -93,6 +93,7 @@ public class HostSession
         {
             return blocked;
         }
+        EngineHost.PressKey(KeyCode.Mouse0);
         ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         return "";
     }

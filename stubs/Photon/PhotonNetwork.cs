@@ -355,10 +355,11 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.Instantiate: no prefab " + prefabName + " in Resources");
             return null;
         }
+        PhotonView prefabView = prefab.GetComponent<PhotonView>();
+        prefabView.Assign(viewId, ownerId);
         GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
-        PhotonView view = go.GetComponent<PhotonView>();
-        view.ownerId = ownerId;
-        view.viewID = viewId;
+        prefabView.Assign(0, 0);
+        go.GetComponent<PhotonView>().viewID = viewId;
         return go;
     }
 

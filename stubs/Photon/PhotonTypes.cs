@@ -101,8 +101,9 @@ public class PhotonStream
 /// </summary>
 public class PhotonView : MonoBehaviour
 {
-    int _viewID;
-    internal int ownerId;
+    // Serialized, so that a copy made by Instantiate has them before its scripts wake (MPAPI reads isMine in Awake).
+    [SerializeField] int _viewID;
+    [SerializeField] internal int ownerId;
 
     public int viewID
     {
@@ -112,6 +113,12 @@ public class PhotonView : MonoBehaviour
             _viewID = value;
             PhotonNetwork.Views[value] = this;
         }
+    }
+
+    internal void Assign(int viewId, int ownerActor)
+    {
+        _viewID = viewId;
+        ownerId = ownerActor;
     }
 
     public PhotonPlayer owner { get { return PhotonNetwork.Find(ownerId); } }

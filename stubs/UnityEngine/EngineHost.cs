@@ -77,6 +77,9 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Makes Resources.Load(path) give this asset, e.g. a prefab that PhotonNetwork.Instantiate loads by name.</summary>
+        public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
+
         /// <summary>Turns a builder-made object into a prefab: out of the scene, no messages, not found; Instantiate gives a live copy.</summary>
         public static void MakeAsset(GameObject go)
         {

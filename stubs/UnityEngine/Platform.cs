@@ -43,6 +43,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
+        public static bool anyKey { get { return s_Down.Count > 0; } }
 
         internal static void Press(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
 
@@ -74,7 +75,7 @@ namespace UnityEngine
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323,
     }
 
     public static class Debug
@@ -224,6 +225,7 @@ namespace UnityEngine
             return null;
         }
 
+        internal static void Add(string path, Object asset) { s_Loaded[path + "|" + asset.GetType().Name] = asset; }
         internal static void Reset() { s_Loaded.Clear(); }
     }
 }
