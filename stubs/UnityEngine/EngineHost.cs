@@ -77,6 +77,9 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Makes Resources.Load(path) give this asset, e.g. a prefab that PhotonNetwork.Instantiate loads by name.</summary>
+        public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
+
         /// <summary>Turns a builder-made object into a prefab: out of the scene, no messages, not found; Instantiate gives a live copy.</summary>
         public static void MakeAsset(GameObject go)
         {
@@ -148,6 +151,9 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.Reset();
             Analytics.Analytics.Recorded.Clear();
+            PlayFab.PlayFabClientAPI.ForgetAllCredentials();
+            Facebook.Unity.FB.LogOut();
+            PhotonNetwork.Disconnect();
             SceneManager.ClearEvents();
             EventSystem.current = null;
         }
