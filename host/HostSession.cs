@@ -161,8 +161,9 @@ public class HostSession
         return null;
     }
 
-    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0) of the open screens (a UIScreen that is
-    /// not showing leaves out its own elements, not the screens below it), one line each: path, kind, state.</summary>
+    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0) of the open screens (a UIScreen neither
+    /// showing nor with its MainBackgroundButton on leaves out its own elements, not the screens below it), one line
+    /// each: path, kind, state.</summary>
     public string Screen()
     {
         StringBuilder text = new StringBuilder();
@@ -187,7 +188,7 @@ public class HostSession
             }
         }
         UIScreen screen = t.GetComponent<UIScreen>();
-        open = screen == null ? open : screen.IsShowing;
+        open = screen == null ? open : screen.IsShowing || screen.MainBackgroundButton != null && screen.MainBackgroundButton.gameObject.activeSelf;
         foreach (Component c in open ? t.GetComponents<Component>() : new Component[0])
         {
             string state = State(c);

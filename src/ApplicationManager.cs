@@ -83,6 +83,11 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
     {
         PlayerPreferences prefs = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs;
         GameConstants.CarTypes car = prefs.Cars.LastPlayedCarType;
+        if (prefs.Settings.LastRaceMode == GameConstants.RaceType.Career)
+        {
+            int carClass = (int)CareerModeManager.Instance.PlayerCareerStatusDataInstance.SeriesId / 3;
+            car = carClass == 0 ? GameConstants.CarTypes.MidgetCar : carClass == 1 ? GameConstants.CarTypes.NonWingedCar : GameConstants.CarTypes.WingedCar;
+        }
         IRDSLoader.selectedCar = car.ToString();
 
         string sceneName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.LastPlayedTrack.ToString();
@@ -108,5 +113,42 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
     {
         yield return Timing.WaitForSeconds(seconds);
         ActivateSceneNow();
+    }
+
+    /// <summary>
+    /// Leaves the race scene for the empty scene, then starts the same race again, the next career race,
+    /// or shows the menu of the last race mode; with no flag the caller shows its own screen.
+    /// </summary>
+    public void ExitRace(bool restartRace = false, bool nextCareerRace = false, bool showMenu = false)
+    {
+        IsPaused = false;
+        SceneLoadingRoutine = null;
+        SceneManager.LoadScene(GameConstants.EMPTY_SCENE);
+
+        if (nextCareerRace)
+        {
+            FSGSingleton<PlayerPreferencesManager>.Instance.SetRaceMode(GameConstants.RaceType.Career);
+            FSGSingleton<PlayerPreferencesManager>.Instance.SetLastPlayedTrack(CareerModeManager.Instance.GetCurrentRaceTrack());
+        }
+
+        if (restartRace || nextCareerRace)
+        {
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.LoadingScreen);
+            LoadSceneToStartRace();
+        }
+        else if (showMenu)
+        {
+            FSGSingleton<UIManager>.Instance.OnHomeButtonPress();
+        }
+    }
+
+    public void RestartGame()
+    {
+        ExitRace(true);
+    }
+
+    public void LoadNextCareerTrackScene()
+    {
+        ExitRace(false, true);
     }
 }
