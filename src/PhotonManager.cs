@@ -12,7 +12,6 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public class PhotonManager : FSGPunSingleton<PhotonManager>
 {
     #region Constants
-    const float TIME_BETWEEN_CONNECTION_ATTEMPTS = 5f;
     const float TIME_TO_VOTE_RESTART = 20f;
 
     // Room properties, all shown in the lobby; "S" holds the room's FSGRaceRoom.State.
@@ -32,7 +31,7 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
     public static event Action<PhotonPlayer> OnOtherPlayerJoinedEvent;
     public static event Action<PhotonPlayer> OnOtherPlayerLeftEvent;
 
-    float _timeSinceConnectionAttempt = TIME_BETWEEN_CONNECTION_ATTEMPTS;
+    bool _wasOnMultiplayerPage;
     float _timeWithoutInput;
     float _remainingTimeToRestart;
     bool _isRestartTimerRunning;
@@ -46,23 +45,22 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
     #region Unity methods
     void Update()
     {
-        // Connects while the multiplayer page is open, and again a while after a lost connection.
-        if (!PhotonNetwork.connected && !PhotonNetwork.connecting && FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.CurrentScrollableMenu == GameConstants.ScrollableMenu.MultiPlayerCreateRace)
+        // Connects when the multiplayer page opens.
+        bool isOnMultiplayerPage = FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.CurrentScrollableMenu == GameConstants.ScrollableMenu.MultiPlayerCreateRace;
+        if (isOnMultiplayerPage && !_wasOnMultiplayerPage && !PhotonNetwork.connected && !PhotonNetwork.connecting)
         {
-            _timeSinceConnectionAttempt += Time.deltaTime;
-            if (_timeSinceConnectionAttempt >= TIME_BETWEEN_CONNECTION_ATTEMPTS)
-            {
-                _timeSinceConnectionAttempt = 0f;
-                PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
-                PhotonNetwork.ConnectUsingSettings(GameConstants.PHOTON_VERSION_NUMBER);
-            }
+            PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
+            PhotonNetwork.ConnectUsingSettings(GameConstants.PHOTON_VERSION_NUMBER);
         }
+        _wasOnMultiplayerPage = isOnMultiplayerPage;
 
-        // A player who gives no input for AFK_TIMER seconds is taken out of the room.
+        // A player who gives no input for AFK_TIMER seconds in a room is disconnected, so that no lobby join replaces
+        // the warning; opening the multiplayer page again connects again.
         _timeWithoutInput = PhotonNetwork.inRoom && !Input.anyKey ? _timeWithoutInput + Time.deltaTime : 0f;
         if (_timeWithoutInput >= GameConstants.AFK_TIMER)
         {
             LeaveRoom();
+            PhotonNetwork.Disconnect();
             FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.AFKWarningScreen);
         }
 
