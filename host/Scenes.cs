@@ -13,6 +13,8 @@ public static partial class Scenes
 
     public static void Register()
     {
+        // Leaving a race loads the empty scene, which holds nothing.
+        EngineHost.RegisterScene(GameConstants.EMPTY_SCENE, () => { });
         EngineHost.RegisterScene(START_SCENE, BuildStart);
         EngineHost.RegisterScene(GameConstants.BOOTSTRAP_SCENE, BuildBootstrap);
     }
