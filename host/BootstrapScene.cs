@@ -53,7 +53,7 @@ public static partial class Scenes
         Part<Animator>(home, "StatsButton");
         ui.NewsParentGameObject = Part<Image>(home, "NewsParentGameObject").gameObject;
         ui.NewsParentGameObject.SetActive(false);
-        AddScreen<HotLapsUI>(u, false);
+        HotLapsUI hotLaps = AddScreen<HotLapsUI>(u, false);
         MultiplayerUI multiplayer = AddScreen<MultiplayerUI>(u, false);
         AddScreen<MultiPlayerLobbyUI>(multiplayer.gameObject).LobbyElementPrefab = Prefab<LobbyElementHandler>();
         MultiPlayerCreateRaceUI createRace = AddScreen<MultiPlayerCreateRaceUI>(multiplayer.gameObject);
@@ -88,6 +88,12 @@ public static partial class Scenes
             return element;
         });
         Hidden(career, "CompletedCareerSeriesGo", "CompletedCareerCloseButton");
+        UIScreen[] pages = { home, hotLaps, multiplayer, career };
+        for (int i = 0; i < pages.Length; i++)
+        {
+            // Page N sits N page widths to the right; the menu scrolls by -800 a page.
+            pages[i].transform.localPosition = new Vector3(800 * i, 0, 0);
+        }
 
         // Car selection turns its preferred car's toggle on when it opens, a change that shows the driver, so none starts on.
         ToggleGroup carSelection = Part<ToggleGroup>(AddScreen<CarSelectionUI>(u), "CarToggleGroupComponent");

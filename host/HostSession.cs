@@ -161,20 +161,19 @@ public class HostSession
         return null;
     }
 
-    /// <summary>Every active UI element (no CanvasGroup above it at alpha 0) of the open screens (a UIScreen neither
-    /// showing nor with its MainBackgroundButton on leaves out its own elements, not the screens below it), one line
-    /// each: path, kind, state.</summary>
+    /// <summary>Every active UI element on screen (no CanvasGroup above it at alpha 0, not on a page of the scrollable
+    /// menu that is scrolled a whole page width of 800 to the side), one line each: path, kind, state.</summary>
     public string Screen()
     {
         StringBuilder text = new StringBuilder();
         foreach (GameObject root in EngineHost.Roots)
         {
-            Describe(root.transform, root.name, true, text);
+            Describe(root.transform, root.name, text);
         }
         return text.Length == 0 ? "(nothing on screen)\n" : text.ToString();
     }
 
-    private static void Describe(Transform t, string path, bool open, StringBuilder text)
+    private static void Describe(Transform t, string path, StringBuilder text)
     {
         if (!t.gameObject.activeInHierarchy)
         {
@@ -187,9 +186,12 @@ public class HostSession
                 return;
             }
         }
-        UIScreen screen = t.GetComponent<UIScreen>();
-        open = screen == null ? open : screen.IsShowing || screen.MainBackgroundButton != null && screen.MainBackgroundButton.gameObject.activeSelf;
-        foreach (Component c in open ? t.GetComponents<Component>() : new Component[0])
+        if (t.GetComponent<UIScreen>() != null && t.parent != null && t.parent.GetComponentInParent<ScrollableMainMenu>() != null
+            && Mathf.Abs(t.position.x) >= 800)
+        {
+            return;
+        }
+        foreach (Component c in t.GetComponents<Component>())
         {
             string state = State(c);
             if (state != null)
@@ -200,7 +202,7 @@ public class HostSession
         for (int i = 0; i < t.childCount; i++)
         {
             Transform child = t.GetChild(i);
-            Describe(child, path + "/" + child.name, open, text);
+            Describe(child, path + "/" + child.name, text);
         }
     }
 

@@ -108,7 +108,9 @@ public class MenuTests
         host.Run("key RightArrow");
         host.Wait(1);
         Assert.Equal(UIManager.UIScreen.SinglePlayer, UIManager.Instance.CurrentUIScreen);
-        Assert.Contains("HotLapsUI/StartRaceButtonText  text \"START RACE\"", host.Run("screen"));
+        string screen = host.Run("screen");
+        Assert.Contains("HotLapsUI/StartRaceButtonText  text \"START RACE\"", screen);
+        Assert.DoesNotContain("HomeScreenUI", screen);
         Assert.Equal(-650f / 3, parallax.localPosition.x, 1);
         host.Run("key RightArrow");
         host.Wait(1);
