@@ -113,7 +113,8 @@ public class CareerModeManager : FSGSingleton<CareerModeManager>
         FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.ResetCareerProgress, null);
         StartCareer();
         SaveCareerData();
-        FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.CareerScreen);
+        // The menu scrolls to the career page, which shows the fresh start.
+        FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.SetScrollableMenu(GameConstants.ScrollableMenu.CareerScreen);
     }
     #endregion
 
