@@ -15,6 +15,7 @@ public static partial class Scenes
     {
         EngineHost.RegisterScene(START_SCENE, BuildStart);
         EngineHost.RegisterScene(GameConstants.BOOTSTRAP_SCENE, BuildBootstrap);
+        RegisterTracks();
     }
 
     /// <summary>A new object called name below parent, or a root of the scene when parent is null.</summary>
