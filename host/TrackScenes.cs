@@ -69,6 +69,8 @@ public static partial class Scenes
         mpApi.BodyCollider = bodyCollider;
         mpApi.WheelColliders = wheelColliders;
         EngineHost.MakeAsset(car);
+        // Multiplayer brings each player's car in by its class name (PhotonNetwork.Instantiate loads it as a resource).
+        EngineHost.AddResource(carType.ToString(), car);
         return car;
     }
 }
