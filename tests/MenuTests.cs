@@ -12,25 +12,11 @@ public class MenuTests
     private const string HOME = "UIManager/ScrollableMainMenu/MainBackgroundButton/HomeScreenUI/";
     private const string TABS = "UIManager/BottomBarUI/MainBackgroundButton/Tabs/";
 
-    /// <summary>A new player (own data folder and services store) past the splash, on the home screen.</summary>
-    private static HostSession Start(string dataDir = null, string gameServer = "127.0.0.1:1")
-    {
-        string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "menutests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-        Environment.SetEnvironmentVariable("GAME_SERVICES_STORE", Path.Combine(dir, "services.json"));
-        Environment.SetEnvironmentVariable("GAME_SERVER", gameServer);
-        HostSession host = new HostSession();
-        host.Boot();
-        host.Wait(13);
-        Assert.Equal(UIManager.UIScreen.HomeScreen, UIManager.Instance.CurrentUIScreen);
-        return host;
-    }
-
     // J02: home shows the news once, the typed LED news, the XP level and the name; the prefs outlive a restart.
     [Fact]
     public void HomeShowsNewsOnceLedBoardAndExperience()
     {
-        HostSession host = Start();
+        HostSession host = TestGame.Start();
         host.Wait(1);
         string screen = host.Run("screen");
         Assert.Contains(HOME + "NewsParentGameObject  image", screen);
@@ -46,7 +32,7 @@ public class MenuTests
         host.Run("slide UIManager/RaceOptionsUI/MainBackgroundButton/SlidersLayoutElement/AIQuantitySlider 3");
         host.Run("quit");
 
-        host = Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+        host = TestGame.Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
         Assert.DoesNotContain("NewsParentGameObject", host.Run("screen"));
         Assert.Equal(3, PlayerPreferencesManager.Instance.Prefs.Tracks.AIQuantity);
     }
@@ -55,7 +41,7 @@ public class MenuTests
     [Fact]
     public void TopBarOpensSettingsAndBlinksUntilServerAnswers()
     {
-        HostSession host = Start();
+        HostSession host = TestGame.Start();
         Image wifi = EngineHost.Find("UIManager/TopBarUI/MainBackgroundButton/WifiIcon").GetComponent<Image>();
         float alpha = wifi.color.a;
         host.Wait(0.2f);
@@ -91,7 +77,7 @@ public class MenuTests
     [Fact]
     public void TabsAndArrowKeysMoveBetweenPages()
     {
-        HostSession host = Start();
+        HostSession host = TestGame.Start();
         Assert.Contains("UIManager/BottomBarUI/MainBackgroundButton/AppVersionText  text \"V " + Application.version + "R\"", host.Run("screen"));
         Transform menu = EngineHost.Find("UIManager/ScrollableMainMenu").transform;
         Transform parallax = EngineHost.Find("UIManager/ParallaxUI/MainBackgroundButton/Parallax1").transform;
