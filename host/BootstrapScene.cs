@@ -34,6 +34,8 @@ public static partial class Scenes
         {
             Child(managers, manager.Name).AddComponent(manager);
         }
+        // The race messages go through PhotonManager's scene view, the same on every player's game.
+        Part<PhotonView>(managers.transform, nameof(PhotonManager)).viewID = 1;
 
         UIManager ui = Add<UIManager>(null, "UIManager");
         GameObject u = ui.gameObject;
@@ -162,6 +164,7 @@ public static partial class Scenes
         }
         MultiPlayerWaitingRoomUI waitingRoom = AddScreen<MultiPlayerWaitingRoomUI>(u);
         waitingRoom.WaitingRoomElementPrefab = Prefab<WaitingRoomElementHandler>();
+        Part<Text>(waitingRoom.WaitingRoomElementPrefab, "HostText").text = "HOST";
 
         LeaderboardsUI leaderboards = AddScreen<LeaderboardsUI>(u);
         Transform tracksPanel = Part<Transform>(leaderboards, "TrackSelectionGameObject");

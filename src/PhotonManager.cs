@@ -295,12 +295,14 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
 
     #region Private methods
     /// <summary>
-    /// The player enters under its current name and without the last room's ready, loading and result states.
+    /// The player enters under its current name, not ready ("RC", which the waiting room rows read), and without the
+    /// last room's loading and result states.
     /// </summary>
     void PrepareToEnterRoom()
     {
         PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
         PhotonNetwork.RemovePlayerCustomProperties(null);
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "RC", false } });
     }
 
     FSGRaceRoom ToRaceRoom(RoomInfo roomInfo)
