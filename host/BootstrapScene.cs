@@ -155,6 +155,8 @@ public static partial class Scenes
         {
             row.DriverNameTextOutline = Part<Outline>(row, "DriverNameText");
             row.CanvasGroupInstance = row.gameObject.AddComponent<CanvasGroup>();
+            // A row shows once a result is set on it.
+            row.gameObject.SetActive(false);
         });
         Hidden(endOfGame, "NotEnoughPlayersGo", "NotEnoughPlayersBgButton", "NotEnoughPlayersCloseButton");
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Starts the game as the host does, for the job tests.</summary>
@@ -8,6 +9,8 @@ public static class TestGame
     /// <summary>A new player (own data folder and services store) past the splash, on the home screen.</summary>
     public static HostSession Start(string dataDir = null, string gameServer = "127.0.0.1:1")
     {
+        // The last test's game is torn down as on quit, so that its scripts let go of the game's static events.
+        EngineHost.Quit();
         string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "gametests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
         Environment.SetEnvironmentVariable("GAME_SERVICES_STORE", Path.Combine(dir, "services.json"));

@@ -1,0 +1,275 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Screens = UIManager.UIScreen;
+
+/// <summary>Alice is the game under test; Bob (and Carl) are peers the test drives through the in-process server.</summary>
+public sealed class MultiplayerTests : IDisposable
+{
+    private const string MP = "UIManager/ScrollableMainMenu/MainBackgroundButton/MultiplayerUI/";
+    private const string TABS = MP + "MultiPlayerBottomBarUI/MainBackgroundButton/Tabs/";
+    private const string LOBBY = MP + "MultiPlayerLobbyUI/MainBackgroundButton/";
+    private const string ROW = LOBBY + "LobbyContentParent/LobbyElementHandler(Clone)/";
+    private const string CREATE = MP + "MultiPlayerCreateRaceUI/MainBackgroundButton/";
+    private const string ROOM = "UIManager/MultiPlayerWaitingRoomUI/MainBackgroundButton/";
+    private const string ROOM_ROW = ROOM + "ScrollViewContentParent/WaitingRoomElementHandler(Clone)/";
+    private const string WARNING = "UIManager/GenericWarningUI/MainBackgroundButton/";
+    private readonly StandInServer _server = new StandInServer();
+    private readonly HostSession _host;
+
+    public MultiplayerTests()
+    {
+        _server.Start("127.0.0.1:0", "127.0.0.1:0", Path.Combine(Path.GetTempPath(), "mptests-submissions"));
+        _host = TestGame.Start(null, _server.GameEndPoint.ToString());
+        PlayerPreferencesManager.Instance.Prefs.Settings.PlayerName = "Alice";
+    }
+
+    public void Dispose()
+    {
+        _server.Stop();
+    }
+
+    private static Screens Current { get { return UIManager.Instance.CurrentUIScreen; } }
+
+    private string Screen() { return _host.Run("screen"); }
+
+    private void Press(string path) { Assert.Equal("", _host.Run("press " + path)); }
+
+    private void Until(Func<bool> done)
+    {
+        Peer.Until(_host, done);
+        Assert.True(done());
+    }
+
+    /// <summary>Game time with the network running alongside.</summary>
+    private void Wait(float seconds) { Peer.Until(_host, () => false, seconds); }
+
+    private Peer Bob() { return new Peer(_server.GameEndPoint); }
+
+    /// <summary>Alice on the multiplayer page, in the lobby, its list shown (three refreshes).</summary>
+    private void EnterLobby()
+    {
+        Press("UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
+        Until(() => Current == Screens.MultiPlayerLobby);
+        Wait(3);
+    }
+
+    private void CreateRace()
+    {
+        EnterLobby();
+        Press(TABS + "ShowCreateToggle");
+        Press(CREATE + "CreateRoomButton");
+        Assert.Equal(Screens.MultiPlayerPleaseWait, Current);
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+    }
+
+    // J22: the page connects; Create and Filters open only inside the lobby; leaving a room goes by please-wait to the lobby.
+    [Fact]
+    public void MultiplayerPageJoinsLobbyAndGatesTabs()
+    {
+        Press("UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
+        Toggle create = EngineHost.Find(TABS + "ShowCreateToggle").GetComponent<Toggle>();
+        Assert.False(create.interactable);
+        Until(() => Current == Screens.MultiPlayerLobby);
+        Wait(3);
+        string screen = Screen();
+        Assert.Contains(TABS + "ShowFiltersToggle  toggle off\n", screen);
+        Assert.Contains(LOBBY + "CurrentLobbyStatsText  text \"1 ONLINE PLAYERS/ 0 RACES IN PROGRESS\"", screen);
+        Assert.Contains(LOBBY + "LobbyStatusText  text \"No races available right now.\"", screen);
+        Assert.Contains(MP + "TopTitleImage  image TitleLobbySprite", screen);
+
+        Press(TABS + "ShowCreateToggle");
+        Press(CREATE + "CreateRoomButton");
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        Assert.False(create.interactable);
+        Press(ROOM + "CloseButton");
+        Assert.Equal(Screens.MultiPlayerPleaseWait, Current);
+        Assert.False(PhotonNetwork.inRoom);
+        Until(() => Current == Screens.MultiPlayerLobby);
+        Assert.True(create.interactable);
+    }
+
+    // J23: the list counts players and races, shows a row per waiting race, a full one not joinable; join random.
+    [Fact]
+    public void LobbyListsRacesAndJoinsRandomOpenOne()
+    {
+        using Peer bob = Bob(), carl = Bob();
+        bob.Create(_host, 77, "", "", 2);
+        carl.Create(_host, 78, "Full", "0000", 0, 1);
+        EnterLobby();
+        string screen = Screen();
+        Assert.Contains(LOBBY + "CurrentLobbyStatsText  text \"3 ONLINE PLAYERS/ 2 RACES IN PROGRESS\"", screen);
+        Assert.Contains(ROW + "ServerNameText  text \"<color=#A6F007FF>RACE 77</color>\"\n" + ROW + "CarImage  image WingedCarSprite\n"
+            + ROW + "TrackImage  image ElbowsUp", screen);
+        Assert.Contains(ROW + "NumberOfPlayersText  text \"<color=#A6F007FF>1 / 15</color> PLAYERS\"\n"
+            + ROW + "LapCounterText  text \"<color=#A6F007FF>10</color> LAPS\"\n" + ROW + "JoinRoomButton  button\n", screen);
+        Assert.Contains(ROW + "ServerNameText  text \"78 : Full\"\n" + ROW + "PadlockImage  image", screen);
+        Assert.Contains(ROW + "NumberOfPlayersText  text \"RACE FULL\"\n" + ROW + "LapCounterText  text \"<color=#A6F007FF>10</color> LAPS\"\n"
+            + ROW + "JoinRoomButton  button (not interactable)", screen);
+
+        Press(LOBBY + "JoinRandomGameButton");
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        Assert.Equal("ElbowsUp,WingedCar,77", PhotonNetwork.room.Name);
+    }
+
+    // J24: a track filter, kept in the prefs, hides that track's races and counts them.
+    [Fact]
+    public void TrackFilterHidesAndCountsRaces()
+    {
+        using Peer bob = Bob();
+        bob.Create(_host, 77, "", "", 0);
+        EnterLobby();
+        Assert.Contains(ROW + "ServerNameText", Screen());
+        Press(TABS + "ShowFiltersToggle");
+        string filter = MP + "MultiPlayerFiltersUI/MainBackgroundButton/ScrollViewParent/FilterTrackElementHandler(Clone)";
+        Assert.Contains(filter + "/TrackText  text \"Cushin Pushin\"", Screen());
+        Press(filter);
+        Assert.Contains(filter + "/OnOffToggleImage  image OffState", Screen());
+        Press(TABS + "ShowLobbyToggle");
+        Wait(1.1f);
+        string screen = Screen();
+        Assert.Contains(LOBBY + "FilteredRacesText  text \"1 FILTERED RACE\"", screen);
+        Assert.DoesNotContain(ROW, screen);
+        string prefs = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "playerprefs.json"));
+        Assert.Contains("{\\\"Track\\\":0,\\\"State\\\":true}", prefs);
+    }
+
+    // J25: a race of the chosen track, car, time and laps; please-wait, then its waiting room.
+    [Fact]
+    public void CreateRaceOpensItsWaitingRoom()
+    {
+        EnterLobby();
+        Press(TABS + "ShowCreateToggle");
+        Press(CREATE + "TrackToggleGroup/DTMToggle");
+        Press(CREATE + "CarToggleGroup/MidgetCarToggle");
+        Press(CREATE + "TimeOfDayToggleGroup/NightToggle");
+        _host.Run("slide " + CREATE + "LapsSlider 12");
+        Assert.Contains(CREATE + "NumberOfLapsText  text \"Laps: <color=#e9a70c>10</color>\"", Screen());
+        Press(CREATE + "CreateRoomButton");
+        Assert.Equal(Screens.MultiPlayerPleaseWait, Current);
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        string screen = Screen();
+        Assert.Contains(ROOM + "CarImage  image MidgetCarSprite\n" + ROOM + "TimeOfDayImage1  image NightTimeSprite\n"
+            + ROOM + "TimeOfDayImage2  image NightTimeGlowSprite\n" + ROOM + "TrackImage  image DTM\n"
+            + ROOM + "LapCountText  text \"<color=#A6F007FF>10</color> LAPS\"", screen);
+        Assert.Matches("ServerNameText  text \"<color=#A6F007FF>RACE \\d+</color>\"", screen);
+        Assert.Contains(ROOM + "NumberOfPlayersText  text \"<color=#A6F007FF>1 / 15</color> PLAYERS\"", screen);
+        Assert.DoesNotContain("PadlockImage", screen);
+    }
+
+    // J26: a private race needs an appropriate name and a 4-digit password; its room shows the name and the padlock.
+    [Fact]
+    public void PrivateRaceNeedsNameAndPassword()
+    {
+        const string P = "UIManager/PrivateRaceCreationUI/MainBackgroundButton/";
+        EnterLobby();
+        Press(TABS + "ShowCreateToggle");
+        Press(CREATE + "PrivateRaceToggle");
+        string screen = Screen();
+        Assert.Contains(P + "SubmitButton  button (not interactable)", screen);
+        Assert.Contains(P + "NameFeedbackText  text \"A race name is required.\"", screen);
+        _host.Run("type " + P + "NameInputField bastard");
+        _host.Run("type " + P + "PasswordInputField 123");
+        screen = Screen();
+        Assert.Contains(P + "NameFeedbackText  text \"Name not appropriate.\"", screen);
+        Assert.Contains(P + "PasswordFeedbackText  text \"Password must have 4 digits.\"", screen);
+        Assert.Contains(P + "SubmitButton  button (not interactable)", screen);
+        _host.Run("type " + P + "NameInputField Night Owls");
+        _host.Run("type " + P + "PasswordInputField 1234");
+        Press(P + "SubmitButton");
+        Assert.Contains(CREATE + "PrivateRaceText  text \"<color=#e9a70c>Night Owls</color> - [1234]\"", Screen());
+        Press(CREATE + "CreateRoomButton");
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        screen = Screen();
+        Assert.Contains(ROOM + "PadlockImage  image", screen);
+        Assert.Matches("ServerNameText  text \"\\d+ : Night Owls\"", screen);
+    }
+
+    // J27: a private race asks for its password: a wrong one is refused, the right one joins.
+    [Fact]
+    public void PasswordEntryJoinsOnlyWithRightPassword()
+    {
+        const string W = "UIManager/PasswordEntryUI/MainBackgroundButton/";
+        using Peer bob = Bob();
+        bob.Create(_host, 77, "Bobs", "1234", 0);
+        EnterLobby();
+        Assert.Contains(ROW + "ServerNameText  text \"77 : Bobs\"\n" + ROW + "PadlockImage  image", Screen());
+        Press(ROW + "JoinRoomButton");
+        Assert.Equal(Screens.MultiPlayerPasswordEntry, Current);
+        _host.Run("type " + W + "TextInputField 9999");
+        Press(W + "SubmitButton");
+        Wait(1);
+        Assert.Contains(W + "FeedbackText  text \"Invalid Password\"", Screen());
+        Assert.False(PhotonNetwork.inRoom);
+        _host.Run("type " + W + "TextInputField 1234");
+        Press(W + "SubmitButton");
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        string screen = Screen();
+        Assert.Contains(ROOM_ROW + "NameText  text \"Alice\"", screen);
+        Assert.Contains(ROOM_ROW + "HostText  text \"HOST\"\n" + ROOM_ROW + "NameText  text \"Bob\"", screen);
+    }
+
+    // J28: the room lists its players, the host and who is ready; the host starts once two are in; the race begins for all.
+    [Fact]
+    public void WaitingRoomStartsOnceTwoAreIn()
+    {
+        CreateRace();
+        Assert.Contains(ROOM + "StartRaceButton  button (not interactable)", Screen());
+        using Peer bob = Bob();
+        bob.Join(_host, PhotonNetwork.room.Name, "Bob");
+        bob.Props("\"RC\":true");
+        Until(() => PhotonNetwork.playerList.Length == 2 && PhotonNetwork.playerList[1].CustomProperties["RC"] is true);
+        Wait(1);
+        string screen = Screen();
+        Assert.Contains(ROOM + "StartRaceButton  button\n", screen);
+        Assert.Contains(ROOM + "NumberOfPlayersText  text \"<color=#A6F007FF>2 / 15</color> PLAYERS\"", screen);
+        Assert.Contains(ROOM_ROW + "HostText  text \"HOST\"\n" + ROOM_ROW + "NameText  text \"Alice\"\n", screen);
+        Assert.Contains(ROOM_ROW + "NameText  text \"Bob\"\n" + ROOM_ROW + "ReadyCheckText  text \"\"\n"
+            + ROOM_ROW + "ReadyCheckButton  button (not interactable)\n" + ROOM_ROW + "ReadyStateCheckMarkImage  image", screen);
+
+        Press(ROOM + "StartRaceButton");
+        Assert.Equal(Screens.LoadingScreen, Current);
+        Assert.Equal((int)FSGRaceRoom.State.Ingame, (int)bob.Next(_host, "props")["props"]["S"]);
+        JsonObject start = bob.Next(_host, "rpc", "StartRaceRPC");
+        Assert.Equal(new[] { 1, 2 }, start["args"]["O"][0]["I"].AsArray().Select(n => (int)n).OrderBy(n => n));
+    }
+
+    // J29: AFK_TIMER seconds in a room without input take the player out with the AFK warning; input restarts the wait.
+    [Fact]
+    public void IdlePlayerIsTakenOutOfTheRoom()
+    {
+        CreateRace();
+        _host.Wait(GameConstants.AFK_TIMER - 10);
+        _host.Run("key Space");
+        _host.Wait(GameConstants.AFK_TIMER - 10);
+        Assert.True(PhotonNetwork.inRoom);
+        _host.Wait(11);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(Screens.AFKWarningScreen, Current);
+        string screen = Screen();
+        Assert.Contains(WARNING + "TitleText  text \"AFK\"", screen);
+        Assert.Contains(WARNING + "CentreText  text \"You have been away for too long. Try again later.\"", screen);
+    }
+
+    // J32: a join that fails (the race has gone) shows the generic warning; Close goes home.
+    [Fact]
+    public void FailedJoinShowsGenericWarning()
+    {
+        using Peer bob = Bob();
+        bob.Create(_host, 77, "", "", 0);
+        EnterLobby();
+        bob.Send("{\"op\":\"leave\"}");
+        bob.Next(null, "left");
+        Press(ROW + "JoinRoomButton");
+        Until(() => Current == Screens.GenericWarning);
+        string screen = Screen();
+        Assert.Contains(WARNING + "TitleText  text \"Something went wrong\"", screen);
+        Assert.Contains(WARNING + "CentreText  text \"Please try again later.\"", screen);
+        Press(WARNING + "CloseButton");
+        Assert.Equal(Screens.HomeScreen, Current);
+    }
+}
