@@ -207,8 +207,8 @@ public class LoadingScreenUI : UIScreen
         int loadedCount = 0;
         int activatedCount = 0;
         int spawnedCount = 0;
-		// Refreshes happen once per second, so after 40 of them, about 40 s, every remaining
-		// player is dropped from the wait.
+		// Refreshes happen once per second, so after 40 of them, about 40 s, every player still
+		// behind the local player is dropped from the wait.
 		_counterBeforeKickNonReadyPeople++;
 
 		List<LoadingScreenElementHandler> flagForRemoval = new List<LoadingScreenElementHandler>();
@@ -230,7 +230,7 @@ public class LoadingScreenUI : UIScreen
 
 			// Dropped players no longer count toward the totals below, so the remaining players
 			// can continue; they are kept aside for the timeout analytics.
-			if(elementHandler.State == MultiplayerLoadingState.Disconnected || _counterBeforeKickNonReadyPeople >= ATTEMPTS_BEFORE_MP_KICK)
+			if(elementHandler.State == MultiplayerLoadingState.Disconnected || (_counterBeforeKickNonReadyPeople >= ATTEMPTS_BEFORE_MP_KICK && elementHandler.State < (MultiplayerLoadingState)PhotonNetwork.player.AllProperties["LR"]))
 			{
 				flagForRemoval.Add(elementHandler);
 			}

@@ -67,6 +67,55 @@ public sealed class MultiplayerTests : IDisposable
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
     }
 
+    private static LoadingScreenElementHandler[] LoadingRows()
+    {
+        return UnityEngine.Object.FindObjectsOfType<LoadingScreenElementHandler>();
+    }
+
+    /// <summary>Alice hosts a 2-lap race, Bob joins, Alice presses Start.</summary>
+    private void PressStart(Peer bob)
+    {
+        PlayerPreferencesManager.Instance.SetNumberOfLaps(2);
+        CreateRace();
+        bob.Join(_host, PhotonNetwork.room.Name, "Bob");
+        Until(() => EngineHost.Find(ROOM + "StartRaceButton").GetComponent<Button>().interactable);
+        Press(ROOM + "StartRaceButton");
+        bob.Next(_host, "rpc", "StartRaceRPC");
+    }
+
+    /// <summary>
+    /// Alice hosts a 2-lap race with Bob, Bob answering the loading handshake as a game does; returns the screen of the
+    /// frame in which both loading rows reached Spawned, once the race screen shows.
+    /// </summary>
+    private string StartRace(Peer bob)
+    {
+        PressStart(bob);
+        bob.Props("\"D\":0,\"GP\":1,\"LR\":2");
+        while ((int?)bob.Next(_host, "props")["props"]["LR"] != (int)LoadingScreenUI.MultiplayerLoadingState.Activated) { }
+        bob.Props("\"LR\":3");
+        bob.Next(_host, "rpc", "SpawnCarRPC");
+        bob.Send("{\"op\":\"inst\",\"to\":\"others\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
+        bob.Props("\"LR\":4");
+        Until(() => LoadingRows().Count(r => r.State == LoadingScreenUI.MultiplayerLoadingState.Spawned) == 2);
+        string spawned = Screen();
+        bob.Next(_host, "rpc", "IRDSStartRaceRPC");
+        Until(() => Current == Screens.InGame);
+        return spawned;
+    }
+
+    /// <summary>Full throttle (four presses, a frame apart) after the countdown, up to the results.</summary>
+    private void DriveToTheEnd()
+    {
+        Wait(4.5f);
+        for (int i = 0; i < 4; i++)
+        {
+            _host.Run("key UpArrow");
+            Wait(0.1f);
+        }
+        Until(() => Current == Screens.EndOfGame);
+        Wait(3.5f);
+    }
+
     // J22: the page connects; Create and Filters open only inside the lobby; leaving a room goes by please-wait to the lobby.
     [Fact]
     public void MultiplayerPageJoinsLobbyAndGatesTabs()
@@ -271,5 +320,96 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains(WARNING + "CentreText  text \"Please try again later.\"", screen);
         Press(WARNING + "CloseButton");
         Assert.Equal(Screens.HomeScreen, Current);
+    }
+
+    // J09 (multiplayer): both players' rows reach Spawned; the race starts with Bob's car a copy placed from his state.
+    [Fact]
+    public void LoadingHandshakeSpawnsBothCarsAndStarts()
+    {
+        const string ROWS = "UIManager/LoadingScreenUI/MainBackgroundButton/MultiplayerScrollRect/MultiplayerScrollViewContentParent/LoadingScreenElementHandler(Clone)/";
+        using Peer bob = Bob();
+        string spawned = StartRace(bob);
+        foreach (string name in new[] { "Alice", "Bob" })
+        {
+            Assert.Contains(ROWS + "NameText  text \"" + name + "\"\n" + ROWS + "StatusImage1  image LoadingSpriteBlack\n"
+                + ROWS + "StatusImage2  image LoadingSpriteBlack\n" + ROWS + "StatusImage3  image LoadingSpriteGreen", spawned);
+        }
+
+        // Bob's game sends his car 50 m round the lap: his copy goes there and leads.
+        float radius = 380f / (2f * Mathf.PI), angle = 50f / radius;
+        float[] state = new float[24];
+        state[0] = radius * Mathf.Sin(angle);
+        state[2] = radius - radius * Mathf.Cos(angle);
+        state[6] = 1f;
+        bob.Send("{\"op\":\"ser\",\"to\":\"others\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"data\":{\"O\":[{\"B\":\""
+            + Convert.ToBase64String(state.SelectMany(BitConverter.GetBytes).ToArray()) + "\"}]}}");
+        Wait(5);
+        Assert.Equal(state[0], EngineHost.Find("Bob").transform.position.x, 0);
+        string screen = Screen();
+        Assert.Contains("InGamePositionElement1/DriverNameText  text \"Bob\"", screen);
+        Assert.Contains("InGamePositionElement2/DriverNameText  text \"Alice\"", screen);
+        Assert.Contains("CurrentPositionText  text \"<color=#ffff00ff>2</color>/2\"", screen);
+    }
+
+    // J13: the results list finishers with best laps, then those racing; once all have finished, both voting restarts.
+    [Fact]
+    public void ResultsVoteRestartsTheRace()
+    {
+        const string RESULTS = "UIManager/EndOfGameUI/MainBackgroundButton/";
+        const string ROWS = RESULTS + "MainBg/MultiPlayerEndOfRaceBgGo/Results/MultiPlayerResultElement";
+        using Peer bob = Bob();
+        StartRace(bob);
+        DriveToTheEnd();
+        string best = RaceHelpers.FormatTime(IRDSStatistics.CurrentCar.fastestLapTime);
+        string screen = Screen();
+        Assert.Contains(ROWS + "1/DriverNameText  text \"Alice\"", screen);
+        Assert.Contains(ROWS + "1/BestLapTimeText  text \"" + best + "\"\n" + ROWS + "1/FinishPositionText  text \"1\"", screen);
+        Assert.Matches("Element2/DriverNameText  text \"Bob in race\\.*\"", screen);
+        Assert.DoesNotContain(ROWS + "3", screen);
+        Assert.Contains(RESULTS + "RestartGameButton  button (not interactable)\n" + RESULTS + "RestartGameButtonText  text \"VOTE RESTART\"", screen);
+
+        bob.Props("\"BLT\":{\"f\":" + BitConverter.SingleToInt32Bits(21.5f) + "}");
+        bob.Rpc("EndOfGameMessageRPC");
+        Wait(1.5f);
+        screen = Screen();
+        Assert.Contains(ROWS + "2/DriverNameText  text \"Bob\"", screen);
+        Assert.Contains(ROWS + "2/BestLapTimeText  text \"0:21.500\"\n" + ROWS + "2/FinishPositionText  text \"2\"", screen);
+        Assert.Matches("RestartGameButton  button\n.*RestartGameButtonText  text \"VOTE RESTART - \\d+s\"", screen);
+
+        Press(RESULTS + "RestartGameButton");
+        bob.Props("\"WTR\":true");
+        Wait(1.5f);
+        Assert.Contains(ROWS + "2/StatusIcon  image RestartingIcon", Screen());
+        JsonObject restart = bob.Next(_host, "rpc", "StartRaceRPC");
+        Assert.Equal(2, restart["args"]["O"][0]["I"].AsArray().Count);
+        Assert.Equal(Screens.LoadingScreen, Current);
+    }
+
+    // J13: a player who leaves before the finish is listed DNF and disconnected; the one left is told there are too few.
+    [Fact]
+    public void LeaverIsListedDnfAndTooFewAreLeft()
+    {
+        const string ROWS = "UIManager/EndOfGameUI/MainBackgroundButton/MainBg/MultiPlayerEndOfRaceBgGo/Results/MultiPlayerResultElement";
+        using Peer bob = Bob();
+        StartRace(bob);
+        bob.Send("{\"op\":\"leave\"}");
+        DriveToTheEnd();
+        string screen = Screen();
+        Assert.Contains(ROWS + "2/DriverNameText  text \"Bob\"", screen);
+        Assert.Contains(ROWS + "2/StatusIcon  image DisconnectedIcon", screen);
+        Assert.Contains(ROWS + "2/FinishPositionText  text \"DNF\"", screen);
+        Assert.Contains("UIManager/EndOfGameUI/MainBackgroundButton/NotEnoughPlayersGo/NotEnoughPlayersCloseButton  button", screen);
+    }
+
+    // J09: a player who never loads is dropped after 40 refreshes (about 40 s), and the race goes on without him.
+    [Fact]
+    public void PlayerWhoNeverLoadsIsDroppedAfterFortyRefreshes()
+    {
+        using Peer bob = Bob();
+        PressStart(bob);
+        Wait(35);
+        Assert.Equal(Screens.LoadingScreen, Current);
+        Until(() => Current == Screens.InGame);
+        Assert.Null(EngineHost.Find("Bob"));
     }
 }
