@@ -102,9 +102,9 @@ public static partial class Scenes
         TrackSelectionUI trackSelection = AddScreen<TrackSelectionUI>(u);
         TrackToggles(Part<ToggleGroup>(trackSelection, "TrackSelectionToggleGroup"));
         ToggleGroup dayTimes = Part<ToggleGroup>(trackSelection, "TimeToggleGroup");
-        foreach (string time in new[] { "DayTimeToggle", "SunsetTimeToggle", "NightTimeToggle" })
+        foreach (DayNight time in new[] { DayNight.Day, DayNight.SunSet, DayNight.Night })
         {
-            MakeToggle(dayTimes, time, time == "DayTimeToggle");
+            MakeToggle(dayTimes, (time == DayNight.SunSet ? "Sunset" : time.ToString()) + "TimeToggle", time == DayNight.Day).gameObject.AddComponent<TimeTag>().Time = time;
         }
 
         LoadingScreenUI loading = AddScreen<LoadingScreenUI>(u);

@@ -161,7 +161,7 @@ public class HostSession
         return null;
     }
 
-    /// <summary>Every active UI element on screen (no CanvasGroup above it at alpha 0, not on a page of the scrollable
+    /// <summary>Every active UI element and the menu's car model on screen (no CanvasGroup above it at alpha 0, not on a page of the scrollable
     /// menu that is scrolled a whole page width of 800 to the side), one line each: path, kind, state.</summary>
     public string Screen()
     {
@@ -217,6 +217,7 @@ public class HostSession
         switch (c)
         {
             case Text x: return "text \"" + x.text.Replace("\n", "\\n") + "\"";
+            case MeshRenderer _ when c.GetComponentInParent<CarRenderTexture>() != null: return "car model";
             case Image x: return "image" + (x.sprite != null ? " " + x.sprite.name : "") + (x.fillAmount < 1 ? " fill " + x.fillAmount.ToString("0.##", inv) : "");
             case Button _: return "button" + off;
             case Toggle x: return "toggle " + (x.isOn ? "on" : "off") + off;

@@ -37,12 +37,14 @@ public class PlayerPreferencesManager : FSGSingleton<PlayerPreferencesManager>
     {
         Prefs.Cars.LastPlayedCarType = car;
         SavePlayerPrefChanges();
+        FSGSingleton<CarRenderTexture>.Instance.SetCarTexture(Prefs.Cars.GetDriverForCarType(car), car);
     }
 
     public void ChangeSkin(GameConstants.Driver driver)
     {
         Prefs.Cars.SetSkin(Prefs.Cars.LastPlayedCarType, driver);
         SavePlayerPrefChanges();
+        FSGSingleton<CarRenderTexture>.Instance.SetCarTexture(driver, Prefs.Cars.LastPlayedCarType);
     }
 
     public void SetCameraLocation(GameConstants.CarCameraTypes camera)
