@@ -22,6 +22,8 @@ public static partial class Scenes
         typeof(RateAppManager), typeof(FSGDebugManager), typeof(AutoTextTyper), typeof(InternetReachabilityVerifier),
     };
 
+    public static bool WithBot;
+
     private static readonly Tracks[] TRACKS = (Tracks[])Enum.GetValues(typeof(Tracks));
     private static readonly CarTypes[] CARS = (CarTypes[])Enum.GetValues(typeof(CarTypes));
 
@@ -33,6 +35,10 @@ public static partial class Scenes
         foreach (Type manager in MANAGERS)
         {
             Child(managers, manager.Name).AddComponent(manager);
+        }
+        if (WithBot)
+        {
+            Child(managers, "BotController").AddComponent<BotController>().BotNamesTextAsset = Resources.Load<TextAsset>("BotNames");
         }
 
         UIManager ui = Add<UIManager>(null, "UIManager");
@@ -54,6 +60,9 @@ public static partial class Scenes
         ui.NewsParentGameObject = Part<Image>(home, "NewsParentGameObject").gameObject;
         ui.NewsParentGameObject.SetActive(false);
         HotLapsUI hotLaps = AddScreen<HotLapsUI>(u, false);
+        // A glow runs round the corners of the start button.
+        Example startGlow = Part<Example>(hotLaps, "StartRaceButton");
+        startGlow.BgImage = startGlow.gameObject.AddComponent<Image>();
         MultiplayerUI multiplayer = AddScreen<MultiplayerUI>(u, false);
         AddScreen<MultiPlayerLobbyUI>(multiplayer.gameObject).LobbyElementPrefab = Prefab<LobbyElementHandler>();
         MultiPlayerCreateRaceUI createRace = AddScreen<MultiPlayerCreateRaceUI>(multiplayer.gameObject);
@@ -84,6 +93,9 @@ public static partial class Scenes
         {
             CareerMapRaceElement element = Part<CareerMapRaceElement>(Part<Transform>(career, "MapParentGameObject"), track + "MapElement");
             element.gameObject.AddComponent<Animator>();
+            // The current race's glow pulses.
+            element.GlowImage = Part<Image>(element, "GlowImage");
+            element.GlowImage.gameObject.AddComponent<SimpleGlowPingPong>().ImageToModifyAlpha = element.GlowImage;
             element.CareerTrack = track;
             return element;
         });
@@ -160,12 +172,20 @@ public static partial class Scenes
         {
             AddScreen(u, screen, true);
         }
+        SimpleSpriteRotate spinner = Part<SimpleSpriteRotate>(u.GetComponentInChildren<MultiPlayerPleaseWaitUI>(), "SpinnerImage");
+        spinner.TransformToRotate = spinner.gameObject.AddComponent<Image>().transform;
         MultiPlayerWaitingRoomUI waitingRoom = AddScreen<MultiPlayerWaitingRoomUI>(u);
         waitingRoom.WaitingRoomElementPrefab = Prefab<WaitingRoomElementHandler>();
 
         LeaderboardsUI leaderboards = AddScreen<LeaderboardsUI>(u);
         Transform tracksPanel = Part<Transform>(leaderboards, "TrackSelectionGameObject");
-        CarToggles(Part<ToggleGroup>(tracksPanel, "CarToggleGroup"));
+        ToggleGroup boardCars = Part<ToggleGroup>(tracksPanel, "CarToggleGroup");
+        CarToggles(boardCars);
+        // The leaderboard's car tabs open and close (and sound) with their toggles.
+        foreach (Toggle tab in boardCars.GetComponentsInChildren<Toggle>())
+        {
+            tab.gameObject.AddComponent<AnimationToggleHelper>();
+        }
         Part<Transform>(tracksPanel, "ScrollViewContent");
         leaderboards.TracksWithLeaderboards = TRACKS;
         leaderboards.TrackItemButton = Prefab<LeaderboardTrackSelectionButton>();
@@ -191,6 +211,11 @@ public static partial class Scenes
         Part<Transform>(Part<Transform>(support, "CustomerSupportOnErrorBackground"), "FailedSendCloseButton");
         Part<Transform>(support, "CloseCSBackgroundButton");
         Hidden(appSettings, "CreditsGameObject", "CreditsCloseButton");
+        // The volume sliders show their value as a percentage.
+        foreach (string name in new[] { "MusicVolumeSlider", "SFXVolumeSlider" })
+        {
+            Part<Slider>(appSettings, name).gameObject.AddComponent<SliderValueTextChange>().TextTemplate = "{0:0}%";
+        }
 
         ui.CarRenderTextureInstance = Add<CarRenderTexture>(u, "CarRenderTexture");
         Transform pivot = Part<Transform>(ui.CarRenderTextureInstance, "CarPivot");

@@ -12,6 +12,8 @@ public static class Program
 
     public static void Main(string[] args)
     {
+        // --bot: the bootstrap scene also holds the bot (BotController), which plays multiplayer races by itself.
+        Scenes.WithBot = Array.IndexOf(args, "--bot") >= 0;
         HostSession session = new HostSession();
         ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
         Thread reader = new Thread(() =>
