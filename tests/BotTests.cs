@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BotTests
+{
+    private const string TABS = "UIManager/BottomBarUI/MainBackgroundButton/Tabs/";
+
+    // The scenes' components: the start button's glow goes round its corners, a volume slider shows its percentage, a
+    // leaderboard car tab opens, the career glow pulses, the please-wait spinner turns, the managers outlive a race.
+    [Fact]
+    public void SceneComponentsAnimate()
+    {
+        HostSession host = TestGame.Start();
+        RectTransform glow = (RectTransform)EngineHost.Find("UIManager/ScrollableMainMenu/MainBackgroundButton/HotLapsUI/StartRaceButton/GlowImage").transform;
+        HashSet<Vector2> seen = new HashSet<Vector2>();
+        for (int i = 0; i < 50; i++)
+        {
+            host.Wait(HostSession.FRAME_TIME);
+            seen.Add(glow.anchoredPosition);
+        }
+        Assert.Superset(new HashSet<Vector2> { new Vector2(0, 100), new Vector2(100, 100), new Vector2(100, 0), new Vector2(0, 0) }, seen);
+
+        host.Run("press UIManager/TopBarUI/MainBackgroundButton/AppSettingsButton");
+        host.Run("slide UIManager/AppSettingsUI/MainBackgroundButton/MusicVolumeSlider 42.4");
+        Assert.Contains("MusicVolumeSlider/TextAreaToPlace  text \"42%\"", host.Run("screen"));
+        host.Run("press UIManager/AppSettingsUI/MainBackgroundButton/ApplyButton");
+
+        host.Run("press UIManager/ScrollableMainMenu/MainBackgroundButton/HomeScreenUI/LeaderboardsButton");
+        const string CARS = "UIManager/LeaderboardsUI/MainBackgroundButton/TrackSelectionGameObject/CarToggleGroup/";
+        host.Run("press " + CARS + "MidgetCarToggle");
+        Assert.True(EngineHost.Find(CARS + "MidgetCarToggle").GetComponent<Animator>().GetBool("IsOpen"));
+        Assert.False(EngineHost.Find(CARS + "WingedCarToggle").GetComponent<Animator>().GetBool("IsOpen"));
+        host.Run("press UIManager/LeaderboardsUI/MainBackgroundButton/CloseButtonMainScreen");
+
+        host.Run("press " + TABS + "CareerScreenToggle");
+        host.Wait(1);
+        Image pulse = EngineHost.Find("UIManager/ScrollableMainMenu/MainBackgroundButton/CareerUI/MapParentGameObject/CushinPushinMapElement/GlowImage").GetComponent<Image>();
+        float alpha = pulse.color.a;
+        host.Wait(0.05f);
+        Assert.NotEqual(alpha, pulse.color.a);
+        Assert.InRange(pulse.color.a, 0.4f, 0.6f);
+
+        host.Run("press " + TABS + "MultiPlayerCreateRaceToggle");
+        host.Run("press UIManager/ScrollableMainMenu/MainBackgroundButton/MultiplayerUI/MultiPlayerCreateRaceUI/MainBackgroundButton/CreateRoomButton");
+        Transform spinner = EngineHost.Find("UIManager/MultiPlayerPleaseWaitUI/MainBackgroundButton/SpinnerImage").transform;
+        float angle = spinner.localEulerAngles.z;
+        host.Wait(1);
+        Assert.Equal(angle + 15, spinner.localEulerAngles.z, 2);
+
+        host.Run("press " + TABS + "SinglePlayerToggle");
+        host.Run("press UIManager/ScrollableMainMenu/MainBackgroundButton/HotLapsUI/StartRaceButton");
+        host.Wait(10);
+        Assert.Equal(UIManager.UIScreen.InGame, UIManager.Instance.CurrentUIScreen);
+        Assert.NotNull(EngineHost.Find("EventSystem"));
+        Assert.NotNull(EngineHost.Find("Managers/PhotonManager"));
+    }
+}
