@@ -95,8 +95,11 @@ public static class PhotonNetwork
         });
     }
 
+    /// <summary>Refused (false, no callback) while in a room: a client joins from the lobby.</summary>
     public static bool JoinRoom(string roomName)
     {
+        if (inRoom)
+            return false;
         return Send(new JsonObject { ["op"] = "join", ["room"] = roomName, ["nick"] = playerName, ["player"] = Encode(player.CustomProperties) });
     }
 
