@@ -147,8 +147,10 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
         ExitRace(true);
     }
 
+    /// <summary>A banned player may only practice: the banned screen shows instead.</summary>
     public void LoadNextCareerTrackScene()
     {
-        ExitRace(false, true);
+        if (FSGSingleton<PlayFabManager>.Instance.IsBanned) FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.BannedWarningScreen);
+        else ExitRace(false, true);
     }
 }

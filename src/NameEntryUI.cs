@@ -143,7 +143,7 @@ public class NameEntryUI : UIScreen
             // check against all entered
             foreach(FSGDriver driver in FSGSingleton<ApplicationManager>.Instance.RegisteredDrivers)
             {
-                if(string.Equals(driver.RealName, newDriverName))
+                if(string.Equals(driver.RealName, _currentPlayerName))
                 {
                     isAppropriate = false;
                     break;

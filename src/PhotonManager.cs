@@ -45,9 +45,13 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
     #region Unity methods
     void Update()
     {
-        // Connects when the multiplayer page opens.
+        // Connects when the multiplayer page opens; a banned player sees the banned screen instead.
         bool isOnMultiplayerPage = FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.CurrentScrollableMenu == GameConstants.ScrollableMenu.MultiPlayerCreateRace;
-        if (isOnMultiplayerPage && !_wasOnMultiplayerPage && !PhotonNetwork.connected && !PhotonNetwork.connecting)
+        if (isOnMultiplayerPage && !_wasOnMultiplayerPage && FSGSingleton<PlayFabManager>.Instance.IsBanned)
+        {
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.BannedWarningScreen);
+        }
+        else if (isOnMultiplayerPage && !_wasOnMultiplayerPage && !PhotonNetwork.connected && !PhotonNetwork.connecting)
         {
             PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
             PhotonNetwork.ConnectUsingSettings(GameConstants.PHOTON_VERSION_NUMBER);
