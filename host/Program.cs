@@ -34,7 +34,9 @@ public static class Program
         while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
-            while (now >= waitUntil && commands.TryPeek(out string command))
+            // One command a frame, as input arrives between frames: two key presses are two frames apart.
+            bool applied = false;
+            while (!applied && now >= waitUntil && commands.TryPeek(out string command))
             {
                 commands.TryDequeue(out command);
                 string[] parts = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -44,6 +46,7 @@ public static class Program
                     continue;
                 }
                 Console.Write(session.Run(command));
+                applied = true;
                 if (parts.Length > 0 && parts[0] == "quit")
                 {
                     return;
