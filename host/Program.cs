@@ -51,11 +51,6 @@ public static class Program
                 {
                     return;
                 }
-                // A key is down for one frame: the next command waits for it, so keys typed in a row land in frames in a row.
-                if (parts.Length > 0 && parts[0] == "key")
-                {
-                    break;
-                }
             }
             if (EngineHost.QuitRequested)
             {
