@@ -12,6 +12,8 @@ public static class Program
 
     public static void Main(string[] args)
     {
+        // --bot: the bootstrap scene also holds the bot (BotController), which plays multiplayer races by itself.
+        Scenes.WithBot = Array.IndexOf(args, "--bot") >= 0;
         HostSession session = new HostSession();
         ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
         Thread reader = new Thread(() =>
@@ -32,7 +34,9 @@ public static class Program
         while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
-            while (now >= waitUntil && commands.TryPeek(out string command))
+            // One command a frame, as input arrives between frames: two key presses are two frames apart.
+            bool applied = false;
+            while (!applied && now >= waitUntil && commands.TryPeek(out string command))
             {
                 commands.TryDequeue(out command);
                 string[] parts = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -42,6 +46,7 @@ public static class Program
                     continue;
                 }
                 Console.Write(session.Run(command));
+                applied = true;
                 if (parts.Length > 0 && parts[0] == "quit")
                 {
                     return;

@@ -45,9 +45,13 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
     #region Unity methods
     void Update()
     {
-        // Connects when the multiplayer page opens.
+        // Connects when the multiplayer page opens; a banned player sees the banned screen instead.
         bool isOnMultiplayerPage = FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.CurrentScrollableMenu == GameConstants.ScrollableMenu.MultiPlayerCreateRace;
-        if (isOnMultiplayerPage && !_wasOnMultiplayerPage && !PhotonNetwork.connected && !PhotonNetwork.connecting)
+        if (isOnMultiplayerPage && !_wasOnMultiplayerPage && FSGSingleton<PlayFabManager>.Instance.IsBanned)
+        {
+            FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.BannedWarningScreen);
+        }
+        else if (isOnMultiplayerPage && !_wasOnMultiplayerPage && !PhotonNetwork.connected && !PhotonNetwork.connecting)
         {
             PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
             PhotonNetwork.ConnectUsingSettings(GameConstants.PHOTON_VERSION_NUMBER);
@@ -295,12 +299,14 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
 
     #region Private methods
     /// <summary>
-    /// The player enters under its current name and without the last room's ready, loading and result states.
+    /// The player enters under its current name, not ready ("RC", which the waiting room rows read), and without the
+    /// last room's loading and result states.
     /// </summary>
     void PrepareToEnterRoom()
     {
         PhotonNetwork.playerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
         PhotonNetwork.RemovePlayerCustomProperties(null);
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "RC", false } });
     }
 
     FSGRaceRoom ToRaceRoom(RoomInfo roomInfo)
