@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,6 +9,51 @@ using Xunit;
 public class BotTests
 {
     private const string TABS = "UIManager/BottomBarUI/MainBackgroundButton/Tabs/";
+
+    // J33: started with --bot, the game takes a name from its names file, joins Bob's race, readies, drives it to the
+    // results on autopilot, leaves and joins again.
+    [Fact]
+    public void BotRacesBobsRaceThenLeavesAndGoesAgain()
+    {
+        StandInServer server = new StandInServer();
+        server.Start("127.0.0.1:0", "127.0.0.1:0", Path.Combine(Path.GetTempPath(), "bottests-submissions"));
+        Scenes.WithBot = true;
+        try
+        {
+            HostSession host = TestGame.Start(null, server.GameEndPoint.ToString());
+            void Until(Func<bool> done, float seconds = 60)
+            {
+                Peer.Until(host, done, seconds);
+                Assert.True(done());
+            }
+            using Peer bob = new Peer(server.GameEndPoint);
+            bob.Create(host, 7, "", "", 0);
+            string[] names = Resources.Load<TextAsset>("BotNames").text.Split('\n');
+            JsonNode bot = bob.Next(host, "enter")["player"];
+            Assert.Contains((string)bot["nick"], names);
+            Until(() => Equals(PhotonNetwork.player.CustomProperties["RC"], true));
+
+            bob.Send("{\"op\":\"rpc\",\"to\":\"others\",\"view\":1,\"method\":\"StartRaceRPC\",\"args\":{\"O\":[{\"I\":[" + bot["actor"] + "," + bob.Actor + "]}]}}");
+            bob.Props("\"D\":0,\"GP\":1,\"LR\":2");
+            Until(() => Convert.ToInt32(PhotonNetwork.player.CustomProperties["LR"]) == (int)LoadingScreenUI.MultiplayerLoadingState.Activated);
+            bob.Rpc("SpawnCarRPC");
+            bob.Send("{\"op\":\"inst\",\"to\":\"others\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
+            bob.Props("\"LR\":4");
+            Until(() => Convert.ToInt32(PhotonNetwork.player.CustomProperties["LR"]) == (int)LoadingScreenUI.MultiplayerLoadingState.Spawned);
+            bob.Rpc("IRDSStartRaceRPC");
+
+            Until(() => !PhotonNetwork.inRoom, 300);
+            Assert.Equal(0.89f, ApplicationManager.Instance.IRDSLoader.driverSettings[0].pace);
+            Assert.Equal((int)bot["actor"], (int)bob.Next(host, "rpc", "EndOfGameMessageRPC")["sender"]);
+            Assert.Equal((int)bot["actor"], (int)bob.Next(host, "leave")["actor"]);
+            Assert.Contains((string)bob.Next(host, "enter")["player"]["nick"], names);
+        }
+        finally
+        {
+            Scenes.WithBot = false;
+            server.Stop();
+        }
+    }
 
     // The scenes' components: the start button's glow goes round its corners, a volume slider shows its percentage, a
     // leaderboard car tab opens, the career glow pulses, the please-wait spinner turns, the managers outlive a race.
