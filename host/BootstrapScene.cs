@@ -91,6 +91,11 @@ public static partial class Scenes
         }
         CareerUI career = AddScreen<CareerUI>(u, false);
         career.CareerPositionElements = Rows<CareerRankingUIElement>(career, "CareerRankingsVerticalLayoutGroup", 9, Row);
+        // The spinner's hand turns on its background; the flags and the completed-series panel are pictures.
+        career.TimerFgImage = Part<Image>(Part<Image>(career, "TimerBgImage"), "TimerFgImage");
+        foreach (string picture in new[] { "USAFlagCanvasGroup", "AustraliaFlagCanvasGroup", "CompletedCareerSeriesGo" }) Part<Image>(career, picture);
+        // The map starts in the USA.
+        Part<CanvasGroup>(career, "AustraliaFlagCanvasGroup").alpha = 0;
         career.CareerMapRaceElements = Array.ConvertAll(TRACKS, track =>
         {
             CareerMapRaceElement element = Part<CareerMapRaceElement>(Part<Transform>(career, "MapParentGameObject"), track + "MapElement");
