@@ -10,8 +10,6 @@ public static class TestGame
     public static HostSession Start(string dataDir = null, string gameServer = "127.0.0.1:1", string servicesStore = null,
         UIManager.UIScreen screen = UIManager.UIScreen.HomeScreen)
     {
-        // The last test's game is torn down as on quit, so that its scripts let go of the game's static events.
-        EngineHost.Quit();
         string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "gametests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
         Environment.SetEnvironmentVariable("GAME_SERVICES_STORE", servicesStore ?? Path.Combine(dir, "services.json"));

@@ -133,6 +133,8 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, builder, time, input and cache, so that a test can boot again.</summary>
         public static void Reset()
         {
+            // Destroyed as objects are (OnDisable, OnDestroy), so that no script of the last game stays on a static event.
+            foreach (Transform root in s_Roots.ToArray()) DestroyGameObject(root.m_GameObject);
             foreach (Transform root in s_Roots) Forget(root.m_GameObject);
             s_Roots.Clear();
             s_Behaviours.Clear();
