@@ -21,6 +21,7 @@ public sealed class Peer : IDisposable
 
     public Peer(IPEndPoint server)
     {
+        _tcp.NoDelay = true;
         _tcp.Connect(server);
         _out = new StreamWriter(_tcp.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
         StreamReader reader = new StreamReader(_tcp.GetStream());

@@ -20,7 +20,7 @@ public static class PhotonNetwork
 {
     class Link
     {
-        public readonly TcpClient Tcp = new TcpClient();
+        public readonly TcpClient Tcp = new TcpClient { NoDelay = true };
         public StreamWriter Out;
     }
 

@@ -118,6 +118,8 @@ public class StandInServer
 
     void ServeGame(TcpClient tcp)
     {
+        // Each message goes out at once, as the game's real-time traffic needs (no 40 ms wait for the last one's ACK).
+        tcp.NoDelay = true;
         Client c = new Client { Tcp = tcp, Out = new StreamWriter(tcp.GetStream(), new UTF8Encoding(false)) };
         lock (_lock) _clients.Add(c);
         try
