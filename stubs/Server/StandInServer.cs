@@ -166,9 +166,6 @@ public class StandInServer
             case "join":
                 Join(c, m, "join", _rooms.FirstOrDefault(r => r.Version == c.Version && r.Name == (string)m["room"]));
                 break;
-            case "random":
-                Join(c, m, "random", _rooms.FirstOrDefault(r => r.Version == c.Version && r.Open && r.Visible && !IsFull(r)));
-                break;
             case "leave":
                 Leave(c);
                 c.Send(Message("left"));
@@ -231,7 +228,7 @@ public class StandInServer
         if (c.Room != null)
             Fail(c, what, "state", "Already in a room");
         else if (room == null)
-            Fail(c, what, what == "random" ? "nomatch" : "notfound", what == "random" ? "No open room" : "No room with this name");
+            Fail(c, what, "notfound", "No room with this name");
         else if (!room.Open)
             Fail(c, what, "closed", "The room is closed");
         else if (IsFull(room))
