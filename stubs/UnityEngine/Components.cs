@@ -81,14 +81,8 @@ namespace UnityEngine
         }
 
         public void SetBool(int id, bool value) { m_Parameters[id] = value; }
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public bool GetBool(int id) { return m_Parameters.TryGetValue(id, out object v) && (bool)v; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public void SetFloat(string name, float value) { m_Parameters[StringToHash(name)] = value; }
-        public float GetFloat(string name) { return m_Parameters.TryGetValue(StringToHash(name), out object v) ? (float)v : 0; }
-        public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
-        public int GetInteger(string name) { return m_Parameters.TryGetValue(StringToHash(name), out object v) ? (int)v : 0; }
-        public void SetTrigger(string name) { m_Parameters[StringToHash(name)] = true; }
     }
 
     /// <summary>Records what it is asked to play (Played); no sound comes out.</summary>
@@ -98,9 +92,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
-        public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         bool m_Paused;
 
@@ -109,8 +101,6 @@ namespace UnityEngine
         public void PlayDelayed(float delay) { Play(); }
         public void Pause() { m_Paused = isPlaying; isPlaying = false; }
         public void UnPause() { isPlaying |= m_Paused; m_Paused = false; }
-        public void PlayOneShot(AudioClip clip) { Played.Add(clip); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { Played.Add(clip); }
     }
 
     /// <summary>Keeps the values it is given; there is no physics solver.</summary>
@@ -118,11 +108,8 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public Vector3 centerOfMass { get; set; }
         public Vector3 inertiaTensor { get; set; } = Vector3.one;
-        public float mass { get; set; } = 1;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public void ResetInertiaTensor() { inertiaTensor = Vector3.one; }
     }
 
@@ -134,28 +121,14 @@ namespace UnityEngine
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public Material material { get { return m_Material ?? (m_Material = new Material((Shader)null) { name = name }); } set { m_Material = value; } }
-        public Material sharedMaterial { get { return material; } set { m_Material = value; } }
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-    }
+    public class Collider : Component { }
 
-    public struct WheelHit
-    {
-        public Vector3 point, normal;
-        public Collider collider;
-    }
-
-    public struct RaycastHit
-    {
-        public Vector3 point, normal;
-        public float distance;
-    }
+    public struct WheelHit { }
+    public struct RaycastHit { }
 
     public class WheelCollider : Collider
     {
@@ -167,7 +140,7 @@ namespace UnityEngine
         public bool GetGroundHit(out WheelHit hit) { hit = default(WheelHit); return false; }
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Ignore }
 
     public static class Physics
     {
@@ -225,12 +198,12 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok }
 
     /// <summary>Records each custom event (Recorded) instead of sending it.</summary>
     public static class Analytics

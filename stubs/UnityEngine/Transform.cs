@@ -13,10 +13,8 @@ namespace UnityEngine
         [SerializeField] Vector3 m_LocalScale = Vector3.one;
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -32,7 +30,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 position)
@@ -49,10 +46,7 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
         public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
-        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
-        public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
 
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
@@ -87,7 +81,6 @@ namespace UnityEngine
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : EngineHost.s_Roots; } }
         public int GetSiblingIndex() { return Siblings.IndexOf(this); }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(Siblings.Count); }
 
         public void SetSiblingIndex(int index)
         {
