@@ -184,7 +184,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (Type required in new[] { r.m_Type0, r.m_Type1 })
                     if (required != null && !required.IsAbstract && go.GetComponent(required) == null) AddComponent(go, required);
 
             GameObject previous = GameObject.s_Adding;

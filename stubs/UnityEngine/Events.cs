@@ -19,7 +19,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction call) { m_Calls.RemoveAll(c => c == call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
         {
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_Calls.RemoveAll(c => c == call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1 }
 
     public class Object
     {
@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object x, Object y) { return !(x == y); }
-        public static implicit operator bool(Object exists) { return exists != null; }
         public override bool Equals(object other) { return base.Equals(other); }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -35,7 +34,6 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { EngineHost.DontDestroyOnLoad(target); }
         public static T Instantiate<T>(T original) where T : Object { return EngineHost.Instantiate(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return EngineHost.Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return EngineHost.Instantiate(original, parent, worldPositionStays); }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -68,18 +66,11 @@ namespace UnityEngine
         internal bool m_Active = true, m_Asset;
         internal int m_Scene;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
             m_Transform = (Transform)EngineHost.AddComponent(this, typeof(RectTransform));
             EngineHost.Created(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform { get { return m_Transform; } }
@@ -98,8 +89,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) { return this.tag == tag; }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(m_Transform.root.m_GameObject.m_Scene); } }
 
         public void SetActive(bool value) { EngineHost.SetActive(this, value); }
         public T AddComponent<T>() where T : Component { return (T)EngineHost.AddComponent(this, typeof(T)); }
@@ -171,7 +160,6 @@ namespace UnityEngine
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
@@ -202,7 +190,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
     }
 
     public class YieldInstruction { }
@@ -246,10 +233,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }
 
