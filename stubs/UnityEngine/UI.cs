@@ -40,7 +40,6 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         /// <summary>The target graphic as an Image; a control made without one gets the Image on its object (added if missing).</summary>
         public Image image
@@ -74,7 +73,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -85,18 +84,11 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
-
-        void Press()
-        {
             if (IsActive() && IsInteractable()) m_OnClick.Invoke();
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -138,13 +130,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
-
-        void InternalToggle()
-        {
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
     }
@@ -174,18 +159,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
 
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
-
         /// <summary>With switch-off not allowed, the first toggle is turned on when none is; of several on, the first stays.</summary>
         public void EnsureValidState()
         {
@@ -204,16 +177,14 @@ namespace UnityEngine.UI
         [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        [SerializeField] RectTransform m_HandleRect, m_FillRect;
+        [SerializeField] RectTransform m_HandleRect;
 
         public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } } }
         public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, value); } set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback)
@@ -229,25 +200,8 @@ namespace UnityEngine.UI
     /// <summary>Stores the value as given (no clamping, as the engine does).</summary>
     public class Scrollbar : Selectable
     {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
-
-        [SerializeField] float m_Value, m_Size = 0.2f;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                if (m_Value == value) return;
-                m_Value = value;
-                m_OnValueChanged.Invoke(value);
-            }
-        }
+        [SerializeField] float m_Value;
+        public float value { get { return m_Value; } set { m_Value = value; } }
     }
 
     public class InputField : Selectable
@@ -259,26 +213,24 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
         public bool isFocused { get; private set; }
-        public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
         public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField() { isFocused = false; }
 
-        void SetText(string value, bool sendCallback)
+        public string text
         {
-            value = value ?? "";
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
-            if (m_Text == value) return;
-            m_Text = value;
-            if (sendCallback) m_OnValueChanged.Invoke(value);
+            get { return m_Text; }
+            set
+            {
+                value = value ?? "";
+                if (m_Text == value) return;
+                m_Text = value;
+                m_OnValueChanged.Invoke(value);
+            }
         }
     }
 
@@ -288,12 +240,10 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] string m_Text;
-            [SerializeField] Sprite m_Image;
 
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
             public string text { get { return m_Text; } set { m_Text = value; } }
-            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
 
         [Serializable]
@@ -301,54 +251,40 @@ namespace UnityEngine.UI
 
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
-        [SerializeField] Text m_CaptionText;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public int value { get { return m_Value; } set { Set(value, true); } }
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
+
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                m_OnValueChanged.Invoke(m_Value);
+            }
+        }
 
         public void AddOptions(List<string> options)
         {
             foreach (string s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
-        void Set(int value, bool sendCallback)
-        {
-            if (value == m_Value || m_Options.Count == 0) return;
-            m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-            RefreshShownValue();
-            if (sendCallback) m_OnValueChanged.Invoke(m_Value);
-        }
-
-        public void RefreshShownValue()
-        {
-            if (m_CaptionText != null) m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
         }
     }
 
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] RectTransform m_Content;
-        [SerializeField] float m_HorizontalNormalizedPosition, m_VerticalNormalizedPosition;
-
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        [SerializeField] float m_HorizontalNormalizedPosition;
         public float horizontalNormalizedPosition { get { return m_HorizontalNormalizedPosition; } set { m_HorizontalNormalizedPosition = value; } }
-        public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = value; } }
     }
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { FitInParent, EnvelopeParent }
 
         [SerializeField] AspectMode m_AspectMode;
-        [SerializeField] float m_AspectRatio = 1;
-
         public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
-        public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
     }
 
     public class ContentSizeFitter : UIBehaviour { }
