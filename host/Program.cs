@@ -52,11 +52,6 @@ public static class Program
                     return;
                 }
             }
-            if (EngineHost.QuitRequested)
-            {
-                EngineHost.Quit();
-                return;
-            }
             EngineHost.Step((float)Math.Min(now - last, MAX_FRAME_TIME));
             last = now;
             double rest = HostSession.FRAME_TIME - (clock.Elapsed.TotalSeconds - now);

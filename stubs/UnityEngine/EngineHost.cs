@@ -32,9 +32,6 @@ namespace UnityEngine
         static readonly string[] s_MessageNames = { "Awake", "OnEnable", "OnDisable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDestroy", "OnApplicationQuit" };
         const int AWAKE = 0, ON_ENABLE = 1, ON_DISABLE = 2, START = 3, FIXED_UPDATE = 4, UPDATE = 5, LATE_UPDATE = 6, ON_DESTROY = 7, ON_APPLICATION_QUIT = 8;
 
-        /// <summary>Set by Application.Quit; the host stops when it sees it.</summary>
-        public static bool QuitRequested { get; internal set; }
-
         /// <summary>The player's data folder: GAME_DATA_DIR, default ./gamedata.</summary>
         public static string DataDir { get { return Path.GetFullPath(Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "gamedata"); } }
 
@@ -147,7 +144,6 @@ namespace UnityEngine
             s_ActiveScene = 0;
             s_Building = false;
             s_Quiet = 0;
-            QuitRequested = false;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt)
         {
@@ -34,48 +33,38 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keys come from EngineHost.PressKey: down (and held) during the next frame, up the frame after.</summary>
+    /// <summary>Keys come from EngineHost.PressKey: down during the next frame.</summary>
     public static class Input
     {
         static readonly List<KeyCode> s_Queued = new List<KeyCode>();
-        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
 
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool anyKey { get { return s_Down.Count > 0; } }
 
         internal static void Press(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
 
         internal static void NextFrame()
         {
-            s_Up.Clear();
-            s_Up.UnionWith(s_Down);
             s_Down.Clear();
             lock (s_Queued)
             {
                 s_Down.UnionWith(s_Queued);
                 s_Queued.Clear();
             }
-            s_Up.ExceptWith(s_Down);
         }
 
         internal static void Reset()
         {
             lock (s_Queued) s_Queued.Clear();
             s_Down.Clear();
-            s_Up.Clear();
         }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323,
+        Return = 13, Escape = 27, Space = 32, S = 115, W = 119,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323,
     }
 
     public static class Debug
@@ -86,28 +75,21 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         static void Write(string prefix, object message) { lock (s_Lock) Console.WriteLine(prefix + message); }
     }
 
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
     public enum SystemLanguage { English = 10 }
-    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
+    public enum ApplicationInstallMode { Unknown }
 
     /// <summary>A desktop player.</summary>
     public static class Application
     {
         public static string version { get { return "1.0.0"; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static string installerName { get { return ""; } }
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Unknown; } }
-        public static string persistentDataPath { get { return EngineHost.DataDir; } }
 
         public static RuntimePlatform platform
         {
@@ -115,7 +97,6 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-        public static void Quit() { EngineHost.QuitRequested = true; }
     }
 
     public static class Screen
@@ -161,7 +142,7 @@ namespace UnityEngine
                     foreach (KeyValuePair<string, JToken> pair in JObject.Parse(File.ReadAllText(FilePath)))
                     {
                         JToken v = pair.Value;
-                        s_Values[pair.Key] = v.Type == JTokenType.Integer ? (int)v : v.Type == JTokenType.Float ? (float)v : (object)(string)v;
+                        s_Values[pair.Key] = v.Type == JTokenType.Integer ? (int)v : (object)(string)v;
                     }
                 }
                 return s_Values;
@@ -169,14 +150,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
@@ -197,13 +174,11 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
         static readonly string[] s_TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".yaml" };
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static T Load<T>(string path) where T : Object
         {
-            string key = path + "|" + systemTypeInstance.Name;
-            if (s_Loaded.TryGetValue(key, out Object cached)) return cached;
+            Type type = typeof(T);
+            string key = path + "|" + type.Name;
+            if (s_Loaded.TryGetValue(key, out Object cached)) return cached as T;
             string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
             string baseName = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
@@ -213,14 +188,14 @@ namespace UnityEngine
                 Object asset = null;
                 if (Array.IndexOf(s_TextExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
                 {
-                    if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllText(file));
+                    if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllText(file));
                 }
-                else if (systemTypeInstance == typeof(Sprite)) asset = new Sprite();
-                else if (systemTypeInstance.IsAssignableFrom(typeof(Texture2D))) asset = new Texture2D();
+                else if (type == typeof(Sprite)) asset = new Sprite();
+                else if (type.IsAssignableFrom(typeof(Texture2D))) asset = new Texture2D();
                 if (asset == null) continue;
                 asset.name = baseName;
                 s_Loaded[key] = asset;
-                return asset;
+                return asset as T;
             }
             return null;
         }
