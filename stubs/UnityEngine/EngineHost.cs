@@ -22,10 +22,9 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         internal static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
-        internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string> { { DontDestroyScene, "DontDestroyOnLoad" } };
-        internal static readonly List<int> s_Loaded = new List<int>();
+        internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
         internal static int s_ActiveScene;
-        static int s_NextScene = DontDestroyScene, s_BuildScene, s_Quiet;
+        static int s_NextScene = DontDestroyScene, s_Quiet;
         static bool s_Building;
         static readonly List<MonoBehaviour> s_Built = new List<MonoBehaviour>();
         static readonly Dictionary<Type, MethodInfo[]> s_Messages = new Dictionary<Type, MethodInfo[]>();
@@ -140,7 +139,6 @@ namespace UnityEngine
             while (s_Posted.TryDequeue(out Action _)) { }
             s_Builders.Clear();
             s_Loads.Clear();
-            s_Loaded.Clear();
             s_ActiveScene = 0;
             s_Building = false;
             s_Quiet = 0;
@@ -167,7 +165,7 @@ namespace UnityEngine
 
         internal static void Created(GameObject go)
         {
-            go.m_Scene = s_Building ? s_BuildScene : s_ActiveScene;
+            go.m_Scene = s_ActiveScene;
             s_Roots.Add(go.m_Transform);
         }
 
@@ -473,34 +471,28 @@ namespace UnityEngine
                 }
                 if (!op.allowSceneActivation) return;
                 s_Loads.RemoveAt(0);
-                LoadNow(op.m_SceneName, op.m_Mode);
+                LoadNow(op.m_SceneName);
                 op.Complete();
             }
         }
 
-        static void LoadNow(string name, LoadSceneMode mode)
+        static void LoadNow(string name)
         {
             Scene previous = SceneManager.GetActiveScene();
             int handle = ++s_NextScene;
             s_SceneNames[handle] = name;
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (Transform root in s_Roots.ToArray())
-                    if (root.m_GameObject.m_Scene != DontDestroyScene) DestroyGameObject(root.m_GameObject);
-                s_Loaded.Clear();
-                s_ActiveScene = handle;
-            }
-            s_Loaded.Add(handle);
-            Build(handle, s_Builders[name]);
-            if (mode == LoadSceneMode.Single) SceneManager.RaiseActiveSceneChanged(previous, new Scene(handle));
+            foreach (Transform root in s_Roots.ToArray())
+                if (root.m_GameObject.m_Scene != DontDestroyScene) DestroyGameObject(root.m_GameObject);
+            s_ActiveScene = handle;
+            Build(s_Builders[name]);
+            SceneManager.RaiseActiveSceneChanged(previous, new Scene(handle));
         }
 
         /// <summary>Runs a builder with Awake/OnEnable held back, fills the unset engine-typed fields of the scripts it added,
         /// then wakes every active object.</summary>
-        static void Build(int handle, Action build)
+        static void Build(Action build)
         {
             s_Building = true;
-            s_BuildScene = handle;
             s_Built.Clear();
             try
             {

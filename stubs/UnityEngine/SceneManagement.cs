@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: scenes (registered builders, not files), SceneManager and AsyncOperation.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -9,7 +8,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal string m_SceneName;
-        internal SceneManagement.LoadSceneMode m_Mode;
         internal float m_Progress;
         bool m_Done;
 
@@ -29,8 +27,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         readonly int m_Handle;
@@ -38,21 +34,6 @@ namespace UnityEngine.SceneManagement
 
         public int handle { get { return m_Handle; } }
         public string name { get { return EngineHost.s_SceneNames.TryGetValue(m_Handle, out string n) ? n : ""; } }
-        public bool isLoaded { get { return EngineHost.s_Loaded.Contains(m_Handle) || m_Handle == EngineHost.DontDestroyScene; } }
-        public bool IsValid() { return m_Handle != 0; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (Transform t in EngineHost.s_Roots)
-                if (t.m_GameObject.m_Scene == m_Handle && !t.m_Destroyed) roots.Add(t.m_GameObject);
-            return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
-        public override bool Equals(object other) { return other is Scene s && s.m_Handle == m_Handle; }
-        public override int GetHashCode() { return m_Handle; }
     }
 
     public static class SceneManager
@@ -62,24 +43,20 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene(EngineHost.s_ActiveScene); }
 
         /// <summary>Loads at the start of the next frame, as the engine does.</summary>
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
-            AsyncOperation op = LoadSceneAsync(sceneName, mode);
+            AsyncOperation op = LoadSceneAsync(sceneName);
             if (op != null) op.m_Progress = 0.9f;
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             if (!EngineHost.HasScene(sceneName))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
                 return null;
             }
-            AsyncOperation op = new AsyncOperation { m_SceneName = sceneName, m_Mode = mode };
+            AsyncOperation op = new AsyncOperation { m_SceneName = sceneName };
             EngineHost.s_Loads.Add(op);
             return op;
         }
