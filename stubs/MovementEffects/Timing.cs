@@ -17,7 +17,6 @@ namespace MovementEffects
         {
             public IEnumerator<float> Coroutine;
             public CoroutineHandle Handle;
-            public string Tag;
             public float ResumeAt;
             public int Frame;
             public bool Dead;
@@ -27,7 +26,6 @@ namespace MovementEffects
         private readonly List<Routine> _routines = new List<Routine>();
 
         public static float LocalTime { get { return Time.time; } }
-        public static float DeltaTime { get { return Time.deltaTime; } }
 
         private static Timing Instance
         {
@@ -46,12 +44,7 @@ namespace MovementEffects
 
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
         {
-            return RunCoroutine(coroutine, null);
-        }
-
-        public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, string tag)
-        {
-            Routine routine = new Routine { Coroutine = coroutine, Handle = new CoroutineHandle(), Tag = tag };
+            Routine routine = new Routine { Coroutine = coroutine, Handle = new CoroutineHandle() };
             Timing timing = Instance;
             timing._routines.Add(routine);
             timing.Advance(routine);
@@ -63,28 +56,13 @@ namespace MovementEffects
             return LocalTime + waitTime;
         }
 
-        public static int KillCoroutines()
-        {
-            return Kill(r => true);
-        }
-
         public static int KillCoroutines(CoroutineHandle handle)
         {
-            return handle == null ? 0 : Kill(r => r.Handle == handle);
-        }
-
-        public static int KillCoroutines(string tag)
-        {
-            return Kill(r => r.Tag == tag);
-        }
-
-        private static int Kill(Predicate<Routine> match)
-        {
-            if (_instance == null)
+            if (handle == null || _instance == null)
             {
                 return 0;
             }
-            List<Routine> killed = _instance._routines.FindAll(match);
+            List<Routine> killed = _instance._routines.FindAll(r => r.Handle == handle);
             foreach (Routine r in killed)
             {
                 r.Dead = true;
