@@ -103,7 +103,7 @@ public static class PhotonNetwork
         return Send(new JsonObject { ["op"] = "join", ["room"] = roomName, ["nick"] = playerName, ["player"] = Encode(player.CustomProperties) });
     }
 
-    /// <summary>Out of the room at once (its networked objects destroyed); OnLeftRoom and OnConnectedToMaster follow.</summary>
+    /// <summary>Out of the room at once (its networked objects destroyed); OnConnectedToMaster follows.</summary>
     public static bool LeaveRoom()
     {
         if (!inRoom)
@@ -113,14 +113,10 @@ public static class PhotonNetwork
         return true;
     }
 
-    /// <summary>Local only, for switching rooms: null removes all.</summary>
+    /// <summary>Local only, for switching rooms: the game passes null, which removes all.</summary>
     public static void RemovePlayerCustomProperties(string[] customPropertiesToDelete)
     {
-        if (customPropertiesToDelete == null)
-            player.CustomProperties.Clear();
-        else
-            foreach (string key in customPropertiesToDelete)
-                player.CustomProperties.Remove(key);
+        player.CustomProperties.Clear();
     }
 
     /// <summary>Loads the prefab with Resources.Load as PUN does; the copy carries its owner's view on the others' clients.</summary>
@@ -160,7 +156,7 @@ public static class PhotonNetwork
             Send(new JsonObject { ["op"] = "props", ["actor"] = actor, ["props"] = Encode(propertiesToSet) });
     }
 
-    /// <summary>All and AllBuffered run here at once, MasterClient too on the master; the rest goes through the server.</summary>
+    /// <summary>All (the one target the game uses) runs here at once and goes to the others through the server.</summary>
     internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
     {
         if (!inRoom)
@@ -168,20 +164,8 @@ public static class PhotonNetwork
             Debug.LogError("RPC " + methodName + " needs a room");
             return;
         }
-        bool viaServer = target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer;
-        bool toMaster = target == PhotonTargets.MasterClient;
-        bool here = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (toMaster && isMasterClient);
-        if (!(toMaster && here))
-        {
-            Send(new JsonObject
-            {
-                ["op"] = "rpc", ["to"] = viaServer ? "all" : toMaster ? "master" : "others", ["view"] = view.viewID, ["method"] = methodName,
-                ["buf"] = target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer,
-                ["args"] = Encode(parameters),
-            });
-        }
-        if (here)
-            view.Invoke(methodName, parameters, player);
+        Send(new JsonObject { ["op"] = "rpc", ["to"] = "others", ["view"] = view.viewID, ["method"] = methodName, ["args"] = Encode(parameters) });
+        view.Invoke(methodName, parameters, player);
     }
 
     static void Run(Link link, string address, string version)
@@ -273,7 +257,6 @@ public static class PhotonNetwork
                     Call(b => b.OnPhotonJoinRoomFailed(codeAndMsg));
                 break;
             case "left":
-                Call(b => b.OnLeftRoom());
                 Call(b => b.OnConnectedToMaster());
                 break;
             default:

@@ -33,7 +33,7 @@ public class PhotonPlayer
     }
 
     /// <summary>Set here at once and passed on to the room; a null value removes the key.</summary>
-    public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
+    public void SetCustomProperties(Hashtable propertiesToSet)
     {
         PhotonNetwork.SetProperties(ID, CustomProperties, propertiesToSet);
     }
@@ -65,7 +65,7 @@ public class RoomOptions
 
 public class TypedLobby { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -178,7 +178,6 @@ namespace Photon
         public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnJoinedRoom() { }
-        public virtual void OnLeftRoom() { }
         public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
         public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
