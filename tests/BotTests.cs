@@ -33,11 +33,11 @@ public class BotTests
             Assert.Contains((string)bot["nick"], names);
             Until(() => Equals(PhotonNetwork.player.CustomProperties["RC"], true));
 
-            bob.Send("{\"op\":\"rpc\",\"to\":\"others\",\"view\":1,\"method\":\"StartRaceRPC\",\"args\":{\"O\":[{\"I\":[" + bot["actor"] + "," + bob.Actor + "]}]}}");
+            bob.Send("{\"op\":\"rpc\",\"view\":1,\"method\":\"StartRaceRPC\",\"args\":{\"O\":[{\"I\":[" + bot["actor"] + "," + bob.Actor + "]}]}}");
             bob.Props("\"D\":0,\"GP\":1,\"LR\":2");
             Until(() => Convert.ToInt32(PhotonNetwork.player.CustomProperties["LR"]) == (int)LoadingScreenUI.MultiplayerLoadingState.Activated);
             bob.Rpc("SpawnCarRPC");
-            bob.Send("{\"op\":\"inst\",\"to\":\"others\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
+            bob.Send("{\"op\":\"inst\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
             bob.Props("\"LR\":4");
             Until(() => Convert.ToInt32(PhotonNetwork.player.CustomProperties["LR"]) == (int)LoadingScreenUI.MultiplayerLoadingState.Spawned);
             bob.Rpc("IRDSStartRaceRPC");

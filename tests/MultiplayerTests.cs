@@ -94,7 +94,7 @@ public sealed class MultiplayerTests : IDisposable
         while ((int?)bob.Next(_host, "props")["props"]["LR"] != (int)LoadingScreenUI.MultiplayerLoadingState.Activated) { }
         bob.Props("\"LR\":3");
         bob.Next(_host, "rpc", "SpawnCarRPC");
-        bob.Send("{\"op\":\"inst\",\"to\":\"others\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
+        bob.Send("{\"op\":\"inst\",\"buf\":true,\"prefab\":\"WingedCar\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"pos\":[0,0,0],\"rot\":[0,0,0,1]}");
         bob.Props("\"LR\":4");
         Until(() => LoadingRows().Count(r => r.State == LoadingScreenUI.MultiplayerLoadingState.Spawned) == 2);
         string spawned = Screen();
@@ -341,7 +341,7 @@ public sealed class MultiplayerTests : IDisposable
         state[0] = radius * Mathf.Sin(angle);
         state[2] = radius - radius * Mathf.Cos(angle);
         state[6] = 1f;
-        bob.Send("{\"op\":\"ser\",\"to\":\"others\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"data\":{\"O\":[{\"B\":\""
+        bob.Send("{\"op\":\"ser\",\"view\":" + (bob.Actor * 1000 + 1) + ",\"data\":{\"O\":[{\"B\":\""
             + Convert.ToBase64String(state.SelectMany(BitConverter.GetBytes).ToArray()) + "\"}]}}");
         Wait(5);
         Assert.Equal(state[0], EngineHost.Find("Bob").transform.position.x, 0);

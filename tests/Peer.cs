@@ -73,7 +73,7 @@ public sealed class Peer : IDisposable
     public void Props(string props) { Send("{\"op\":\"props\",\"actor\":" + Actor + ",\"props\":{" + props + "}}"); }
 
     /// <summary>Calls an RPC of PhotonManager's view (1) on the others.</summary>
-    public void Rpc(string method) { Send("{\"op\":\"rpc\",\"to\":\"others\",\"view\":1,\"method\":\"" + method + "\",\"args\":{\"O\":[]}}"); }
+    public void Rpc(string method) { Send("{\"op\":\"rpc\",\"view\":1,\"method\":\"" + method + "\",\"args\":{\"O\":[]}}"); }
 
     /// <summary>Runs the game a frame at a time, giving the network time between frames, until done (at most 60 s).</summary>
     public static void Until(HostSession host, Func<bool> done, float seconds = 60)

@@ -130,7 +130,7 @@ public static class PhotonNetwork
         int viewId = player.ID * 1000 + ++_lastViewId;
         Send(new JsonObject
         {
-            ["op"] = "inst", ["to"] = "others", ["buf"] = true, ["prefab"] = prefabName, ["view"] = viewId,
+            ["op"] = "inst", ["buf"] = true, ["prefab"] = prefabName, ["view"] = viewId,
             ["pos"] = new JsonArray(position.x, position.y, position.z), ["rot"] = new JsonArray(rotation.x, rotation.y, rotation.z, rotation.w),
         });
         return Spawn(prefabName, position, rotation, viewId, player.ID);
@@ -164,7 +164,7 @@ public static class PhotonNetwork
             Debug.LogError("RPC " + methodName + " needs a room");
             return;
         }
-        Send(new JsonObject { ["op"] = "rpc", ["to"] = "others", ["view"] = view.viewID, ["method"] = methodName, ["args"] = Encode(parameters) });
+        Send(new JsonObject { ["op"] = "rpc", ["view"] = view.viewID, ["method"] = methodName, ["args"] = Encode(parameters) });
         view.Invoke(methodName, parameters, player);
     }
 
@@ -379,7 +379,7 @@ public static class PhotonNetwork
             PhotonStream stream = new PhotonStream(true, null);
             view.Observe(stream, player);
             if (stream.Count > 0)
-                Send(new JsonObject { ["op"] = "ser", ["to"] = "others", ["view"] = view.viewID, ["data"] = Encode(stream.ToArray()) });
+                Send(new JsonObject { ["op"] = "ser", ["view"] = view.viewID, ["data"] = Encode(stream.ToArray()) });
         }
     }
 

@@ -10,8 +10,8 @@ using System.Text.Json.Nodes;
 using System.Threading;
 
 /// <summary>
-/// Game relay: one JSON object a line each way. Client ops: hello, lobby, create, join, random, leave, props;
-/// rpc/inst/ser (and any other op) are relayed to the room ("to": all, others or master; "buf": kept for later joiners).
+/// Game relay: one JSON object a line each way. Client ops: hello, lobby, create, join, leave, props;
+/// rpc/inst/ser (and any other op) are relayed to the room's other players ("buf": kept for later joiners).
 /// Server ops: connected, joinedLobby, rooms, joined, fail, enter, leave, left, props and the relayed ops with "sender".
 /// </summary>
 public class StandInServer
@@ -316,13 +316,12 @@ public class StandInServer
         Room room = c.Room;
         if (room == null)
             return;
-        string to = (string)m["to"];
         m["sender"] = c.Actor;
         if ((bool?)m["buf"] == true)
             room.Buffer.Add(new KeyValuePair<int, JsonObject>(c.Actor, m));
         foreach (Client p in room.Players)
         {
-            if (to == "all" || (to == "others" && p != c) || (to == "master" && p.Actor == room.Master))
+            if (p != c)
                 p.Send(m);
         }
     }
