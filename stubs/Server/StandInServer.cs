@@ -50,7 +50,6 @@ public class StandInServer
     {
         public string Name, Version;
         public int Max, Master, NextActor = 1;
-        public bool Open, Visible;
         public JsonObject Props;
         public string[] LobbyKeys;
         public List<Client> Players = new List<Client>();
@@ -164,7 +163,7 @@ public class StandInServer
                 Create(c, m);
                 break;
             case "join":
-                Join(c, m, "join", _rooms.FirstOrDefault(r => r.Version == c.Version && r.Name == (string)m["room"]));
+                Join(c, m, _rooms.FirstOrDefault(r => r.Version == c.Version && r.Name == (string)m["room"]));
                 break;
             case "leave":
                 Leave(c);
@@ -185,11 +184,6 @@ public class StandInServer
         return new JsonObject { ["op"] = op };
     }
 
-    static bool IsFull(Room r)
-    {
-        return r.Max > 0 && r.Players.Count >= r.Max;
-    }
-
     static void Fail(Client c, string what, string code, string text)
     {
         c.Send(new JsonObject { ["op"] = "fail", ["what"] = what, ["code"] = code, ["msg"] = text });
@@ -197,7 +191,7 @@ public class StandInServer
 
     void Create(Client c, JsonObject m)
     {
-        string name = (string)m["room"] ?? Guid.NewGuid().ToString();
+        string name = (string)m["room"];
         if (c.Room != null)
         {
             Fail(c, "create", "state", "Already in a room");
@@ -213,8 +207,6 @@ public class StandInServer
             Name = name,
             Version = c.Version,
             Max = (int)m["max"],
-            Open = (bool?)m["open"] ?? true,
-            Visible = (bool?)m["visible"] ?? true,
             Props = (JsonObject)(m["props"]?.DeepClone() ?? new JsonObject()),
             LobbyKeys = (m["lobby"]?.AsArray() ?? new JsonArray()).Select(k => (string)k).ToArray(),
         };
@@ -223,16 +215,14 @@ public class StandInServer
         Enter(c, m, room);
     }
 
-    void Join(Client c, JsonObject m, string what, Room room)
+    void Join(Client c, JsonObject m, Room room)
     {
         if (c.Room != null)
-            Fail(c, what, "state", "Already in a room");
+            Fail(c, "join", "state", "Already in a room");
         else if (room == null)
-            Fail(c, what, "notfound", "No room with this name");
-        else if (!room.Open)
-            Fail(c, what, "closed", "The room is closed");
-        else if (IsFull(room))
-            Fail(c, what, "full", "The room is full");
+            Fail(c, "join", "notfound", "No room with this name");
+        else if (room.Max > 0 && room.Players.Count >= room.Max)
+            Fail(c, "join", "full", "The room is full");
         else
             Enter(c, m, room);
     }
@@ -341,7 +331,7 @@ public class StandInServer
         }
         return new JsonObject
         {
-            ["name"] = r.Name, ["max"] = r.Max, ["count"] = r.Players.Count, ["open"] = r.Open, ["visible"] = r.Visible, ["props"] = props,
+            ["name"] = r.Name, ["max"] = r.Max, ["count"] = r.Players.Count, ["props"] = props,
         };
     }
 
@@ -355,7 +345,7 @@ public class StandInServer
             c.Send(new JsonObject
             {
                 ["op"] = "rooms",
-                ["rooms"] = new JsonArray(_rooms.Where(r => r.Version == c.Version && r.Visible).Select(r => (JsonNode)RoomNode(r, false)).ToArray()),
+                ["rooms"] = new JsonArray(_rooms.Where(r => r.Version == c.Version).Select(r => (JsonNode)RoomNode(r, false)).ToArray()),
                 ["players"] = _clients.Count(x => x.Version == c.Version),
                 ["games"] = _rooms.Count(r => r.Version == c.Version),
             });
