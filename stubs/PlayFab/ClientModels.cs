@@ -5,11 +5,11 @@ namespace PlayFab.ClientModels
 {
     public class GetPlayerCombinedInfoRequestParams { public bool GetPlayerProfile; public bool GetTitleData; }
     public class GetPlayerCombinedInfoResultPayload { public PlayerProfileModel PlayerProfile; public Dictionary<string, string> TitleData; }
-    public class PlayerProfileModel { public string PlayerId; public string DisplayName; }
+    public class PlayerProfileModel { public string DisplayName; }
 
     public class LoginWithCustomIDRequest { public string CustomId; public bool CreateAccount; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
     public class LoginWithFacebookRequest { public string AccessToken; public bool CreateAccount; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
-    public class LoginResult { public string PlayFabId; public string SessionTicket; public bool NewlyCreated; public GetPlayerCombinedInfoResultPayload InfoResultPayload; }
+    public class LoginResult { public string PlayFabId; public string SessionTicket; public GetPlayerCombinedInfoResultPayload InfoResultPayload; }
 
     public class LinkFacebookAccountRequest { public string AccessToken; public bool ForceLink; }
     public class LinkFacebookAccountResult { }
@@ -26,10 +26,4 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
     public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-
-    public class UserDataRecord { public string Value; }
-    public class UpdateUserDataRequest { public Dictionary<string, string> Data; }
-    public class UpdateUserDataResult { }
-    public class GetUserDataRequest { public List<string> Keys; }
-    public class GetUserDataResult { public Dictionary<string, UserDataRecord> Data; }
 }

@@ -117,30 +117,11 @@ namespace PlayFab
             }, resultCallback, errorCallback);
         }
 
-        public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
-        {
-            Call(d =>
-            {
-                StoreAccount me = Me(d);
-                foreach (var pair in request.Data) me.UserData[pair.Key] = pair.Value;
-                return new UpdateUserDataResult();
-            }, resultCallback, errorCallback);
-        }
-
-        public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
-        {
-            Call(d => new GetUserDataResult
-            {
-                Data = Me(d).UserData.Where(p => request.Keys == null || request.Keys.Contains(p.Key)).ToDictionary(p => p.Key, p => new UserDataRecord { Value = p.Value })
-            }, resultCallback, errorCallback);
-        }
-
         static LoginResult Login(StoreData d, string key, bool createAccount, GetPlayerCombinedInfoRequestParams info, Func<StoreAccount, string> keyOf, Action<StoreAccount, string> setKey)
         {
             if (string.IsNullOrEmpty(key)) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid login id");
             string id = d.Accounts.Where(p => keyOf(p.Value) == key).Select(p => p.Key).FirstOrDefault();
-            bool created = id == null;
-            if (created)
+            if (id == null)
             {
                 if (!createAccount) throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
                 id = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
@@ -154,10 +135,9 @@ namespace PlayFab
             {
                 PlayFabId = id,
                 SessionTicket = id + "-" + Guid.NewGuid().ToString("N"),
-                NewlyCreated = created,
                 InfoResultPayload = info == null ? null : new GetPlayerCombinedInfoResultPayload
                 {
-                    PlayerProfile = info.GetPlayerProfile ? new PlayerProfileModel { PlayerId = id, DisplayName = account.DisplayName } : null,
+                    PlayerProfile = info.GetPlayerProfile ? new PlayerProfileModel { DisplayName = account.DisplayName } : null,
                     TitleData = info.GetTitleData ? new Dictionary<string, string>(d.TitleData) : null
                 }
             };

@@ -14,7 +14,6 @@ namespace PlayFab.Internal
         public string DisplayName;
         public bool Banned;
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
-        public Dictionary<string, string> UserData = new Dictionary<string, string>();
     }
 
     internal class StoreData
