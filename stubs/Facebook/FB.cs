@@ -7,42 +7,30 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result);
 
-    public interface ILoginResult
-    {
-        string Error { get; }
-        bool Cancelled { get; }
-        AccessToken AccessToken { get; }
-    }
+    public interface ILoginResult { }
 
     /// <summary>The token string names the user, so the PlayFab stand-in can tell who it belongs to.</summary>
     public class AccessToken
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
-        public string UserId { get; internal set; }
-        public string TokenString { get { return UserId; } }
+        public string TokenString { get; internal set; }
     }
 
     public static class FB
     {
-        class LoginResult : ILoginResult
-        {
-            public string Error { get; set; }
-            public bool Cancelled { get; set; }
-            public AccessToken AccessToken { get; set; }
-        }
+        class LoginResult : ILoginResult { }
 
         public static bool IsLoggedIn
         {
             get { return AccessToken.CurrentAccessToken != null; }
         }
 
-        /// <summary>An empty FACEBOOK_USER means nobody logs in: the login is cancelled.</summary>
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        /// <summary>An empty FACEBOOK_USER means nobody logs in.</summary>
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             string user = Environment.GetEnvironmentVariable("FACEBOOK_USER") ?? "fb-user-1";
-            if (user.Length > 0 && !IsLoggedIn) AccessToken.CurrentAccessToken = new AccessToken { UserId = user };
-            LoginResult result = new LoginResult { AccessToken = AccessToken.CurrentAccessToken, Cancelled = user.Length == 0 };
-            EngineHost.Post(() => callback?.Invoke(result));
+            if (user.Length > 0 && !IsLoggedIn) AccessToken.CurrentAccessToken = new AccessToken { TokenString = user };
+            EngineHost.Post(() => callback(new LoginResult()));
         }
 
         public static void LogOut()
