@@ -3,7 +3,6 @@ namespace FSG.Util
 {
     public enum EnvironmentName
     {
-        Development,
         Release,
     }
 }

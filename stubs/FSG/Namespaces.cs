@@ -4,5 +4,4 @@ namespace FSG.Util.MonoBehaviourSingletons { internal static class Marker { } }
 namespace FSG.Util.Singletons { internal static class Marker { } }
 namespace FSG.Analytics { internal static class Marker { } }
 namespace FSG.MobileFramework.Analytics { internal static class Marker { } }
-namespace FSG.CF2FSG { internal static class Marker { } }
 namespace FSGUtil { internal static class Marker { } }

@@ -10,8 +10,6 @@ public class InternetReachabilityVerifier : MonoBehaviour
     {
         Offline,
         PendingVerification,
-        Error,
-        Mismatch,
         NetVerified,
     }
 
