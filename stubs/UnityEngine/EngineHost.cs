@@ -178,8 +178,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type required in new[] { r.m_Type0, r.m_Type1 })
-                    if (required != null && !required.IsAbstract && go.GetComponent(required) == null) AddComponent(go, required);
+                if (!r.m_Type0.IsAbstract && go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0);
 
             GameObject previous = GameObject.s_Adding;
             GameObject.s_Adding = go;

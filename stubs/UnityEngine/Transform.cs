@@ -45,7 +45,6 @@ namespace UnityEngine
             return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
 
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
