@@ -247,11 +247,7 @@ public class StandInServer
         });
         foreach (KeyValuePair<int, JsonObject> buffered in room.Buffer)
             c.Send(buffered.Value);
-        foreach (Client p in room.Players)
-        {
-            if (p != c)
-                p.Send(new JsonObject { ["op"] = "enter", ["player"] = PlayerNode(c) });
-        }
+        SendToOthers(c, room, new JsonObject { ["op"] = "enter", ["player"] = PlayerNode(c) });
         Console.WriteLine("{0} is actor {1} in room {2}", c.Nick, c.Actor, room.Name);
         SendRoomList();
     }
@@ -272,8 +268,7 @@ public class StandInServer
         }
         if (room.Master == c.Actor)
             room.Master = room.Players.Min(p => p.Actor);
-        foreach (Client p in room.Players)
-            p.Send(new JsonObject { ["op"] = "leave", ["actor"] = c.Actor, ["master"] = room.Master });
+        SendToOthers(c, room, new JsonObject { ["op"] = "leave", ["actor"] = c.Actor, ["master"] = room.Master });
     }
 
     void SetProperties(Client c, JsonObject m)
@@ -292,11 +287,7 @@ public class StandInServer
             else
                 target[property.Key] = property.Value.DeepClone();
         }
-        foreach (Client p in room.Players)
-        {
-            if (p != c)
-                p.Send(m);
-        }
+        SendToOthers(c, room, m);
         if (actor == 0)
             SendRoomList();
     }
@@ -309,6 +300,11 @@ public class StandInServer
         m["sender"] = c.Actor;
         if ((bool?)m["buf"] == true)
             room.Buffer.Add(new KeyValuePair<int, JsonObject>(c.Actor, m));
+        SendToOthers(c, room, m);
+    }
+
+    static void SendToOthers(Client c, Room room, JsonObject m)
+    {
         foreach (Client p in room.Players)
         {
             if (p != c)
