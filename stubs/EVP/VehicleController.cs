@@ -1,5 +1,4 @@
-// Stands in for the vehicle physics' car controller: no solver; the car's speed follows its throttle against drag,
-// and its rigidbody carries that speed forward.
+// Stands in for the vehicle physics' car controller: no solver; the speed follows the throttle against drag.
 using UnityEngine;
 
 namespace EVP

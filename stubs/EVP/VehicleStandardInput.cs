@@ -1,5 +1,4 @@
-// Stands in for the vehicle physics' keyboard input (the game's patched build with throttle limits): Up/W raises
-// the player's throttle a quarter, Down/S lowers it, read through ControlFreak2; MinThrottle/MaxThrottle bound it.
+// Stands in for the vehicle physics' keyboard input (patched with throttle limits): Up/W, Down/S step the throttle.
 using ControlFreak2;
 using UnityEngine;
 

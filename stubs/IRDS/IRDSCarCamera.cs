@@ -1,5 +1,4 @@
-// Stands in for the racing AI's race camera: sits at one of the target car's views (the children of its
-// "CameraViews", named after the views) and steps to the next on changeView; the choice is kept in PlayerPrefs.
+// Stands in for the racing AI's race camera: sits at the target car's chosen view (a child of its "CameraViews").
 using UnityEngine;
 
 public class IRDSCarCamera : MonoBehaviour

@@ -1,5 +1,4 @@
-// Stands in for the racing AI's car input: hands the car the player's throttle (carPilot) or drives it at its
-// driver's pace, drawn afresh each lap; nothing moves before canRace or after the finish.
+// Stands in for the racing AI's car input: the player's throttle (carPilot) or the driver's pace, drawn each lap.
 using UnityEngine;
 
 public class IRDSCarControllInput : MonoBehaviour

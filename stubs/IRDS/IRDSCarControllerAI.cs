@@ -1,5 +1,4 @@
-// Stands in for the racing AI's per-car controller: the car's progress round the lap, its line crossings, lap times
-// and race place (the race itself runs in IRDSStatistics).
+// Stands in for the racing AI's per-car controller: progress round the lap, line crossings, lap times, race place.
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-// Stands in for the racing AI's level-load settings: what the menus choose for the next race (the player's car, grid
-// slot) and each car's driver settings (slot 0 the player's car, then the AI cars).
+// Stands in for the racing AI's level-load settings: the next race's car and grid slot, each car's driver settings.
 using UnityEngine;
 
 public class IRDSLevelLoadVariables : MonoBehaviour

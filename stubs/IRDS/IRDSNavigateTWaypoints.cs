@@ -1,5 +1,4 @@
-// Stands in for the racing AI's waypoint follower: on a car driven from elsewhere (a network copy) it reads the
-// car's progress round the lap from where the car is.
+// Stands in for the racing AI's waypoint follower: a network copy's progress round the lap, read from where it is.
 using UnityEngine;
 
 public class IRDSNavigateTWaypoints : MonoBehaviour

@@ -1,5 +1,4 @@
-// Stands in for the racing AI's car placement: the race's cars, their grid slots, and the lap they run (a circle of
-// lapLength metres starting at the line).
+// Stands in for the racing AI's car placement: the race's cars, their grid slots and the lap (a circle from the line).
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-// Stands in for the racing AI's race statistics: once canRace is set it runs the race clock, moves every car round
-// the lap at its speed, counts line crossings in race order and ranks the cars.
+// Stands in for the racing AI's race statistics: once canRace is set, the race clock, the cars' moves and ranks.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
