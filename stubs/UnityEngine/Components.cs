@@ -85,18 +85,16 @@ namespace UnityEngine
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
     }
 
-    /// <summary>Records what it is asked to play (Played); no sound comes out.</summary>
+    /// <summary>Keeps whether it is playing; no sound comes out.</summary>
     public sealed class AudioSource : Behaviour
     {
-        public readonly List<AudioClip> Played = new List<AudioClip>();
-
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         bool m_Paused;
 
-        public void Play() { Played.Add(clip); isPlaying = true; }
+        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void PlayDelayed(float delay) { Play(); }
         public void Pause() { m_Paused = isPlaying; isPlaying = false; }
@@ -205,15 +203,9 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult { Ok }
 
-    /// <summary>Records each custom event (Recorded) instead of sending it.</summary>
+    /// <summary>Takes each custom event; nothing is sent.</summary>
     public static class Analytics
     {
-        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Recorded = new List<KeyValuePair<string, IDictionary<string, object>>>();
-
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
-        {
-            Recorded.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
-            return AnalyticsResult.Ok;
-        }
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) { return AnalyticsResult.Ok; }
     }
 }

@@ -146,7 +146,6 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
-            Analytics.Analytics.Recorded.Clear();
             PlayFab.PlayFabClientAPI.ForgetAllCredentials();
             Facebook.Unity.FB.LogOut();
             PhotonNetwork.Disconnect();
