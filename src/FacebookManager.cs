@@ -11,32 +11,25 @@ public class FacebookManager : FSGSingleton<FacebookManager>
     {
         None,
         LinkPFWithFB,
-        LoginToPFbWithFB,
     }
 
-    /// <summary>The flow in progress; it is back to None once a flow ends, except after a link error (see AppSettingsUI).</summary>
+    /// <summary>Set by AppSettingsUI after a link error; nothing here reads it.</summary>
     public FBState State { get; set; }
 
     public void LinkPFWithFB(Action onSuccess, Action<FSGErrorCode> onError)
     {
-        State = FBState.LinkPFWithFB;
-        LoginToFacebook(() => FSGSingleton<PlayFabManager>.Instance.LinkWithFacebook(false, () => {
-            State = FBState.None;
-            onSuccess();
-        }, OnFailed(onError)), onError);
+        LoginToFacebook(() => FSGSingleton<PlayFabManager>.Instance.LinkWithFacebook(false, onSuccess, onError), onError);
     }
 
     public void LoginToPFbWithFB(Action<FSGErrorCode> onError)
     {
-        State = FBState.LoginToPFbWithFB;
-        LoginToFacebook(() => FSGSingleton<PlayFabManager>.Instance.LoginWithFacebook(() => State = FBState.None, OnFailed(onError)), onError);
+        LoginToFacebook(() => FSGSingleton<PlayFabManager>.Instance.LoginWithFacebook(onError), onError);
     }
 
     /// <summary>Logs out of Facebook only; the PlayFab account stays, and the next start logs in as guest.</summary>
     public void Logout()
     {
         FB.LogOut();
-        State = FBState.None;
         FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.LoginPreference = GameConstants.LogInMode.Guest;
         FSGSingleton<PlayerPreferencesManager>.Instance.SavePlayerPrefChanges();
     }
@@ -50,16 +43,8 @@ public class FacebookManager : FSGSingleton<FacebookManager>
             }
             else
             {
-                OnFailed(onError)(FSGErrorCode.FB_LoginFailed);
+                onError(FSGErrorCode.FB_LoginFailed);
             }
         });
-    }
-
-    private Action<FSGErrorCode> OnFailed(Action<FSGErrorCode> onError)
-    {
-        return (error) => {
-            State = FBState.None;
-            onError(error);
-        };
     }
 }

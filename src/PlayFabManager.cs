@@ -44,14 +44,11 @@ public class PlayFabManager : FSGSingleton<PlayFabManager>
     }
 
     /// <summary>Logs into the account linked to the Facebook user logged in on this device.</summary>
-    public void LoginWithFacebook(Action onSuccess, Action<FSGErrorCode> onError)
+    public void LoginWithFacebook(Action<FSGErrorCode> onError)
     {
         PlayFabClientAPI.LoginWithFacebook(
             new LoginWithFacebookRequest { AccessToken = AccessToken.CurrentAccessToken?.TokenString, InfoRequestParameters = GetInfoRequest() },
-            (result) => {
-                OnLoggedIn(result, GameConstants.LogInMode.Facebook);
-                onSuccess();
-            },
+            (result) => OnLoggedIn(result, GameConstants.LogInMode.Facebook),
             (error) => onError(OnLoginFailed(error)));
     }
 
