@@ -76,11 +76,9 @@ namespace UnityEngine
         /// <summary>Makes Resources.Load(path) give this asset, e.g. a prefab that PhotonNetwork.Instantiate loads by name.</summary>
         public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
 
-        /// <summary>Turns a builder-made object into a prefab: out of the scene, no messages, not found; Instantiate gives a live copy.</summary>
+        /// <summary>Turns a root object a scene builder made into a prefab: out of the scene, no messages, not found; Instantiate gives a live copy.</summary>
         public static void MakeAsset(GameObject go)
         {
-            if (go.transform.m_Parent != null) go.transform.SetParent(null, false);
-            if (!s_Building && go.activeInHierarchy) Deactivate(go);
             s_Roots.Remove(go.transform);
             go.m_Asset = true;
         }
