@@ -575,12 +575,6 @@ namespace UnityEngine
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.m_GameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            if (source == null)
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map);
-                return (T)copy;
-            }
             s_Quiet++;
             GameObject clone;
             try
