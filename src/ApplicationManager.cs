@@ -58,8 +58,7 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
         base.Awake();
         RegisteredDrivers = JsonConvert.DeserializeObject<List<FSGDriver>>(Resources.Load<TextAsset>(DRIVER_PROFILES_RESOURCE).text);
         // The race settings chosen on the menus live on this object, which outlasts the scene loads.
-        if (IRDSLoader == null)
-            IRDSLoader = gameObject.AddComponent<IRDSLevelLoadVariables>();
+        IRDSLoader = gameObject.AddComponent<IRDSLevelLoadVariables>();
     }
 
     public bool IsDefaultName()
