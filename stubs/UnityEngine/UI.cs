@@ -14,9 +14,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         [SerializeField] int m_FontSize = 14;
@@ -25,7 +23,7 @@ namespace UnityEngine.UI
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1;
@@ -290,16 +288,11 @@ namespace UnityEngine.UI
     public class ContentSizeFitter : UIBehaviour { }
     public class LayoutElement : UIBehaviour { }
     public class Mask : UIBehaviour { }
-    public abstract class LayoutGroup : UIBehaviour { }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public abstract class BaseMeshEffect : UIBehaviour { }
+    public class VerticalLayoutGroup : UIBehaviour { }
 
-    public class Shadow : BaseMeshEffect
+    public class Outline : UIBehaviour
     {
         [SerializeField] Color m_EffectColor = new Color(0, 0, 0, 0.5f);
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
     }
-
-    public class Outline : Shadow { }
 }
