@@ -86,6 +86,7 @@ public class ApplicationManager : FSGSingleton<ApplicationManager>
         {
             int carClass = (int)CareerModeManager.Instance.PlayerCareerStatusDataInstance.SeriesId / 3;
             car = carClass == 0 ? GameConstants.CarTypes.MidgetCar : carClass == 1 ? GameConstants.CarTypes.NonWingedCar : GameConstants.CarTypes.WingedCar;
+            FSGSingleton<PlayerPreferencesManager>.Instance.SetPreferredCar(car);
         }
         IRDSLoader.selectedCar = car.ToString();
 

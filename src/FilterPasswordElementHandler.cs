@@ -38,6 +38,7 @@ public class FilterPasswordElementHandler : FilterElementHandler
     public override void Init()
     {
         base.Init();
+        ToggleInstance.isOn = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PrivateRaceFilterState;
         SetToggleState(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PrivateRaceFilterState);
     }
 

@@ -239,9 +239,9 @@ public class MultiPlayerLobbyUI : UIScreen
         List<FSGRaceRoom> filteredAvailableRooms = new List<FSGRaceRoom>();
         foreach (LobbyElementHandler element in LobbyElements)
         {
-            // Pooled rows keep their last room even while inactive, so the room is checked again
-            // for null, privacy and filters here.
-            if (element.RaceRoom != null && !element.RaceRoom.IsPrivate && !ShouldFilterRoom(element.RaceRoom))
+            // Pooled rows keep their last room even while inactive, so only shown, joinable rows
+            // count, as in RefreshJoinRandomButton, and the room is checked again for filters here.
+            if (element.isActiveAndEnabled && !element.RaceRoom.IsPrivate && element.JoinRoomButton.interactable && !ShouldFilterRoom(element.RaceRoom))
             {
                 filteredAvailableRooms.Add(element.RaceRoom);
             }

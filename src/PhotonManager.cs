@@ -271,13 +271,13 @@ public class PhotonManager : FSGPunSingleton<PhotonManager>
     void SpawnCarRPC()
     {
         PlayerPreferences prefs = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs;
+        IRDSStatistics.totalLaps = prefs.Settings.LastLapsCount;
         GameObject car = PhotonNetwork.Instantiate(prefs.Cars.LastPlayedCarType.ToString(), Vector3.zero, Quaternion.identity, 0);
         IRDSCarControllerAI controller = car.GetComponent<IRDSCarControllerAI>();
         controller.GetCarInputs().carPilot = true;
         controller.driverName = prefs.Settings.PlayerName;
         IRDSPlaceCars.instance.RegisterNewCar(controller, false);
         controller.myGridPosition = FSGSingleton<ApplicationManager>.Instance.IRDSLoader.gridPosNumber;
-        IRDSStatistics.totalLaps = prefs.Settings.LastLapsCount;
         FSGSingleton<IRDSManagerFSGAssistant>.Instance.OnCarCreated(car, true);
 
         PhotonNetwork.player.SetCustomProperties(new Hashtable { { "LR", (int)LoadingScreenUI.MultiplayerLoadingState.Spawned } });

@@ -119,6 +119,19 @@ public class CareerTests
         Assert.Equal(page.Split('\n').Where(l => l.Contains(PAGE)), OpenPage(host).Split('\n').Where(l => l.Contains(PAGE)));
     }
 
+    // J14, J17: a career race in the series' midget car, with the winged car preferred, is recorded under the midget car.
+    [Fact]
+    public void CareerRaceIsRecordedUnderItsSeriesCar()
+    {
+        HostSession host = TestGame.Start(_dir);
+        PlayerPreferencesManager.Instance.SetNumberOfLaps(1);
+        OpenPage(host);
+        Race(host);
+        PlayerStatistics.TrackCarPlayedData details = PlayerStatisticsManager.Instance.Statistics.TrackCarsPlayed.Single();
+        Assert.Equal((Tracks.CushinPushin, CarTypes.MidgetCar), (details.Track, details.Car));
+        Assert.Equal(IRDSStatistics.CurrentCar.fastestLapTime, details.BestTime);
+    }
+
     // J14: at a series' end the leader gets 100 XP and the completed-series panel (its close button after 3 s), then the
     // next series at race 1; anyone behind gets the failed-series warning and the series again from race 1.
     [Fact]

@@ -72,10 +72,10 @@ public sealed class MultiplayerTests : IDisposable
         return UnityEngine.Object.FindObjectsOfType<LoadingScreenElementHandler>();
     }
 
-    /// <summary>Alice hosts a 2-lap race, Bob joins, Alice presses Start.</summary>
-    private void PressStart(Peer bob)
+    /// <summary>Alice hosts a 2-lap race (or of the given laps), Bob joins, Alice presses Start.</summary>
+    private void PressStart(Peer bob, int laps = 2)
     {
-        PlayerPreferencesManager.Instance.SetNumberOfLaps(2);
+        PlayerPreferencesManager.Instance.SetNumberOfLaps(laps);
         CreateRace();
         bob.Join(_host, PhotonNetwork.room.Name, "Bob");
         Until(() => EngineHost.Find(ROOM + "StartRaceButton").GetComponent<Button>().interactable);
@@ -87,9 +87,9 @@ public sealed class MultiplayerTests : IDisposable
     /// Alice hosts a 2-lap race with Bob, Bob answering the loading handshake as a game does; returns the screen of the
     /// frame in which both loading rows reached Spawned, once the race screen shows.
     /// </summary>
-    private string StartRace(Peer bob)
+    private string StartRace(Peer bob, int laps = 2)
     {
-        PressStart(bob);
+        PressStart(bob, laps);
         bob.Props("\"D\":0,\"GP\":1,\"LR\":2");
         while ((int?)bob.Next(_host, "props")["props"]["LR"] != (int)LoadingScreenUI.MultiplayerLoadingState.Activated) { }
         bob.Props("\"LR\":3");
@@ -163,6 +163,43 @@ public sealed class MultiplayerTests : IDisposable
         Press(LOBBY + "JoinRandomGameButton");
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
         Assert.Equal("ElbowsUp,WingedCar,77", PhotonNetwork.room.Name);
+    }
+
+    // J23, J33: join random (the button, or the bot's call) picks only shown, joinable rows, not a hidden row that still
+    // holds a race that has started since.
+    [Fact]
+    public void JoinRandomSkipsHiddenRows()
+    {
+        using Peer bob = Bob(), carl = Bob();
+        bob.Create(_host, 77, "Bobs", "1234", 0);
+        carl.Create(_host, 78, "", "", 2);
+        EnterLobby();
+        carl.Send("{\"op\":\"props\",\"actor\":0,\"props\":{\"S\":" + (int)FSGRaceRoom.State.Ingame + "}}");
+        Wait(1.5f);
+        Assert.DoesNotContain("RACE 78", Screen());
+        UIManager.Instance.MultiPlayerLobbyUIInstance.OnJoinRandomGameButtonClicked();
+        Wait(2);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(Screens.MultiPlayerLobby, Current);
+    }
+
+    // J24: the password filter saved on is on again after a restart, and one press turns it off.
+    [Fact]
+    public void PasswordFilterKeepsItsToggleOverARestart()
+    {
+        const string FILTER = MP + "MultiPlayerFiltersUI/MainBackgroundButton/ScrollViewParent/PasswordFilter";
+        EnterLobby();
+        Press(TABS + "ShowFiltersToggle");
+        Press(FILTER);
+        Assert.Contains(FILTER + "  toggle on", Screen());
+        HostSession host = TestGame.Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), _server.GameEndPoint.ToString());
+        host.Run("press UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
+        Peer.Until(host, () => Current == Screens.MultiPlayerLobby);
+        Peer.Until(host, () => false, 3);
+        host.Run("press " + TABS + "ShowFiltersToggle");
+        Assert.Contains(FILTER + "  toggle on", host.Run("screen"));
+        host.Run("press " + FILTER);
+        Assert.False(PlayerPreferencesManager.Instance.Prefs.Settings.PrivateRaceFilterState);
     }
 
     // J24: a track filter, kept in the prefs, hides that track's races and counts them.
@@ -349,6 +386,17 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains("InGamePositionElement1/DriverNameText  text \"Bob\"", screen);
         Assert.Contains("InGamePositionElement2/DriverNameText  text \"Alice\"", screen);
         Assert.Contains("CurrentPositionText  text \"<color=#ffff00ff>2</color>/2\"", screen);
+    }
+
+    // J10 (multiplayer): the visor tear-offs come from the room's laps, one per 5 (at least 6), not the last race's.
+    [Fact]
+    public void TearOffsFollowTheRoomsLaps()
+    {
+        using Peer bob = Bob();
+        IRDSStatistics.totalLaps = 2;
+        StartRace(bob, 40);
+        Wait(4.5f);
+        Assert.Contains("VisorCountText  text \"8\"", Screen());
     }
 
     // J13: the results list finishers with best laps, then those racing; once all have finished, both voting restarts.
