@@ -203,10 +203,13 @@ public static partial class Scenes
         Transform board = Part<Transform>(leaderboards, "LeaderboardDisplayGameObject");
         leaderboards.PlayerStaticEntry = Part<LeaderboardEntryUI>(board, "PlayerStaticEntry");
         Part<Transform>(Part<Transform>(board, "LeaderboardScrollView"), "LeaderboardContent");
-        foreach (string name in new[] { "CarText", "TrackImage", "LoadingText", "NoLeaderboardText", "CloseButtonContentScreen" })
+        foreach (string name in new[] { "CarText", "TrackImage", "CloseButtonContentScreen" })
         {
             Part<Transform>(board, name);
         }
+        // The board's markers (on while it loads, and when it has no entries) are placeholder texts.
+        Part<Text>(board, "LoadingText").text = "Loading...";
+        Part<Text>(board, "NoLeaderboardText").text = "No leaderboard";
 
         AppSettingsUI appSettings = AddScreen<AppSettingsUI>(u);
         Transform support = Part<Transform>(appSettings, "CustomerSupportBackgroundScreen");
@@ -226,6 +229,10 @@ public static partial class Scenes
         {
             Part<Slider>(appSettings, name).gameObject.AddComponent<SliderValueTextChange>().TextTemplate = "{0:0}%";
         }
+
+        // The dirt on the driver's view in a race: a blank placeholder image whose alpha DirtScript sets.
+        ui.DirtOnScreenCanvas = Add<Canvas>(u, "DirtOnScreenCanvas");
+        Part<Image>(ui.DirtOnScreenCanvas, "DirtImage").sprite = new Sprite { name = "DirtSprite" };
 
         ui.CarRenderTextureInstance = Add<CarRenderTexture>(u, "CarRenderTexture");
         Transform pivot = Part<Transform>(ui.CarRenderTextureInstance, "CarPivot");

@@ -1,6 +1,7 @@
 // The host's command layer: boots the scenes and applies typed commands; tests drive it in simulated time.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -9,7 +10,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Commands: press PATH, type PATH TEXT, slide PATH VALUE, pick PATH INDEX, key KEYCODE, wait SECONDS, screen, quit.
-/// PATH is the name path from a scene root, e.g. UIManager/HomeScreenUI/StatsButton. Run returns what the command prints.
+/// PATH is the name path from a scene root, e.g. UIManager/HomeScreenUI/StatsButton (NAME#2, NAME#3 for later siblings of one
+/// name). Run returns what the command prints.
 /// </summary>
 public class HostSession
 {
@@ -141,15 +143,22 @@ public class HostSession
     }
 
     // What a pointer could not reach: an inactive or disabled control, one that is not interactable (itself or
-    // through a CanvasGroup), or one under a CanvasGroup that does not block raycasts.
+    // through a CanvasGroup), one under a CanvasGroup that does not block raycasts, or one outside the highest open
+    // screen of those that UIManager shows over the others with their own full-screen background.
     private static string Blocked(Selectable control, string path)
     {
         if (!control.IsActive() || !control.IsInteractable())
         {
             return "error: " + path + " is not active or not interactable\n";
         }
+        UIManager ui = control.GetComponentInParent<UIManager>();
+        UIScreen cover = ui == null ? null : new UIScreen[] { ui.VersionErrorUIInstance, ui.GenericWarningUIInstance, ui.LinkErrorUInstance }.FirstOrDefault(s => s.IsShowing);
         for (Transform t = control.transform; t != null; t = t.parent)
         {
+            if (cover != null && t == cover.transform)
+            {
+                cover = null;
+            }
             foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
             {
                 if (group.enabled && !group.blocksRaycasts)
@@ -158,7 +167,7 @@ public class HostSession
                 }
             }
         }
-        return null;
+        return cover == null ? null : "error: " + path + " is covered by " + cover.name + "\n";
     }
 
     /// <summary>Every active UI element and the menu's car model on screen (no CanvasGroup above it at alpha 0, not on a page of the scrollable
@@ -168,7 +177,7 @@ public class HostSession
         StringBuilder text = new StringBuilder();
         foreach (GameObject root in EngineHost.Roots)
         {
-            Describe(root.transform, root.name, text);
+            Describe(root.transform, EngineHost.PathName(root.transform), text);
         }
         return text.Length == 0 ? "(nothing on screen)\n" : text.ToString();
     }
@@ -202,7 +211,7 @@ public class HostSession
         for (int i = 0; i < t.childCount; i++)
         {
             Transform child = t.GetChild(i);
-            Describe(child, path + "/" + child.name, text);
+            Describe(child, path + "/" + EngineHost.PathName(child), text);
         }
     }
 
@@ -218,7 +227,8 @@ public class HostSession
         {
             case Text x: return "text \"" + x.text.Replace("\n", "\\n") + "\"";
             case MeshRenderer _ when c.GetComponentInParent<CarRenderTexture>() != null: return "car model";
-            case Image x: return "image" + (x.sprite != null ? " " + x.sprite.name : "") + (x.fillAmount < 1 ? " fill " + x.fillAmount.ToString("0.##", inv) : "");
+            case Image x: return "image" + (x.sprite != null ? " " + x.sprite.name : "") + (x.fillAmount < 1 ? " fill " + x.fillAmount.ToString("0.##", inv) : "")
+                + (x.color.a < 1 ? " alpha " + x.color.a.ToString("0.##", inv) : "");
             case Button _: return "button" + off;
             case Toggle x: return "toggle " + (x.isOn ? "on" : "off") + off;
             case Slider x: return string.Format(inv, "slider {0} [{1}..{2}]{3}", x.value, x.minValue, x.maxValue, off);

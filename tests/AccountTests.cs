@@ -46,15 +46,15 @@ public class AccountTests
         return host.Run("screen");
     }
 
-    // Hot laps (no AI) on Cushin Pushin in the winged car, at a throttle of presses/4; back on Home.
-    private static void HotLaps(HostSession host, int presses)
+    // Hot laps (no AI) on Cushin Pushin (or the given track) in the winged car, at a throttle of presses/4; back on Home.
+    private static void HotLaps(HostSession host, int presses, string track = "CushinPushin")
     {
         host.Run("press " + TABS + "SinglePlayerToggle");
         host.Run("press " + HOT_LAPS + "RaceSettingsSelectionButton");
         host.Run("slide UIManager/RaceOptionsUI/MainBackgroundButton/SlidersLayoutElement/AIQuantitySlider 0");
         host.Run("press UIManager/RaceOptionsUI/MainBackgroundButton/ApplyButton");
         host.Run("press " + HOT_LAPS + "TrackSelectionButton");
-        host.Run("press UIManager/TrackSelectionUI/MainBackgroundButton/TrackSelectionToggleGroup/CushinPushinToggle");
+        host.Run("press UIManager/TrackSelectionUI/MainBackgroundButton/TrackSelectionToggleGroup/" + track + "Toggle");
         host.Run("press UIManager/TrackSelectionUI/MainBackgroundButton/ApplyButton");
         host.Run("press " + HOT_LAPS + "StartRaceButton");
         host.Wait(8);
@@ -138,6 +138,31 @@ public class AccountTests
         Assert.True(string.CompareOrdinal(rows.Groups[1].Value, rows.Groups[2].Value) < 0, screen);
     }
 
+    // J18: the track buttons past the first open their own boards (by their #N paths): Dirt Trackin Motorplex with the
+    // lap posted there, Elbows Up with none, which says so.
+    [Fact]
+    public void LaterTrackButtonsOpenTheirBoards()
+    {
+        const string BUTTONS = "UIManager/LeaderboardsUI/MainBackgroundButton/TrackSelectionGameObject/ScrollViewContent/LeaderboardTrackSelectionButton(Clone)";
+        HostSession host = Player("A");
+        Rename(host, "Speedy Ann");
+        HotLaps(host, 4, "DTM");
+        host.Run("press " + HOME + "LeaderboardsButton");
+        Assert.Equal("", host.Run("press " + BUTTONS + "#2"));
+        host.Wait(0.1f);
+        string screen = host.Run("screen");
+        Assert.Contains(BOARD + "TrackImage  image DTM", screen);
+        Assert.Matches(BOARD + "LeaderboardScrollView/.*NameText  text \"Speedy Ann\"", screen);
+        Assert.DoesNotContain("NoLeaderboardText", screen);
+        host.Run("press " + BOARD + "CloseButtonContentScreen");
+        Assert.Equal("", host.Run("press " + BUTTONS + "#3"));
+        host.Wait(0.1f);
+        screen = host.Run("screen");
+        Assert.Contains(BOARD + "TrackImage  image ElbowsUp", screen);
+        Assert.Contains(BOARD + "NoLeaderboardText  text", screen);
+        Assert.DoesNotContain(BOARD + "LeaderboardScrollView/", screen);
+    }
+
     // J21: B linking the Facebook user that A linked gets the link error; the old account or a force link resolves it.
     [Fact]
     public void FacebookLinkErrorThenOldAccountOrForceLink()
@@ -218,6 +243,10 @@ public class AccountTests
         EditStore(store => store["TitleData"][key] = "9.0.0");
         host = Player("A", UIManager.UIScreen.VersionError);
         Assert.Contains("UIManager/VersionErrorUI/MainBackgroundButton/DownloadButton  button", host.Run("screen"));
+        // It covers the menu: neither the bars nor a page take a press.
+        Assert.StartsWith("error: ", host.Run("press " + TABS + "SinglePlayerToggle"));
+        Assert.StartsWith("error: ", host.Run("press " + HOT_LAPS + "StartRaceButton"));
+        Assert.Equal(UIManager.UIScreen.VersionError, UIManager.Instance.CurrentUIScreen);
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);

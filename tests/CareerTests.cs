@@ -116,7 +116,9 @@ public class CareerTests
         Assert.Contains(PAGE + "NextCareerRaceButton  button\n", page);
 
         host = TestGame.Start(_dir);
-        Assert.Equal(page.Split('\n').Where(l => l.Contains(PAGE)), OpenPage(host).Split('\n').Where(l => l.Contains(PAGE)));
+        // The same page, but for the alpha of the current race's pulsing glow.
+        Func<string, IEnumerable<string>> lines = screen => screen.Split('\n').Where(l => l.Contains(PAGE)).Select(l => Regex.Replace(l, " alpha [\\d.]+$", ""));
+        Assert.Equal(lines(page), lines(OpenPage(host)));
     }
 
     // J14, J17: a career race in the series' midget car, with the winged car preferred, is recorded under the midget car.

@@ -14,9 +14,11 @@ public sealed class MultiplayerTests : IDisposable
     private const string TABS = MP + "MultiPlayerBottomBarUI/MainBackgroundButton/Tabs/";
     private const string LOBBY = MP + "MultiPlayerLobbyUI/MainBackgroundButton/";
     private const string ROW = LOBBY + "LobbyContentParent/LobbyElementHandler(Clone)/";
+    private const string ROW2 = LOBBY + "LobbyContentParent/LobbyElementHandler(Clone)#2/";
     private const string CREATE = MP + "MultiPlayerCreateRaceUI/MainBackgroundButton/";
     private const string ROOM = "UIManager/MultiPlayerWaitingRoomUI/MainBackgroundButton/";
     private const string ROOM_ROW = ROOM + "ScrollViewContentParent/WaitingRoomElementHandler(Clone)/";
+    private const string ROOM_ROW2 = ROOM + "ScrollViewContentParent/WaitingRoomElementHandler(Clone)#2/";
     private const string WARNING = "UIManager/GenericWarningUI/MainBackgroundButton/";
     private readonly StandInServer _server = new StandInServer();
     private readonly HostSession _host;
@@ -156,9 +158,9 @@ public sealed class MultiplayerTests : IDisposable
             + ROW + "TrackImage  image ElbowsUp", screen);
         Assert.Contains(ROW + "NumberOfPlayersText  text \"<color=#A6F007FF>1 / 15</color> PLAYERS\"\n"
             + ROW + "LapCounterText  text \"<color=#A6F007FF>10</color> LAPS\"\n" + ROW + "JoinRoomButton  button\n", screen);
-        Assert.Contains(ROW + "ServerNameText  text \"78 : Full\"\n" + ROW + "PadlockImage  image", screen);
-        Assert.Contains(ROW + "NumberOfPlayersText  text \"RACE FULL\"\n" + ROW + "LapCounterText  text \"<color=#A6F007FF>10</color> LAPS\"\n"
-            + ROW + "JoinRoomButton  button (not interactable)", screen);
+        Assert.Contains(ROW2 + "ServerNameText  text \"78 : Full\"\n" + ROW2 + "PadlockImage  image", screen);
+        Assert.Contains(ROW2 + "NumberOfPlayersText  text \"RACE FULL\"\n" + ROW2 + "LapCounterText  text \"<color=#A6F007FF>10</color> LAPS\"\n"
+            + ROW2 + "JoinRoomButton  button (not interactable)", screen);
 
         Press(LOBBY + "JoinRandomGameButton");
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
@@ -181,6 +183,20 @@ public sealed class MultiplayerTests : IDisposable
         Wait(2);
         Assert.False(PhotonNetwork.inRoom);
         Assert.Equal(Screens.MultiPlayerLobby, Current);
+    }
+
+    // J23: the second listed race's row joins the second race (by its #2 path).
+    [Fact]
+    public void SecondRowJoinsTheSecondRace()
+    {
+        using Peer bob = Bob(), carl = Bob();
+        bob.Create(_host, 77, "", "", 2);
+        carl.Create(_host, 78, "", "", 0);
+        EnterLobby();
+        Assert.Contains(ROW2 + "ServerNameText  text \"<color=#A6F007FF>RACE 78</color>\"", Screen());
+        Press(ROW2 + "JoinRoomButton");
+        Until(() => Current == Screens.MultiPlayerWaitingRoom);
+        Assert.Equal("CushinPushin,WingedCar,78", PhotonNetwork.room.Name);
     }
 
     // J24: the password filter saved on is on again after a restart, and one press turns it off.
@@ -296,7 +312,7 @@ public sealed class MultiplayerTests : IDisposable
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
         string screen = Screen();
         Assert.Contains(ROOM_ROW + "NameText  text \"Alice\"", screen);
-        Assert.Contains(ROOM_ROW + "HostText  text \"HOST\"\n" + ROOM_ROW + "NameText  text \"Bob\"", screen);
+        Assert.Contains(ROOM_ROW2 + "HostText  text \"HOST\"\n" + ROOM_ROW2 + "NameText  text \"Bob\"", screen);
     }
 
     // J28: the room lists its players, the host and who is ready; the host starts once two are in; the race begins for all.
@@ -314,8 +330,8 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains(ROOM + "StartRaceButton  button\n", screen);
         Assert.Contains(ROOM + "NumberOfPlayersText  text \"<color=#A6F007FF>2 / 15</color> PLAYERS\"", screen);
         Assert.Contains(ROOM_ROW + "HostText  text \"HOST\"\n" + ROOM_ROW + "NameText  text \"Alice\"\n", screen);
-        Assert.Contains(ROOM_ROW + "NameText  text \"Bob\"\n" + ROOM_ROW + "ReadyCheckText  text \"\"\n"
-            + ROOM_ROW + "ReadyCheckButton  button (not interactable)\n" + ROOM_ROW + "ReadyStateCheckMarkImage  image", screen);
+        Assert.Contains(ROOM_ROW2 + "NameText  text \"Bob\"\n" + ROOM_ROW2 + "ReadyCheckText  text \"\"\n"
+            + ROOM_ROW2 + "ReadyCheckButton  button (not interactable)\n" + ROOM_ROW2 + "ReadyStateCheckMarkImage  image", screen);
 
         Press(ROOM + "StartRaceButton");
         Assert.Equal(Screens.LoadingScreen, Current);
@@ -363,13 +379,13 @@ public sealed class MultiplayerTests : IDisposable
     [Fact]
     public void LoadingHandshakeSpawnsBothCarsAndStarts()
     {
-        const string ROWS = "UIManager/LoadingScreenUI/MainBackgroundButton/MultiplayerScrollRect/MultiplayerScrollViewContentParent/LoadingScreenElementHandler(Clone)/";
+        const string ROWS = "UIManager/LoadingScreenUI/MainBackgroundButton/MultiplayerScrollRect/MultiplayerScrollViewContentParent/LoadingScreenElementHandler(Clone)";
         using Peer bob = Bob();
         string spawned = StartRace(bob);
-        foreach (string name in new[] { "Alice", "Bob" })
+        foreach ((string row, string name) in new[] { (ROWS + "/", "Alice"), (ROWS + "#2/", "Bob") })
         {
-            Assert.Contains(ROWS + "NameText  text \"" + name + "\"\n" + ROWS + "StatusImage1  image LoadingSpriteBlack\n"
-                + ROWS + "StatusImage2  image LoadingSpriteBlack\n" + ROWS + "StatusImage3  image LoadingSpriteGreen", spawned);
+            Assert.Contains(row + "NameText  text \"" + name + "\"\n" + row + "StatusImage1  image LoadingSpriteBlack\n"
+                + row + "StatusImage2  image LoadingSpriteBlack\n" + row + "StatusImage3  image LoadingSpriteGreen", spawned);
         }
 
         // Bob's game sends his car 50 m round the lap: his copy goes there and leads.

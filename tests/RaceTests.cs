@@ -168,6 +168,25 @@ public class RaceTests
         Assert.Equal(GameConstants.EMPTY_SCENE, SceneManager.GetActiveScene().name);
     }
 
+    // J10: the dirt on the driver's view builds as the car runs, and a tear-off (Space) wipes it.
+    [Fact]
+    public void DirtBuildsAndATearOffWipesIt()
+    {
+        const string DIRT = "UIManager/DirtOnScreenCanvas/DirtImage  image DirtSprite";
+        HostSession host = Race(0, 4);
+        host.Wait(1);
+        float[] dirt = new float[2];
+        for (int i = 0; i < dirt.Length; i++)
+        {
+            host.Wait(2);
+            dirt[i] = float.Parse(Regex.Match(host.Run("screen"), DIRT + " alpha ([\\d.]+)\n").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+        Assert.InRange(dirt[0], 0.01f, dirt[1] - 0.01f);
+        host.Run("key Space");
+        host.Wait(0.1f);
+        Assert.Contains(DIRT + " alpha 0\n", host.Run("screen"));
+    }
+
     // J11: hot laps list the laps fastest first and the personal best; Restart runs them again.
     [Fact]
     public void HotLapsListLapsFastestFirstWithPersonalBest()

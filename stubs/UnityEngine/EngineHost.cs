@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -49,28 +50,31 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A GameObject by its name path from a root, e.g. "UIManager/HomeScreenUI/StatsButton"; null when none.</summary>
+        /// <summary>A GameObject by its name path from a root, e.g. "UIManager/HomeScreenUI/StatsButton"; of siblings that
+        /// share a name, NAME is the first and NAME#2, NAME#3, ... the later ones; null when none.</summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split('/');
-            foreach (GameObject root in Roots)
+            List<Transform> level = new List<Transform>();
+            foreach (GameObject root in Roots) level.Add(root.m_Transform);
+            Transform found = null;
+            foreach (string part in path.Split('/'))
             {
-                Transform found = FindPath(root.transform, parts, 0);
-                if (found != null) return found.m_GameObject;
+                int mark = part.LastIndexOf('#');
+                int nth = mark > 0 && int.TryParse(part.Substring(mark + 1), out int n) && n >= 2 ? n : 1;
+                string name = nth > 1 ? part.Substring(0, mark) : part;
+                found = level.FindAll(t => t.name == name).ElementAtOrDefault(nth - 1);
+                if (found == null) return null;
+                level = found.m_Children;
             }
-            return null;
+            return found?.m_GameObject;
         }
 
-        static Transform FindPath(Transform t, string[] parts, int i)
+        /// <summary>The object's part of a path as Find reads it: its name, with #N when it is the Nth sibling of that name.</summary>
+        public static string PathName(Transform t)
         {
-            if (t.name != parts[i]) return null;
-            if (i == parts.Length - 1) return t;
-            foreach (Transform child in t.m_Children)
-            {
-                Transform found = FindPath(child, parts, i + 1);
-                if (found != null) return found;
-            }
-            return null;
+            IEnumerable<Transform> siblings = t.m_Parent != null ? t.m_Parent.m_Children : Roots.Select(r => r.m_Transform);
+            int nth = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name) + 1;
+            return nth > 1 ? t.name + "#" + nth : t.name;
         }
 
         /// <summary>Makes Resources.Load(path) give this asset, e.g. a prefab that PhotonNetwork.Instantiate loads by name.</summary>
