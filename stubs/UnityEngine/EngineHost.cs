@@ -54,8 +54,7 @@ namespace UnityEngine
         /// share a name, NAME is the first and NAME#2, NAME#3, ... the later ones; null when none.</summary>
         public static GameObject Find(string path)
         {
-            List<Transform> level = new List<Transform>();
-            foreach (GameObject root in Roots) level.Add(root.m_Transform);
+            List<Transform> level = Roots.Select(r => r.m_Transform).ToList();
             Transform found = null;
             foreach (string part in path.Split('/'))
             {
@@ -66,7 +65,7 @@ namespace UnityEngine
                 if (found == null) return null;
                 level = found.m_Children;
             }
-            return found?.m_GameObject;
+            return found.m_GameObject;
         }
 
         /// <summary>The object's part of a path as Find reads it: its name, with #N when it is the Nth sibling of that name.</summary>
