@@ -25,8 +25,13 @@ public class AnimationToggleHelper : MonoBehaviour
             _animator.SetBool(IS_OPEN_BOOL_HASH_ID, true);
         }
 
-        // The listener is added on every enable and never removed here.
+        // The listener is added on every enable and removed on disable.
         _toggle.onValueChanged.AddListener(OnValueChanged);
+    }
+
+    private void OnDisable()
+    {
+        _toggle.onValueChanged.RemoveListener(OnValueChanged);
     }
 
     private void OnValueChanged(bool state)

@@ -340,10 +340,8 @@ public class AppSettingsUI : UIScreen
 
         CustomerSupportSubmitButton.interactable = false;
         CustomerSupportQuitButton.interactable = false;
-        // The 1.5 second wait happens before any field is read, so text typed during it is still
-        // included in the request.
-        yield return Timing.WaitForSeconds(1.5f);
-        
+        // The fields are read as Submit is pressed, before the 1.5 second wait, so closing the form
+        // during the wait (which clears it) does not change the report.
         string deviceName = FSGSingleton<ApplicationManager>.Instance.DeviceName;
         // An empty field is sent as "None" so the support body never has a blank line where the
         // email should be; whitespace-only input is not caught by IsNullOrEmpty and is sent
@@ -360,6 +358,8 @@ public class AppSettingsUI : UIScreen
             body = string.Format("Contact Email:{0}{1}{0}{0}Comment:{0}'{2}'", System.Environment.NewLine,email, comments),
             subject = string.Format("[DT-SC Logs - v{0}] - '{1}' '{2} - {3}'", Application.version, deviceName, CustomerSupportReasonDropdown.options[CustomerSupportReasonDropdown.value].text, CustomerSupportFeatureDropdown.options[CustomerSupportFeatureDropdown.value].text)
         };
+
+        yield return Timing.WaitForSeconds(1.5f);
 
         FSGDebugManager.Instance.SendLogs(request,
             (response) =>

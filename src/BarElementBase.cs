@@ -39,7 +39,8 @@ public class BarElementBase : MonoBehaviour
     private void OnEnable()
     {
         // Paired with the removal in OnDisable so a disabled tab never reacts and re-enabling
-        // never adds the listener twice.
+        // never adds the listener twice; a change made while disabled is taken as it stands.
+        _isOn = ToggleButton.isOn;
         ToggleButton.onValueChanged.AddListener(OnToggleValueChanged);
     }
 

@@ -47,7 +47,8 @@ public class BotController : MonoBehaviour
         }
         ChangeName();
 
-        // Only a result of exactly "Success" in OnNameChanged ends this wait.
+        // Only a result of exactly "Success" in OnNameChanged ends this wait; a failure tries
+        // another name.
         while (!_isNameChanged)
         {
             yield return new WaitForSeconds(10f);
@@ -189,6 +190,7 @@ public class BotController : MonoBehaviour
         else
         {
             FSGDebug.LogErrorFormat("failed changing name. Reason: {0}", nameChangeResult);            
+            ChangeName();
         }
     }
 

@@ -267,9 +267,9 @@ public class CarSelectionUI : UIScreen, InputManager.IInputHandler
         GameConstants.Driver[] driverList;
         GetCurrentDriverInfo(out currentDriverIndex, out driverList);
 
-        // Wraps from the first driver to the last. An index of -1 for a skin not in the list
-        // reaches the else branch and throws when indexing.
-        if (currentDriverIndex == 0)
+        // Wraps from the first driver to the last. If the current skin is not in the list, the
+        // index is -1 and this gives the last.
+        if (currentDriverIndex <= 0)
         {
             targetSkinIndex = driverList.Length - 1;
         }

@@ -85,10 +85,10 @@ public class CarSmoothing : MonoBehaviour {
     float wheelFrontRightX = SerializationHelpers.BytesToFloat(data, ref offset);
     float wheelFrontY = SerializationHelpers.BytesToFloat(data, ref offset);
 
-    // A steer angle above 100 degrees in magnitude is shifted back by 180 degrees to correct the
-    // wrapped local Euler value.
+    // A steer angle above 100 degrees in magnitude is shifted back to correct the local Euler
+    // value: by 360 degrees where it wrapped below zero, else by 180 degrees.
     if (Mathf.Abs(wheelFrontY) > 100.0f) {
-      wheelFrontY -= 180.0f;
+      wheelFrontY -= wheelFrontY > 270.0f ? 360.0f : 180.0f;
     }
 
     float wheelRearLeftX = SerializationHelpers.BytesToFloat(data, ref offset);

@@ -424,7 +424,10 @@ public class EndOfGameUI : UIScreen
                 MultiPlayerEndOfRaceBgGo.SetActive(true);
                 SinglePlayerEndOfRaceBgGo.SetActive(false);
                 // Multiplayer restart stays off until every player has finished; see
-                // StartRestartTimerAndAllowVoteIfAllPlayersFinishedRace.
+                // StartRestartTimerAndAllowVoteIfAllPlayersFinishedRace. The button and the best
+                // lap show at once, also when an earlier reveal was cut short.
+                RestartGameButton.gameObject.SetActive(true);
+                RHSBestLapTimeEverText.gameObject.SetActive(true);
                 SetRestartButtonState(false, "VOTE RESTART");
                 PhotonManager.Instance.SendEndOfGameMessageRPC();
                 break;
@@ -496,9 +499,8 @@ public class EndOfGameUI : UIScreen
         {
             if (playerUIPosition == racePosition)
             {
-                // The lap time is that of the driver at this row, not of the player, when the
-                // player was clamped.
-                SinglePlayerResultElements[racePosition].SetValues(PlayerRaceResultBg, playerFinishPosition + 1, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, allDrivers[racePosition].fastestLapTime);
+                // The lap time is the player's own, also when the player was clamped.
+                SinglePlayerResultElements[racePosition].SetValues(PlayerRaceResultBg, playerFinishPosition + 1, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, allDrivers[playerFinishPosition].fastestLapTime);
             }
             else
             {

@@ -74,8 +74,8 @@ public class FilterTrackElementHandler : FilterElementHandler
             }
         }
 
-        // When no preference entry matches this track, _trackFilter stays null and
-        // RefreshVisualsAndSave will throw on its first line.
+        // When no preference entry matches this track, _trackFilter stays null and its toggle
+        // state is not kept.
         if (_trackFilter == null)
         {
             FSGDebug.LogWarningFormat("Track filter filter {0} - {1} data will not be saved", name, Track);
@@ -88,9 +88,10 @@ public class FilterTrackElementHandler : FilterElementHandler
 
     private void RefreshVisualsAndSave(bool state)
     {
-        // Requires Init to have found a matching entry first; this writes into the shared
-        // preferences object before saving.
-        _trackFilter.State = state;
+        // Writes into the shared preferences object before saving, when Init found a matching
+        // entry.
+        if (_trackFilter != null)
+            _trackFilter.State = state;
         TrackText.text = Track.Description();
 
         // Same inverted mapping as the password filter: a true state shows the OffState sprite.

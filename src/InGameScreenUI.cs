@@ -9,7 +9,8 @@ using FSG.Util.Helpers;
 
 /// <summary>
 /// HUD for an active race. Update only runs while IsShowing; Show(true) resets the visor, lap,
-/// position and tracker visuals, and Show(false) stops any running best-lap animation.
+/// position and tracker visuals and the session's best lap, and Show(false) stops any running
+/// best-lap animation.
 /// </summary>
 public class InGameScreenUI : UIScreen
 {
@@ -217,6 +218,7 @@ public class InGameScreenUI : UIScreen
             SetInitPositionVisuals();
             TrackerManagerInstance.Init();
             VisorCountText.text = string.Empty;
+            _playerFastestLapTimeThisSession = 0f;
             PositionVisualsRequireRefresh = true;
             // Starting the timer at the interval makes the first Update after showing refresh the
             // standings at once instead of 0.2s later.

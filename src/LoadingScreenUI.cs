@@ -170,8 +170,7 @@ public class LoadingScreenUI : UIScreen
 		if(_handleOnActivateScene)
 		{
 			_handleOnActivateScene = false;
-			// Unlike the other writes, this one stores the enum value itself rather than its int.
-			Hashtable ht = new Hashtable() {{"LR", MultiplayerLoadingState.Activated}};
+			Hashtable ht = new Hashtable() {{"LR", (int)MultiplayerLoadingState.Activated}};
 			PhotonNetwork.player.SetCustomProperties(ht);
 		}
 	}

@@ -21,12 +21,17 @@ public class MultiPlayerBarElement : BarElementBase
     protected override void Start()
     {        
         base.Start();
-        // Handlers are added in Start and never removed here, so each Start adds one more
-        // subscription.
+        // Handlers are added in Start and removed in OnDestroy.
         PhotonManager.OnJoinedRoomEvent += OnPlayerJoinedRoom;
         PhotonManager.OnJoinedLobbyEvent += OnPlayerJoinedLobby;
         // Run once at start so tabs are correct before any join event arrives.
         RefreshState();
+    }
+
+    private void OnDestroy()
+    {
+        PhotonManager.OnJoinedRoomEvent -= OnPlayerJoinedRoom;
+        PhotonManager.OnJoinedLobbyEvent -= OnPlayerJoinedLobby;
     }
 
     protected override void SetDefaultState()

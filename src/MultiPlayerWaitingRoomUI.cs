@@ -178,7 +178,7 @@ public class MultiPlayerWaitingRoomUI : UIScreen
         ExitGames.Client.Photon.Hashtable changePublicPrivateStateProps =
                         new ExitGames.Client.Photon.Hashtable()
                         {
-                            {"S",FSGRaceRoom.State.Ingame}
+                            {"S",(int)FSGRaceRoom.State.Ingame}
                         };
         // The room state is set to in game before the start call is sent, so the lobby stops
         // listing this room as waiting.

@@ -129,7 +129,7 @@ public class NameEntryUI : UIScreen
             return;
         }
 
-        bool tooLong = _currentPlayerName.Length >= MAX_PLAYER_NAME_LENGTH;
+        bool tooLong = _currentPlayerName.Length > MAX_PLAYER_NAME_LENGTH;
         if (tooLong)
         {
             PlayerNameFeedbackText.text = "Name is too long";

@@ -670,9 +670,7 @@ public class UIManager : FSGSingleton<UIManager>
 	        }
 	        default:
 	        {
-	            // The warning logs the last played track's time of day, not the argument passed
-	            // in.
-	            FSGDebug.LogWarningFormat("No day time sprite for {0}", FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.LastPlayedTrackDayNight);
+	            FSGDebug.LogWarningFormat("No day time sprite for {0}", dayTime);
 	            return DayTimeSprite;
 	        }
         }

@@ -58,19 +58,21 @@ public class WaitingRoomElementHandler : MonoBehaviour
     {
         _isPlayer = photonPlayer == PhotonNetwork.player;
 
+        // A player who has not set the ready state yet is not ready.
+        ReadyCheckState = false;
         if (photonPlayer.CustomProperties.ContainsKey("RC"))
         {
             // get the player state and display it
             ReadyCheckState = (bool)photonPlayer.CustomProperties["RC"];
-            if (ReadyCheckState && !ReadyStateCheckMarkImage.enabled)
-            {
-                FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.multiplayerBell01);
-            }
-
-            ReadyCheckButton.interactable = _isPlayer && ReadyCheckState == false;
-            NameText.text = photonPlayer.NickName;
-            NameText.color = _isPlayer ? PlayerColor : DefaultColor;
         }
+        if (ReadyCheckState && !ReadyStateCheckMarkImage.enabled)
+        {
+            FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.multiplayerBell01);
+        }
+
+        ReadyCheckButton.interactable = _isPlayer && ReadyCheckState == false;
+        NameText.text = photonPlayer.NickName;
+        NameText.color = _isPlayer ? PlayerColor : DefaultColor;
 
         // Display name and press when ready if local player
         SetReadyCheckText();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,11 +27,19 @@ public class BotTests
                 Peer.Until(host, done, seconds);
                 Assert.True(done());
             }
+            // Every name but the first is another player's: the bot tries names until one is free.
+            string[] names = Resources.Load<TextAsset>("BotNames").text.Split('\n');
+            string store = Environment.GetEnvironmentVariable("GAME_SERVICES_STORE");
+            JsonObject data = JsonNode.Parse(File.ReadAllText(store)).AsObject();
+            foreach (string taken in names.Skip(1))
+            {
+                data["Accounts"][taken] = new JsonObject { ["DisplayName"] = taken };
+            }
+            File.WriteAllText(store, data.ToJsonString());
             using Peer bob = new Peer(server.GameEndPoint);
             bob.Create(host, 7, "", "", 0);
-            string[] names = Resources.Load<TextAsset>("BotNames").text.Split('\n');
             JsonNode bot = bob.Next(host, "enter")["player"];
-            Assert.Contains((string)bot["nick"], names);
+            Assert.Equal(names[0], (string)bot["nick"]);
             Until(() => Equals(PhotonNetwork.player.CustomProperties["RC"], true));
 
             bob.Send("{\"op\":\"rpc\",\"view\":1,\"method\":\"StartRaceRPC\",\"args\":{\"O\":[{\"I\":[" + bot["actor"] + "," + bob.Actor + "]}]}}");

@@ -10,6 +10,7 @@ using Screens = UIManager.UIScreen;
 /// <summary>Alice is the game under test; Bob (and Carl) are peers the test drives through the in-process server.</summary>
 public sealed class MultiplayerTests : IDisposable
 {
+    private const string HOT_LAPS = "UIManager/ScrollableMainMenu/MainBackgroundButton/HotLapsUI/";
     private const string MP = "UIManager/ScrollableMainMenu/MainBackgroundButton/MultiplayerUI/";
     private const string TABS = MP + "MultiPlayerBottomBarUI/MainBackgroundButton/Tabs/";
     private const string LOBBY = MP + "MultiPlayerLobbyUI/MainBackgroundButton/";
@@ -41,9 +42,9 @@ public sealed class MultiplayerTests : IDisposable
 
     private void Press(string path) { Assert.Equal("", _host.Run("press " + path)); }
 
-    private void Until(Func<bool> done)
+    private void Until(Func<bool> done, float seconds = 60)
     {
-        Peer.Until(_host, done);
+        Peer.Until(_host, done, seconds);
         Assert.True(done());
     }
 
@@ -105,8 +106,8 @@ public sealed class MultiplayerTests : IDisposable
         return spawned;
     }
 
-    /// <summary>Full throttle (four presses, a frame apart) after the countdown, up to the results.</summary>
-    private void DriveToTheEnd()
+    /// <summary>Full throttle (four presses, a frame apart) after the countdown, up to the results (and the given seconds).</summary>
+    private void DriveToTheEnd(float results = 3.5f)
     {
         Wait(4.5f);
         for (int i = 0; i < 4; i++)
@@ -114,8 +115,19 @@ public sealed class MultiplayerTests : IDisposable
             _host.Run("key UpArrow");
             Wait(0.1f);
         }
-        Until(() => Current == Screens.EndOfGame);
-        Wait(3.5f);
+        Until(() => Current == Screens.EndOfGame, 120);
+        Wait(results);
+    }
+
+    /// <summary>The game restarted on Alice's data folder, on the multiplayer page's filters.</summary>
+    private HostSession RestartOnFilters()
+    {
+        HostSession host = TestGame.Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), _server.GameEndPoint.ToString());
+        host.Run("press UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
+        Peer.Until(host, () => Current == Screens.MultiPlayerLobby);
+        Peer.Until(host, () => false, 3);
+        host.Run("press " + TABS + "ShowFiltersToggle");
+        return host;
     }
 
     // J22: the page connects; Create and Filters open only inside the lobby; leaving a room goes by please-wait to the lobby.
@@ -208,11 +220,7 @@ public sealed class MultiplayerTests : IDisposable
         Press(TABS + "ShowFiltersToggle");
         Press(FILTER);
         Assert.Contains(FILTER + "  toggle on", Screen());
-        HostSession host = TestGame.Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), _server.GameEndPoint.ToString());
-        host.Run("press UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
-        Peer.Until(host, () => Current == Screens.MultiPlayerLobby);
-        Peer.Until(host, () => false, 3);
-        host.Run("press " + TABS + "ShowFiltersToggle");
+        HostSession host = RestartOnFilters();
         Assert.Contains(FILTER + "  toggle on", host.Run("screen"));
         host.Run("press " + FILTER);
         Assert.False(PlayerPreferencesManager.Instance.Prefs.Settings.PrivateRaceFilterState);
@@ -236,8 +244,15 @@ public sealed class MultiplayerTests : IDisposable
         string screen = Screen();
         Assert.Contains(LOBBY + "FilteredRacesText  text \"1 FILTERED RACE\"", screen);
         Assert.DoesNotContain(ROW, screen);
-        string prefs = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "playerprefs.json"));
+        string path = Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "playerprefs.json");
+        string prefs = File.ReadAllText(path);
         Assert.Contains("{\\\"Track\\\":0,\\\"State\\\":true}", prefs);
+
+        // Prefs without that track's filter: its toggle still turns on, the filter is not kept.
+        File.WriteAllText(path, prefs.Replace("{\\\"Track\\\":0,\\\"State\\\":true},", ""));
+        HostSession host = RestartOnFilters();
+        host.Run("press " + filter);
+        Assert.Contains(filter + "/OnOffToggleImage  image OffState", host.Run("screen"));
     }
 
     // J25: a race of the chosen track, car, time and laps; please-wait, then its waiting room.
@@ -421,6 +436,16 @@ public sealed class MultiplayerTests : IDisposable
     {
         const string RESULTS = "UIManager/EndOfGameUI/MainBackgroundButton/";
         const string ROWS = RESULTS + "MainBg/MultiPlayerEndOfRaceBgGo/Results/MultiPlayerResultElement";
+        // A hot-laps race whose results are closed before their Restart comes in (at 3.25 s).
+        Press("UIManager/BottomBarUI/MainBackgroundButton/Tabs/SinglePlayerToggle");
+        Press(HOT_LAPS + "RaceSettingsSelectionButton");
+        _host.Run("slide UIManager/RaceOptionsUI/MainBackgroundButton/SlidersLayoutElement/AIQuantitySlider 0");
+        Press("UIManager/RaceOptionsUI/MainBackgroundButton/ApplyButton");
+        Press(HOT_LAPS + "StartRaceButton");
+        Until(() => Current == Screens.InGame);
+        DriveToTheEnd(3.1f);
+        Press(RESULTS + "CloseGameButton");
+
         using Peer bob = Bob();
         StartRace(bob);
         DriveToTheEnd();

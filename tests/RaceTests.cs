@@ -206,6 +206,15 @@ public class RaceTests
         Assert.Equal(UIManager.UIScreen.LoadingScreen, UIManager.Instance.CurrentUIScreen);
         host.Wait(10);
         Assert.True(IRDSStatistics.canRace);
+
+        // At half throttle the second lap beats the first of this race, not the last race's best.
+        Throttle(host, 2);
+        for (int i = 0; i < 1000 && !screen.Contains("CurrentLapText  text \"<color=#ffff00ff>3</color>"); i++)
+        {
+            host.Wait(0.1f);
+            screen = host.Run("screen");
+        }
+        Assert.Matches(HUD + "LapTimeDeltaText  text \"-\\d", screen);
     }
 
     // J12: a race against 3 AI ends on the places, names and best laps that came out of it; Close goes back to the

@@ -197,6 +197,14 @@ public class ScreenTests
 
             host.Run("press " + SUPPORT + "CustomerSupportOnSuccessBackground/SuccessSendCloseButton");
             host.Wait(15);
+            // Closed before it is sent, the form still goes as it was submitted.
+            host.Run("press " + SETTINGS + "SendLogsButton");
+            host.Run("type " + FORM + "CustomerSupportCommentsField Closed too soon");
+            host.Run("press " + FORM + "CustomerSupportSubmitButton");
+            host.Run("press " + SUPPORT + "CloseCSBackgroundButton");
+            Peer.Until(host, () => host.Run("screen").Contains(SETTINGS + "SendLogsButton  button (not interactable)"), 5);
+            Assert.Contains(Directory.GetFiles(dir), file => File.ReadAllText(file).Contains("Comment:\\n'Closed too soon'"));
+            host.Wait(16);
             server.Stop();
             host.Run("press " + SETTINGS + "SendLogsButton");
             Submit(host, "FailedSendCloseButton");

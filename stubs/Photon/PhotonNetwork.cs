@@ -402,7 +402,7 @@ public static class PhotonNetwork
         }
     }
 
-    /// <summary>Values keep their type across the wire: bool, string, int (enums go as their int), float, byte[], int[], object[].</summary>
+    /// <summary>Values keep their type across the wire: bool, string, int, float, byte[], int[], object[]; an enum is a custom type it cannot send.</summary>
     static JsonNode Encode(object value)
     {
         switch (value)
@@ -411,7 +411,6 @@ public static class PhotonNetwork
             case bool b: return JsonValue.Create(b);
             case string s: return JsonValue.Create(s);
             case int i: return JsonValue.Create(i);
-            case Enum e: return JsonValue.Create(Convert.ToInt32(e));
             case float f: return new JsonObject { ["f"] = BitConverter.SingleToInt32Bits(f) };
             case byte[] bytes: return new JsonObject { ["B"] = Convert.ToBase64String(bytes) };
             case int[] ints: return new JsonObject { ["I"] = new JsonArray(ints.Select(i => (JsonNode)i).ToArray()) };
