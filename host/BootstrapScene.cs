@@ -160,8 +160,8 @@ public static partial class Scenes
         {
             Part<Transform>(aiBlock, name);
         }
-        Slide(Part<Slider>(aiBlock, "AILevelSlider"), Enum.GetNames(typeof(AIDifficulty)).Length - 1);
-        Slide(Part<Slider>(aiBlock, "AIQuantitySlider"), 8);
+        SetRange(Part<Slider>(aiBlock, "AILevelSlider"), Enum.GetNames(typeof(AIDifficulty)).Length - 1);
+        SetRange(Part<Slider>(aiBlock, "AIQuantitySlider"), 8);
         raceOptions.AlphaPingPongForInsane = Part<Image>(aiBlock, "AILevelBgImage").gameObject.AddComponent<AlphaPingPong>();
 
         EndOfGameUI endOfGame = AddScreen<EndOfGameUI>(u);
@@ -384,7 +384,7 @@ public static partial class Scenes
         return filter;
     }
 
-    private static void Slide(Slider slider, float max)
+    private static void SetRange(Slider slider, float max)
     {
         slider.maxValue = max;
         slider.wholeNumbers = true;

@@ -69,7 +69,7 @@ public class AccountTests
         host.Run("press " + TABS + "HomeScreenToggle");
     }
 
-    // J16: too short and a registered driver's name are refused; a valid name shows on Home; another player can't take it.
+    // Too short and a registered driver's name are refused; a valid name shows on Home; another player can't take it.
     [Fact]
     public void NameEntryChecksAndRenames()
     {
@@ -94,7 +94,7 @@ public class AccountTests
         Assert.Equal(UIManager.UIScreen.NameEntry, UIManager.Instance.CurrentUIScreen);
     }
 
-    // J17: after four races the Stats button shows the counts of those races.
+    // After four races the Stats button shows the counts of those races.
     [Fact]
     public void StatisticsShowFourRaces()
     {
@@ -114,7 +114,7 @@ public class AccountTests
         Assert.Contains("PlayTimeText  text \"" + (int)(Time.realtimeSinceStartup / 60) + " minutes played\"", screen);
     }
 
-    // J18: both players' best laps on the board of the track and car, fastest first, the player's own row marked.
+    // Both players' best laps on the board of the track and car, fastest first, the player's own row marked.
     [Fact]
     public void LeaderboardListsBothPlayersBestLaps()
     {
@@ -138,7 +138,7 @@ public class AccountTests
         Assert.True(string.CompareOrdinal(rows.Groups[1].Value, rows.Groups[2].Value) < 0, screen);
     }
 
-    // J18: the track buttons past the first open their own boards (by their #N paths): Dirt Trackin Motorplex with the
+    // The track buttons past the first open their own boards (by their #N paths): Dirt Trackin Motorplex with the
     // lap posted there, Elbows Up with none, which says so.
     [Fact]
     public void LaterTrackButtonsOpenTheirBoards()
@@ -163,7 +163,7 @@ public class AccountTests
         Assert.DoesNotContain(BOARD + "LeaderboardScrollView/", screen);
     }
 
-    // J21: B linking the Facebook user that A linked gets the link error; the old account or a force link resolves it.
+    // B linking the Facebook user that A linked gets the link error; the old account or a force link resolves it.
     [Fact]
     public void FacebookLinkErrorThenOldAccountOrForceLink()
     {
@@ -198,7 +198,7 @@ public class AccountTests
         Assert.Null((string)accounts[first]["FacebookId"]);
     }
 
-    // J30: the ban flag gives the banned screen; leaderboard posts, online races and career races are refused.
+    // The ban flag gives the banned screen; leaderboard posts, online races and career races are refused.
     [Fact]
     public void BannedAccountSeesBannedScreenAndMayOnlyPractice()
     {
@@ -229,7 +229,7 @@ public class AccountTests
         Assert.Null(ApplicationManager.Instance.SceneLoadingRoutine);
     }
 
-    // J31: the title data's latest version for this platform: the same version starts normally, a newer one blocks
+    // The title data's latest version for this platform: the same version starts normally, a newer one blocks
     // the app with the version error, whose Download opens the store page.
     [Fact]
     public void NewerVersionShowsVersionErrorWithDownload()
@@ -255,7 +255,7 @@ public class AccountTests
         Assert.Contains("OpenURL: market://details?id=com.example.racegame", output.ToString());
     }
 
-    // J16 rule: a registered driver's name is refused also when typed with a trailing space (the name is trimmed).
+    // A registered driver's name is refused also when typed with a trailing space (the name is trimmed).
     [Fact]
     public void DriverNameWithTrailingSpaceIsRefused()
     {

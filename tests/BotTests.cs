@@ -11,7 +11,7 @@ public class BotTests
 {
     private const string TABS = "UIManager/BottomBarUI/MainBackgroundButton/Tabs/";
 
-    // J33: started with --bot, the game takes a name from its names file, joins Bob's race, readies, drives it to the
+    // Started with --bot, the game takes a name from its names file, joins Bob's race, readies, drives it to the
     // results on autopilot, leaves and joins again.
     [Fact]
     public void BotRacesBobsRaceThenLeavesAndGoesAgain()

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using static GameConstants;
 
-// The career (J14, J15): races of a series from the career page, the series' end, the reset.
+// The career: races of a series from the career page, the series' end, the reset.
 public class CareerTests
 {
     private const string PAGE = "UIManager/ScrollableMainMenu/MainBackgroundButton/CareerUI/";
@@ -73,7 +73,7 @@ public class CareerTests
         return host;
     }
 
-    // J14: a new career is at race 1 of Midgets Easy on Cushin Pushin; two races in the midget car against the series'
+    // A new career is at race 1 of Midgets Easy on Cushin Pushin; two races in the midget car against the series'
     // roster add the points of their finishing orders (the winner's row counts up "+10"), the rows take their ranks and
     // the page moves on to race 3 on Elbows Up; a restart shows the same page.
     [Fact]
@@ -121,7 +121,7 @@ public class CareerTests
         Assert.Equal(lines(page), lines(OpenPage(host)));
     }
 
-    // J14, J17: a career race in the series' midget car, with the winged car preferred, is recorded under the midget car.
+    // A career race in the series' midget car, with the winged car preferred, is recorded under the midget car.
     [Fact]
     public void CareerRaceIsRecordedUnderItsSeriesCar()
     {
@@ -134,7 +134,7 @@ public class CareerTests
         Assert.Equal(IRDSStatistics.CurrentCar.fastestLapTime, details.BestTime);
     }
 
-    // J14: at a series' end the leader gets 100 XP and the completed-series panel (its close button after 3 s), then the
+    // At a series' end the leader gets 100 XP and the completed-series panel (its close button after 3 s), then the
     // next series at race 1; anyone behind gets the failed-series warning and the series again from race 1.
     [Fact]
     public void SeriesEndPassesTheLeaderOnAndFailsTheRest()
@@ -182,7 +182,7 @@ public class CareerTests
         }
     }
 
-    // J15: App settings' restart-career button asks first; No keeps the progress, Yes brings the career back to race 1
+    // App settings' restart-career button asks first; No keeps the progress, Yes brings the career back to race 1
     // of the first series at 0 points, also after a restart. Not logged in (a banned account is refused), Yes is off.
     [Fact]
     public void ResetBringsTheCareerBackToItsStart()

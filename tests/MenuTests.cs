@@ -12,7 +12,7 @@ public class MenuTests
     private const string HOME = "UIManager/ScrollableMainMenu/MainBackgroundButton/HomeScreenUI/";
     private const string TABS = "UIManager/BottomBarUI/MainBackgroundButton/Tabs/";
 
-    // J02: home shows the news once, the typed LED news, the XP level and the name; the prefs outlive a restart.
+    // Home shows the news once, the typed LED news, the XP level and the name; the prefs outlive a restart.
     [Fact]
     public void HomeShowsNewsOnceLedBoardAndExperience()
     {
@@ -37,7 +37,7 @@ public class MenuTests
         Assert.Equal(3, PlayerPreferencesManager.Instance.Prefs.Tracks.AIQuantity);
     }
 
-    // J03: the settings button opens App settings; the connection icon blinks until the stand-in server answers.
+    // The settings button opens App settings; the connection icon blinks until the stand-in server answers.
     [Fact]
     public void TopBarOpensSettingsAndBlinksUntilServerAnswers()
     {
@@ -73,7 +73,7 @@ public class MenuTests
         }
     }
 
-    // J04: the tabs and the arrow keys move between the four pages; the parallax follows; the version label.
+    // The tabs and the arrow keys move between the four pages; the parallax follows; the version label.
     [Fact]
     public void TabsAndArrowKeysMoveBetweenPages()
     {

@@ -51,7 +51,7 @@ public sealed class MultiplayerTests : IDisposable
     /// <summary>Game time with the network running alongside.</summary>
     private void Wait(float seconds) { Peer.Until(_host, () => false, seconds); }
 
-    private Peer Bob() { return new Peer(_server.GameEndPoint); }
+    private Peer NewPeer() { return new Peer(_server.GameEndPoint); }
 
     /// <summary>Alice on the multiplayer page, in the lobby, its list shown (three refreshes).</summary>
     private void EnterLobby()
@@ -130,7 +130,7 @@ public sealed class MultiplayerTests : IDisposable
         return host;
     }
 
-    // J22: the page connects; Create and Filters open only inside the lobby; leaving a room goes by please-wait to the lobby.
+    // The page connects; Create and Filters open only inside the lobby; leaving a room goes by please-wait to the lobby.
     [Fact]
     public void MultiplayerPageJoinsLobbyAndGatesTabs()
     {
@@ -156,11 +156,11 @@ public sealed class MultiplayerTests : IDisposable
         Assert.True(create.interactable);
     }
 
-    // J23: the list counts players and races, shows a row per waiting race, a full one not joinable; join random.
+    // The list counts players and races, shows a row per waiting race, a full one not joinable; join random.
     [Fact]
     public void LobbyListsRacesAndJoinsRandomOpenOne()
     {
-        using Peer bob = Bob(), carl = Bob();
+        using Peer bob = NewPeer(), carl = NewPeer();
         bob.Create(_host, 77, "", "", 2);
         carl.Create(_host, 78, "Full", "0000", 0, 1);
         EnterLobby();
@@ -179,12 +179,12 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal("ElbowsUp,WingedCar,77", PhotonNetwork.room.Name);
     }
 
-    // J23, J33: join random (the button, or the bot's call) picks only shown, joinable rows, not a hidden row that still
+    // Join random (the button, or the bot's call) picks only shown, joinable rows, not a hidden row that still
     // holds a race that has started since.
     [Fact]
     public void JoinRandomSkipsHiddenRows()
     {
-        using Peer bob = Bob(), carl = Bob();
+        using Peer bob = NewPeer(), carl = NewPeer();
         bob.Create(_host, 77, "Bobs", "1234", 0);
         carl.Create(_host, 78, "", "", 2);
         EnterLobby();
@@ -197,11 +197,11 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal(Screens.MultiPlayerLobby, Current);
     }
 
-    // J23: the second listed race's row joins the second race (by its #2 path).
+    // The second listed race's row joins the second race (by its #2 path).
     [Fact]
     public void SecondRowJoinsTheSecondRace()
     {
-        using Peer bob = Bob(), carl = Bob();
+        using Peer bob = NewPeer(), carl = NewPeer();
         bob.Create(_host, 77, "", "", 2);
         carl.Create(_host, 78, "", "", 0);
         EnterLobby();
@@ -211,7 +211,7 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal("CushinPushin,WingedCar,78", PhotonNetwork.room.Name);
     }
 
-    // J24: the password filter saved on is on again after a restart, and one press turns it off.
+    // The password filter saved on is on again after a restart, and one press turns it off.
     [Fact]
     public void PasswordFilterKeepsItsToggleOverARestart()
     {
@@ -226,11 +226,11 @@ public sealed class MultiplayerTests : IDisposable
         Assert.False(PlayerPreferencesManager.Instance.Prefs.Settings.PrivateRaceFilterState);
     }
 
-    // J24: a track filter, kept in the prefs, hides that track's races and counts them.
+    // A track filter, kept in the prefs, hides that track's races and counts them.
     [Fact]
     public void TrackFilterHidesAndCountsRaces()
     {
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         bob.Create(_host, 77, "", "", 0);
         EnterLobby();
         Assert.Contains(ROW + "ServerNameText", Screen());
@@ -255,7 +255,7 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains(filter + "/OnOffToggleImage  image OffState", host.Run("screen"));
     }
 
-    // J25: a race of the chosen track, car, time and laps; please-wait, then its waiting room.
+    // A race of the chosen track, car, time and laps; please-wait, then its waiting room.
     [Fact]
     public void CreateRaceOpensItsWaitingRoom()
     {
@@ -278,26 +278,26 @@ public sealed class MultiplayerTests : IDisposable
         Assert.DoesNotContain("PadlockImage", screen);
     }
 
-    // J26: a private race needs an appropriate name and a 4-digit password; its room shows the name and the padlock.
+    // A private race needs an appropriate name and a 4-digit password; its room shows the name and the padlock.
     [Fact]
     public void PrivateRaceNeedsNameAndPassword()
     {
-        const string P = "UIManager/PrivateRaceCreationUI/MainBackgroundButton/";
+        const string PRIVATE_RACE = "UIManager/PrivateRaceCreationUI/MainBackgroundButton/";
         EnterLobby();
         Press(TABS + "ShowCreateToggle");
         Press(CREATE + "PrivateRaceToggle");
         string screen = Screen();
-        Assert.Contains(P + "SubmitButton  button (not interactable)", screen);
-        Assert.Contains(P + "NameFeedbackText  text \"A race name is required.\"", screen);
-        _host.Run("type " + P + "NameInputField bastard");
-        _host.Run("type " + P + "PasswordInputField 123");
+        Assert.Contains(PRIVATE_RACE + "SubmitButton  button (not interactable)", screen);
+        Assert.Contains(PRIVATE_RACE + "NameFeedbackText  text \"A race name is required.\"", screen);
+        _host.Run("type " + PRIVATE_RACE + "NameInputField bastard");
+        _host.Run("type " + PRIVATE_RACE + "PasswordInputField 123");
         screen = Screen();
-        Assert.Contains(P + "NameFeedbackText  text \"Name not appropriate.\"", screen);
-        Assert.Contains(P + "PasswordFeedbackText  text \"Password must have 4 digits.\"", screen);
-        Assert.Contains(P + "SubmitButton  button (not interactable)", screen);
-        _host.Run("type " + P + "NameInputField Night Owls");
-        _host.Run("type " + P + "PasswordInputField 1234");
-        Press(P + "SubmitButton");
+        Assert.Contains(PRIVATE_RACE + "NameFeedbackText  text \"Name not appropriate.\"", screen);
+        Assert.Contains(PRIVATE_RACE + "PasswordFeedbackText  text \"Password must have 4 digits.\"", screen);
+        Assert.Contains(PRIVATE_RACE + "SubmitButton  button (not interactable)", screen);
+        _host.Run("type " + PRIVATE_RACE + "NameInputField Night Owls");
+        _host.Run("type " + PRIVATE_RACE + "PasswordInputField 1234");
+        Press(PRIVATE_RACE + "SubmitButton");
         Assert.Contains(CREATE + "PrivateRaceText  text \"<color=#e9a70c>Night Owls</color> - [1234]\"", Screen());
         Press(CREATE + "CreateRoomButton");
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
@@ -306,37 +306,37 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Matches("ServerNameText  text \"\\d+ : Night Owls\"", screen);
     }
 
-    // J27: a private race asks for its password: a wrong one is refused, the right one joins.
+    // A private race asks for its password: a wrong one is refused, the right one joins.
     [Fact]
     public void PasswordEntryJoinsOnlyWithRightPassword()
     {
-        const string W = "UIManager/PasswordEntryUI/MainBackgroundButton/";
-        using Peer bob = Bob();
+        const string PASSWORD_ENTRY = "UIManager/PasswordEntryUI/MainBackgroundButton/";
+        using Peer bob = NewPeer();
         bob.Create(_host, 77, "Bobs", "1234", 0);
         EnterLobby();
         Assert.Contains(ROW + "ServerNameText  text \"77 : Bobs\"\n" + ROW + "PadlockImage  image", Screen());
         Press(ROW + "JoinRoomButton");
         Assert.Equal(Screens.MultiPlayerPasswordEntry, Current);
-        _host.Run("type " + W + "TextInputField 9999");
-        Press(W + "SubmitButton");
+        _host.Run("type " + PASSWORD_ENTRY + "TextInputField 9999");
+        Press(PASSWORD_ENTRY + "SubmitButton");
         Wait(1);
-        Assert.Contains(W + "FeedbackText  text \"Invalid Password\"", Screen());
+        Assert.Contains(PASSWORD_ENTRY + "FeedbackText  text \"Invalid Password\"", Screen());
         Assert.False(PhotonNetwork.inRoom);
-        _host.Run("type " + W + "TextInputField 1234");
-        Press(W + "SubmitButton");
+        _host.Run("type " + PASSWORD_ENTRY + "TextInputField 1234");
+        Press(PASSWORD_ENTRY + "SubmitButton");
         Until(() => Current == Screens.MultiPlayerWaitingRoom);
         string screen = Screen();
         Assert.Contains(ROOM_ROW + "NameText  text \"Alice\"", screen);
         Assert.Contains(ROOM_ROW2 + "HostText  text \"HOST\"\n" + ROOM_ROW2 + "NameText  text \"Bob\"", screen);
     }
 
-    // J28: the room lists its players, the host and who is ready; the host starts once two are in; the race begins for all.
+    // The room lists its players, the host and who is ready; the host starts once two are in; the race begins for all.
     [Fact]
     public void WaitingRoomStartsOnceTwoAreIn()
     {
         CreateRace();
         Assert.Contains(ROOM + "StartRaceButton  button (not interactable)", Screen());
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         bob.Join(_host, PhotonNetwork.room.Name, "Bob");
         bob.Props("\"RC\":true");
         Until(() => PhotonNetwork.playerList.Length == 2 && PhotonNetwork.playerList[1].CustomProperties["RC"] is true);
@@ -355,7 +355,7 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal(new[] { 1, 2 }, start["args"]["O"][0]["I"].AsArray().Select(n => (int)n).OrderBy(n => n));
     }
 
-    // J29: AFK_TIMER seconds in a room without input take the player out with the AFK warning; input restarts the wait.
+    // AFK_TIMER seconds in a room without input take the player out with the AFK warning; input restarts the wait.
     [Fact]
     public void IdlePlayerIsTakenOutOfTheRoom()
     {
@@ -372,11 +372,11 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains(WARNING + "CentreText  text \"You have been away for too long. Try again later.\"", screen);
     }
 
-    // J32: a join that fails (the race has gone) shows the generic warning; Close goes home.
+    // A join that fails (the race has gone) shows the generic warning; Close goes home.
     [Fact]
     public void FailedJoinShowsGenericWarning()
     {
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         bob.Create(_host, 77, "", "", 0);
         EnterLobby();
         bob.Send("{\"op\":\"leave\"}");
@@ -390,12 +390,12 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal(Screens.HomeScreen, Current);
     }
 
-    // J09 (multiplayer): both players' rows reach Spawned; the race starts with Bob's car a copy placed from his state.
+    // Multiplayer: both players' rows reach Spawned; the race starts with Bob's car a copy placed from his state.
     [Fact]
     public void LoadingHandshakeSpawnsBothCarsAndStarts()
     {
         const string ROWS = "UIManager/LoadingScreenUI/MainBackgroundButton/MultiplayerScrollRect/MultiplayerScrollViewContentParent/LoadingScreenElementHandler(Clone)";
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         string spawned = StartRace(bob);
         foreach ((string row, string name) in new[] { (ROWS + "/", "Alice"), (ROWS + "#2/", "Bob") })
         {
@@ -419,18 +419,18 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains("CurrentPositionText  text \"<color=#ffff00ff>2</color>/2\"", screen);
     }
 
-    // J10 (multiplayer): the visor tear-offs come from the room's laps, one per 5 (at least 6), not the last race's.
+    // Multiplayer: the visor tear-offs come from the room's laps, one per 5 (at least 6), not the last race's.
     [Fact]
     public void TearOffsFollowTheRoomsLaps()
     {
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         IRDSStatistics.totalLaps = 2;
         StartRace(bob, 40);
         Wait(4.5f);
         Assert.Contains("VisorCountText  text \"8\"", Screen());
     }
 
-    // J13: the results list finishers with best laps, then those racing; once all have finished, both voting restarts.
+    // The results list finishers with best laps, then those racing; once all have finished, both voting restarts.
     [Fact]
     public void ResultsVoteRestartsTheRace()
     {
@@ -446,7 +446,7 @@ public sealed class MultiplayerTests : IDisposable
         DriveToTheEnd(3.1f);
         Press(RESULTS + "CloseGameButton");
 
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         StartRace(bob);
         DriveToTheEnd();
         string best = RaceHelpers.FormatTime(IRDSStatistics.CurrentCar.fastestLapTime);
@@ -474,12 +474,12 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Equal(Screens.LoadingScreen, Current);
     }
 
-    // J13: a player who leaves before the finish is listed DNF and disconnected; the one left is told there are too few.
+    // A player who leaves before the finish is listed DNF and disconnected; the one left is told there are too few.
     [Fact]
     public void LeaverIsListedDnfAndTooFewAreLeft()
     {
         const string ROWS = "UIManager/EndOfGameUI/MainBackgroundButton/MainBg/MultiPlayerEndOfRaceBgGo/Results/MultiPlayerResultElement";
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         StartRace(bob);
         bob.Send("{\"op\":\"leave\"}");
         DriveToTheEnd();
@@ -490,11 +490,11 @@ public sealed class MultiplayerTests : IDisposable
         Assert.Contains("UIManager/EndOfGameUI/MainBackgroundButton/NotEnoughPlayersGo/NotEnoughPlayersCloseButton  button", screen);
     }
 
-    // J09: a player who never loads is dropped after 40 refreshes (about 40 s), and the race goes on without him.
+    // A player who never loads is dropped after 40 refreshes (about 40 s), and the race goes on without him.
     [Fact]
     public void PlayerWhoNeverLoadsIsDroppedAfterFortyRefreshes()
     {
-        using Peer bob = Bob();
+        using Peer bob = NewPeer();
         PressStart(bob);
         Wait(35);
         Assert.Equal(Screens.LoadingScreen, Current);

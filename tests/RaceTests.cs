@@ -61,7 +61,7 @@ public class RaceTests
         return Regex.Matches(screen, "/" + field + "  text \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
     }
 
-    // J08: the start names hot laps or a race by the AI quantity; Start stores it and the mode, shows the loading
+    // The start names hot laps or a race by the AI quantity; Start stores it and the mode, shows the loading
     // screen and loads the scene of the last played track.
     [Fact]
     public void SinglePlayerPageStartsHotLapsOrRace()
@@ -86,7 +86,7 @@ public class RaceTests
         Assert.Equal(track, SceneManager.GetActiveScene().name);
     }
 
-    // J09: a tip, the track's icon and a 5 s bar; the loaded track scene waits at 0.9 until the bar is full.
+    // A tip, the track's icon and a 5 s bar; the loaded track scene waits at 0.9 until the bar is full.
     [Fact]
     public void LoadingScreenActivatesTrackOnceBarIsFull()
     {
@@ -105,7 +105,7 @@ public class RaceTests
         Assert.Equal(track, SceneManager.GetActiveScene().name);
     }
 
-    // J10: countdown, then laps, lap time, record, delta, positions and trackers by the AI's real names, tear-offs
+    // Countdown, then laps, lap time, record, delta, positions and trackers by the AI's real names, tear-offs
     // with Space, the camera button, pause with Resume, and the top bar's Restart and Home.
     [Fact]
     public void HudCountsDownThenFollowsTheRace()
@@ -168,7 +168,7 @@ public class RaceTests
         Assert.Equal(GameConstants.EMPTY_SCENE, SceneManager.GetActiveScene().name);
     }
 
-    // J10: the dirt on the driver's view builds as the car runs, and a tear-off (Space) wipes it.
+    // The dirt on the driver's view builds as the car runs, and a tear-off (Space) wipes it.
     [Fact]
     public void DirtBuildsAndATearOffWipesIt()
     {
@@ -187,7 +187,7 @@ public class RaceTests
         Assert.Contains(DIRT + " alpha 0\n", host.Run("screen"));
     }
 
-    // J11: hot laps list the laps fastest first and the personal best; Restart runs them again.
+    // Hot laps list the laps fastest first and the personal best; Restart runs them again.
     [Fact]
     public void HotLapsListLapsFastestFirstWithPersonalBest()
     {
@@ -217,7 +217,7 @@ public class RaceTests
         Assert.Matches(HUD + "LapTimeDeltaText  text \"-\\d", screen);
     }
 
-    // J12: a race against 3 AI ends on the places, names and best laps that came out of it; Close goes back to the
+    // A race against 3 AI ends on the places, names and best laps that came out of it; Close goes back to the
     // single-player page and Home's XP has grown by the place's XP.
     [Fact]
     public void RaceResultsListPlacesNamesAndBestLaps()

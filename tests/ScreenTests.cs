@@ -24,7 +24,7 @@ public class ScreenTests
         return host;
     }
 
-    // J05: the saved skin's bio per class, Next cycles skin and bio, Midgets + Apply shows that car on the Single-player page.
+    // The saved skin's bio per class, Next cycles skin and bio, Midgets + Apply shows that car on the Single-player page.
     [Fact]
     public void CarSelectionShowsSavedSkinBioAndAppliesCar()
     {
@@ -46,7 +46,7 @@ public class ScreenTests
         Assert.Contains("UIManager/CarRenderTexture/CarPivot/MidgetCar  car model", host.Run("screen"));
     }
 
-    // J06: a track and a time of day picked show on the Single-player page.
+    // A track and a time of day picked show on the Single-player page.
     [Fact]
     public void TrackAndTimePickShowOnSinglePlayerPage()
     {
@@ -75,7 +75,7 @@ public class ScreenTests
         Assert.Equal(GameConstants.Tracks.CushinPushin, PlayerPreferencesManager.Instance.Prefs.Tracks.LastPlayedTrack);
     }
 
-    // J07: laps snap to 5s, AI quantity and level, the control mode and its sensitivities; all survive a restart.
+    // Laps snap to 5s, AI quantity and level, the control mode and its sensitivities; all survive a restart.
     [Fact]
     public void RaceOptionsChangeTextsAndSurviveRestart()
     {
@@ -119,7 +119,7 @@ public class ScreenTests
         Assert.DoesNotContain("AILevelSlider ", screen);
     }
 
-    // J19: volumes on the mixer and kept, notifications, credits, logos, ID and version, name entry and back, Apply.
+    // Volumes on the mixer and kept, notifications, credits, logos, ID and version, name entry and back, Apply.
     [Fact]
     public void AppSettingsVolumesNotificationsCreditsLogosAndName()
     {
@@ -171,7 +171,7 @@ public class ScreenTests
         }
     }
 
-    // J20: the form arrives in the server's folder as the code builds it; Send Logs waits 15 s; a stopped server gives the error panel.
+    // The form arrives in the server's folder as the code builds it; Send Logs waits 15 s; a stopped server gives the error panel.
     [Fact]
     public void SupportFormArrivesAtServerThenErrorWhenStopped()
     {

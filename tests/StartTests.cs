@@ -13,7 +13,7 @@ public class StartTests
         return int.Parse(Regex.Match(screen, "LoadingPercentageText  text \"(\\d+) %\"").Groups[1].Value);
     }
 
-    // J01: logo 5 s, a 5 s bar with a rising percentage under a loading tip, a fade, then the bootstrap scene.
+    // Logo 5 s, a 5 s bar with a rising percentage under a loading tip, a fade, then the bootstrap scene.
     [Fact]
     public void SplashShowsTipAndRisingPercentageThenActivatesBootstrap()
     {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Starts the game as the host does, for the job tests.</summary>
+/// <summary>Starts the game as the host does, for the tests.</summary>
 public static class TestGame
 {
     /// <summary>A new player (own data folder and services store unless given) past the splash, on the home screen (or the given one).</summary>
