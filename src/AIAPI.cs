@@ -66,7 +66,7 @@ public class AIAPI : MonoBehaviour {
     // The outline shader is skipped for the far exterior camera and for camera type 0; the car
     // then stays on the dirt shader.
     if (FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation != GameConstants.CarCameraTypes.ExteriorFar &&
-        (int)FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation != 0) {
+        FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation != GameConstants.CarCameraTypes.ExteriorNear) {
       _isOnDirtShader = false;
 
       foreach (Renderer r in _meshRenderers) {

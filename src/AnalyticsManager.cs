@@ -42,14 +42,14 @@ public class AnalyticsManager : FSGSingleton<AnalyticsManager>
     /// </summary>
     public void SendCustomEvent(string eventName, IDictionary<string, object> data)
     {
-        if ((Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer))
+        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
 
             AnalyticsResult result = Analytics.CustomEvent(eventName, data);
 
             if (result != AnalyticsResult.Ok)
             {
-                FSG.Log.FSGDebug.LogWarningFormat("Failed sending event: {0} - {1}.", eventName, result);
+                FSGDebug.LogWarningFormat("Failed sending event: {0} - {1}.", eventName, result);
             }
             else
             {
@@ -70,14 +70,14 @@ public class AnalyticsManager : FSGSingleton<AnalyticsManager>
         {
             if (data == null)
             {
-                FSG.Log.FSGDebug.LogFormat("Not sending event: {0} as you are on platform {1}.", eventName, Application.platform);
+                FSGDebug.LogFormat("Not sending event: {0} as you are on platform {1}.", eventName, Application.platform);
             }
             else
             {
                 string dataString = data.Aggregate(string.Empty,
                                                    (current, dictElement) => current + string.Format("\n<color=#00FF41FF>{0}: {1}</color>", dictElement.Key, dictElement.Value));
 
-                FSG.Log.FSGDebug.LogFormat("Not sending event: {0} - \nData: {1} \n as you are on platform {2}.",
+                FSGDebug.LogFormat("Not sending event: {0} - \nData: {1} \n as you are on platform {2}.",
                                            eventName, dataString, Application.platform);
             }
         }
@@ -89,7 +89,7 @@ public class AnalyticsManager : FSGSingleton<AnalyticsManager>
 			{ AnalyticsConstants.SelectedCameraView, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation.ToString() },
             { AnalyticsConstants.SelectedControls, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode.ToString() },
             { AnalyticsConstants.ControlsSensitivity, ClampToRange(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode].Sensitivity, GameConstants.MIN_SENSITIVITY, GameConstants.MAX_SENSITIVITY, 20) },
-            { AnalyticsConstants.TiltDeadZoneValue, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[2].TiltDeadZonePercentage * 100},
+            { AnalyticsConstants.TiltDeadZoneValue, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)GameConstants.ControlMode.TiltSteering].TiltDeadZonePercentage * 100},
 			{ AnalyticsConstants.IsSFXOn, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.SFXVolume > 0 },
 			{ AnalyticsConstants.IsMusicOn, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.MusicVolume > 0 }
 		});

@@ -191,8 +191,8 @@ public class AppSettingsUI : UIScreen
         MainBackgroundButton.gameObject.SetActive(state);
         // Scaling is applied on both show and hide; how often it is applied is decided by
         // ScaleTransfromIfIphoneX.
-        GameConstants.ScaleTransfromIfIphoneX(BlueBgGo.gameObject, 0.825f);
-        GameConstants.ScaleTransfromIfIphoneX(CreditsGameObject.gameObject, 0.825f);
+        GameConstants.ScaleTransfromIfIphoneX(BlueBgGo.gameObject);
+        GameConstants.ScaleTransfromIfIphoneX(CreditsGameObject.gameObject);
     }
 
     private void OnApplyButtonClick()
@@ -255,7 +255,7 @@ public class AppSettingsUI : UIScreen
         FBLoginButton.interactable = false;
         FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
         Timing.RunCoroutine(
-            WaitThan(
+            WaitThen(
                 10f,
                 () =>
                 {
@@ -372,7 +372,7 @@ public class AppSettingsUI : UIScreen
                 // After a successful send the Send Logs button stays disabled for 15 seconds to
                 // space out repeat submissions; the timer runs even if the screen is hidden
                 // meanwhile.
-                Timing.RunCoroutine(WaitThan(15f, () => { SendLogsButton.interactable = true; }));
+                Timing.RunCoroutine(WaitThen(15f, () => { SendLogsButton.interactable = true; }));
 
                 FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.success);
                 FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.ContactCS, new Dictionary<string, object>() { { AnalyticsConstants.State, AnalyticsConstants.Success } });
@@ -444,7 +444,7 @@ public class AppSettingsUI : UIScreen
     /// Waits the given number of seconds, then runs the callback once on the main thread through
     /// the coroutine scheduler.
     /// </summary>
-    private IEnumerator<float> WaitThan(float waitTime, System.Action callback)
+    private IEnumerator<float> WaitThen(float waitTime, System.Action callback)
     {
         yield return Timing.WaitForSeconds(waitTime);
         callback();

@@ -156,14 +156,13 @@ public class BotController : MonoBehaviour
 
     private void ParseNames()
     {
-        string text = BotNamesTextAsset.text;
         // Every line becomes a name, including an empty one after a trailing newline; a carriage
         // return before "\n" stays in the name.
-        var array = Regex.Split(text, "\n");
+        var lines = Regex.Split(BotNamesTextAsset.text, "\n");
 
-        for (var i = 0; i < array.Length; i++)
+        for (var i = 0; i < lines.Length; i++)
         {
-            _randomNames.Add(array[i]);
+            _randomNames.Add(lines[i]);
         }
     }
 
@@ -182,7 +181,7 @@ public class BotController : MonoBehaviour
     {
         FSGDebug.LogFormat("Success result {0}", nameChangeResult);
         
-        if (string.Compare(nameChangeResult, "Success") == 0)
+        if (string.Compare(nameChangeResult, GameConstants.SUCCESS_KEY) == 0)
         {
             _isNameChanged = true;
             FSGDebug.LogFormat("Name changed so continue");

@@ -134,7 +134,7 @@ public class CarSelectionUI : UIScreen, InputManager.IInputHandler
         MainBackgroundButton.gameObject.SetActive(state);
 
         // Scale down the nav buttons for IPhoneX
-        GameConstants.ScaleTransfromIfIphoneX(CarToggleGroupComponent.gameObject, 0.825f);
+        GameConstants.ScaleTransfromIfIphoneX(CarToggleGroupComponent.gameObject);
     }
 
     public void SelectRandomSkins()

@@ -32,7 +32,7 @@ public class CareerRankingUIElement : MonoBehaviour {
   private Vector2       _startingPosition;
   private bool          _isAnimatingPosition;
   private float         _elapsedTimeAnimatingPosition;
-  private const float   TIME_TO_ANIMATE_POsition             = 0.5f;
+  private const float   TIME_TO_ANIMATE_POSITION             = 0.5f;
 
   void Awake() {
     MonobehaviourHelpers.CheckReferenceSet(this, PointDeltaText);
@@ -77,10 +77,8 @@ public class CareerRankingUIElement : MonoBehaviour {
     }
     if (_isAnimatingPosition) {
       _elapsedTimeAnimatingPosition += Time.deltaTime;
-      // The slide shares the points duration constant, so changing TIME_TO_ANIMATE_POINTS changes
-      // both animations.
-      if (_elapsedTimeAnimatingPosition < TIME_TO_ANIMATE_POINTS)
-        transform.localPosition = Vector2.Lerp(_startingPosition, _targetPosition, _elapsedTimeAnimatingPosition / TIME_TO_ANIMATE_POINTS);
+      if (_elapsedTimeAnimatingPosition < TIME_TO_ANIMATE_POSITION)
+        transform.localPosition = Vector2.Lerp(_startingPosition, _targetPosition, _elapsedTimeAnimatingPosition / TIME_TO_ANIMATE_POSITION);
       else {
         _isAnimatingPosition                    = false;
         // The Animator is switched back on only after the slide ends, so it cannot override

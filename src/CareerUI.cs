@@ -204,7 +204,7 @@ public class CareerUI : UIScreen, InputManager.IInputHandler
         if (animateResults) {
             // With animation, the race scene is left only after 3 seconds, so the finish of the
             // race stays on screen first.
-            yield return Timing.WaitForSeconds(3f);
+            yield return Timing.WaitForSeconds(TIME_BEFORE_SHOWING_RESULTS);
             FSGSingleton<UIManager>.Instance.ParallaxUIInstance.Show(true);
             FSGSingleton<UIManager>.Instance.ScrollableMainMenuInstance.Show(true);
             FSGSingleton<ApplicationManager>.Instance.ExitRace();

@@ -8,6 +8,6 @@ public class DontDestroy : MonoBehaviour {
 	private void Start () {
         // This runs in Start, not Awake, so the object is only marked persistent after its first
         // frame.
-        DontDestroyOnLoad(this.gameObject);
+        DontDestroyOnLoad(gameObject);
 	}
 }

@@ -176,7 +176,7 @@ public class EndOfGameUI : UIScreen
                 RefreshVisuals();
                 FSGSingleton<AnalyticsManager>.Instance.SendEndOfRaceEvent();
                 FSGSingleton<AudioManager>.Instance.FadeVehicleSounds(true);
-                GameConstants.ScaleTransfromIfIphoneX(MainBg, 0.825f);
+                GameConstants.ScaleTransfromIfIphoneX(MainBg);
             }
             else
             {
@@ -439,7 +439,7 @@ public class EndOfGameUI : UIScreen
         PlayerStatistics.TrackCarPlayedData detailsForPlayerPref = FSGSingleton<PlayerStatisticsManager>.Instance.GetDetailsFor( );
         RHSBestLapTimeEverText.text = string.Format( "Personal Best: {0}", RaceHelpers.FormatTime( detailsForPlayerPref.BestTime ) );
         TrackImage.sprite = FSGSingleton<UIManager>.Instance.GetSpriteForTrack( detailsForPlayerPref.Track, UIManager.TrackIconType.Big );
-        TrackName.text = EnumHelpers.Description( detailsForPlayerPref.Track );
+        TrackName.text = detailsForPlayerPref.Track.Description();
     }
 
     /// <summary>

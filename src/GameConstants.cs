@@ -660,8 +660,7 @@ public class GameConstants {
 
       // Resources.Load returns null when no asset is found at that path, and the as-cast also
       // yields null for a non-2D texture.
-      Texture2D resource = Resources.Load<Texture>(string.Format(DRIVER_RESOURCE_FILE_PATH, carType, splitDriverName[0], splitDriverName[1])) as Texture2D;
-      return resource;
+      return Resources.Load<Texture>(string.Format(DRIVER_RESOURCE_FILE_PATH, carType, splitDriverName[0], splitDriverName[1])) as Texture2D;
    }
 
    /// <summary>

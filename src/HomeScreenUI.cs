@@ -230,7 +230,7 @@ public class HomeScreenUI : UIScreen
                     ExpFillImage.fillAmount = Mathf.Lerp(startFillAmount, 1f, delta);
                     // Counts from the previous shown XP up to the old level's cap, e.g. 80 to 100
                     // across 0.25s.
-                    ExpValueText.text = string.Format(EXP_FORMAT, ((int)Mathf.Lerp(startExp, maxExpNeeded, delta)), maxExpNeeded); 
+                    ExpValueText.text = string.Format(EXP_FORMAT, (int)Mathf.Lerp(startExp, maxExpNeeded, delta), maxExpNeeded); 
 
                     // Plays every frame of the level-up fill.
                     FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.pointsupdate);
@@ -260,7 +260,7 @@ public class HomeScreenUI : UIScreen
                 timer += Time.deltaTime;
                 delta = Mathf.Clamp01(timer / TIME_TO_ANIMATE_FILL);
                 ExpFillImage.fillAmount = Mathf.Lerp(startFillAmount, normToLevel, delta);
-                ExpValueText.text = string.Format(EXP_FORMAT, ((int)Mathf.Lerp(startExp, currentExp, delta)), maxExpNeeded);
+                ExpValueText.text = string.Format(EXP_FORMAT, (int)Mathf.Lerp(startExp, currentExp, delta), maxExpNeeded);
 
                 yield return 0;
             }

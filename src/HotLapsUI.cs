@@ -124,13 +124,13 @@ public class HotLapsUI : UIScreen, InputManager.IInputHandler
 
         if (IsShowing)
         {
-            GameConstants.ScaleTransfromIfIphoneX(gameObject, 0.825f);
+            GameConstants.ScaleTransfromIfIphoneX(gameObject);
 
-            Vector2 q = HotLapsRectTransform.offsetMax;
+            Vector2 offsetMax = HotLapsRectTransform.offsetMax;
             // Pins the panel's top edge at 460 units below its anchor on every show, after the
             // iPhone X scaling.
-            q.y = -460;
-            HotLapsRectTransform.offsetMax = q;
+            offsetMax.y = -460;
+            HotLapsRectTransform.offsetMax = offsetMax;
         }
         else
         {
@@ -339,17 +339,17 @@ public class HotLapsUI : UIScreen, InputManager.IInputHandler
         // The sensitivity list is indexed by the control mode's enum value, so it needs one entry
         // per mode in enum order. Example: mode value 1 reads entry 1; a stored 0.75 shows as
         // "0.8" with the "0.0" format.
-        float sensitivty = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode].Sensitivity;
-        PreferredInputModeSensitivityText.text = string.Format("Sensitivity: <color=#e9a70c><size=15>{0:0.0}</size></color>", sensitivty);
+        float sensitivity = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode].Sensitivity;
+        PreferredInputModeSensitivityText.text = string.Format("Sensitivity: <color=#e9a70c><size=15>{0:0.0}</size></color>", sensitivity);
 
-        PreferredInputModeText.text = string.Format("{0}", FSG.Util.Helpers.EnumHelpers.Description(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode) );
+        PreferredInputModeText.text = string.Format("{0}", FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode.Description() );
 
         PlayerNameText.text = string.Format("{0}", FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName);
 
-        int AIQuantity = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.AIQuantity;
+        int aiQuantity = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.AIQuantity;
         // With no AI both fields show " - ". The level text is enabled only in the other branch
         // and never disabled, so it stays visible here.
-        if (AIQuantity > 0)
+        if (aiQuantity > 0)
         {
             AILevelText.enabled = true;
             AIQuantityText.text = string.Format("{0}", FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.AIQuantity);

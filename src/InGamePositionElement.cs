@@ -42,7 +42,7 @@ public class InGamePositionElement : MonoBehaviour
         // In multiplayer, a named driver not found among the current Photon players is marked as
         // disconnected; "-" is never marked.
         bool isMP = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.LastRaceMode == GameConstants.RaceType.MultiPlayer;
-        bool driverLeft = isMP && (driverName != "-");
+        bool driverLeft = isMP && driverName != InGameScreenUI.EMPTY_DRIVER_NAME;
         if (driverLeft)
         {
             foreach (PhotonPlayer p in PhotonNetwork.playerList)

@@ -55,7 +55,7 @@ public class InGameScreenUI : UIScreen
     private const float TIME_TO_FREEZE_LAP_TIME = 3f;
     private const float TIME_BETWEEN_POSITION_REFRESH = 0.2f;
     private float _elapsedTimeSinceLastPositionRefresh;
-    private MovementEffects.CoroutineHandle _updateHighScoreCoroutineHandle;
+    private CoroutineHandle _updateHighScoreCoroutineHandle;
     private float _lapDeltaTimeTimer;
     private float _playerFastestLapTimeThisSession;
     private float _remainingTimeToUnfreezeCurrentLapTime;
@@ -96,9 +96,9 @@ public class InGameScreenUI : UIScreen
 
     private void OnEnable()
     {
-        this.PauseButton.onClick.AddListener(OnPauseButtonClick);
-        this.CameraButton.onClick.AddListener(OnCameraButtonClick);
-        this.VisorButton.onClick.AddListener(OnVisorButtonClick);
+        PauseButton.onClick.AddListener(OnPauseButtonClick);
+        CameraButton.onClick.AddListener(OnCameraButtonClick);
+        VisorButton.onClick.AddListener(OnVisorButtonClick);
     }
 
     private void Update()
@@ -120,8 +120,8 @@ public class InGameScreenUI : UIScreen
             // The countdown digit grows from 0.75 toward 1 as time passes: at 0.2s it is 0.2/0.4 =
             // 0.5, so the scale is 0.5*0.25+0.75 = 0.875. Clamp01 caps it at 1 after 1s.
             float timeInPercent = _elapsedTimeAnimatingCountdown / TIME_TO_ANIMATE_COUNTDOWN_NUMBER;
-            float tempValue = Mathf.Clamp01(timeInPercent * 0.25f + COUNTDOWN_DIGIT_MIN_SCALE);
-            CountdownImage.transform.localScale = new Vector2(tempValue, tempValue);
+            float scale = Mathf.Clamp01(timeInPercent * 0.25f + COUNTDOWN_DIGIT_MIN_SCALE);
+            CountdownImage.transform.localScale = new Vector2(scale, scale);
         }
         
         /// Others
@@ -196,9 +196,9 @@ public class InGameScreenUI : UIScreen
 
     private void OnDisable()
     {
-        this.PauseButton.onClick.RemoveListener(OnPauseButtonClick);
-        this.CameraButton.onClick.RemoveListener(OnCameraButtonClick);
-        this.VisorButton.onClick.RemoveListener(OnVisorButtonClick);
+        PauseButton.onClick.RemoveListener(OnPauseButtonClick);
+        CameraButton.onClick.RemoveListener(OnCameraButtonClick);
+        VisorButton.onClick.RemoveListener(OnVisorButtonClick);
     }
 
     public void Show(bool state)
@@ -208,11 +208,11 @@ public class InGameScreenUI : UIScreen
             return;
         }
 
-        this.IsShowing = state;
-        this.MainBackgroundButton.gameObject.SetActive(state);
+        IsShowing = state;
+        MainBackgroundButton.gameObject.SetActive(state);
         CountdownImage.gameObject.SetActive(false);
 
-        if (this.IsShowing == true)
+        if (IsShowing)
         {
             SetupVisuals();
             SetInitPositionVisuals();
@@ -261,8 +261,7 @@ public class InGameScreenUI : UIScreen
             // the method.
             if (completedLap > 1)
             {
-                float lapTimeDelta = 0;
-                lapTimeDelta = playerCurrentLapTime - _playerFastestLapTimeThisSession;
+                float lapTimeDelta = playerCurrentLapTime - _playerFastestLapTimeThisSession;
                 LapTimeDeltaText.text = string.Format("{0}{1:0.000}s", lapTimeDelta > 0 ? "+" : string.Empty, lapTimeDelta);
                 LapTimeDeltaText.color = lapTimeDelta > 0 ? SlowerLapTimeTextColor : FasterLapTimeTextColor;
             }
@@ -280,14 +279,13 @@ public class InGameScreenUI : UIScreen
             }
             else
             {
-                float lapTimeDelta = 0;
                 ///To be more accurate, use the current position leader and not by sceneIndex = 0
-                AIAPI playerAI = FSGSingleton<IRDSManagerFSGAssistant>.Instance.GetPlayerAtPosition(1);
-                float firstPersonCurentLapTimestamp = playerAI.GetTimeUntilLap(completedLap);
+                AIAPI leader = FSGSingleton<IRDSManagerFSGAssistant>.Instance.GetPlayerAtPosition(1);
+                float leaderLapTimestamp = leader.GetTimeUntilLap(completedLap);
 
                 // The gap is the player's total race time minus the current leader's time when the
                 // leader reached this same lap.
-                lapTimeDelta = playerTotalSessionRaceTime - firstPersonCurentLapTimestamp;
+                float lapTimeDelta = playerTotalSessionRaceTime - leaderLapTimestamp;
                 LapTimeDeltaText.text = string.Format("+{0}", RaceHelpers.FormatTime(lapTimeDelta));
                 LapTimeDeltaText.color = SlowerLapTimeTextColor;
             }
@@ -353,10 +351,10 @@ public class InGameScreenUI : UIScreen
 
     private void OnCameraButtonClick()
     {
-        Transform newCar = FSGSingleton<TrackManager>.Instance.IRDSCarCameraInstance.changeView();
+        Transform newView = FSGSingleton<TrackManager>.Instance.IRDSCarCameraInstance.changeView();
         // Enum.Parse throws when the camera object's name is not a CarCameraTypes member, so the
         // camera transform names must match the enum.
-        GameConstants.CarCameraTypes cameraLocation = (GameConstants.CarCameraTypes)Enum.Parse(typeof(GameConstants.CarCameraTypes),  newCar.name);
+        GameConstants.CarCameraTypes cameraLocation = (GameConstants.CarCameraTypes)Enum.Parse(typeof(GameConstants.CarCameraTypes),  newView.name);
         FSGSingleton<PlayerPreferencesManager>.Instance.SetCameraLocation(cameraLocation);
         FSGSingleton<PlayerAPI>.Instance.SetCarShadowsState();
         FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
@@ -391,7 +389,7 @@ public class InGameScreenUI : UIScreen
         // The lap is clamped to 1..totalLaps, but the total shown comes from the saved laps
         // setting.
         lap = Mathf.Clamp(lap, 1, IRDSStatistics.totalLaps);
-        CurrentLapText.text = string.Format("<color=#ffff00ff>{0}</color>/{1}", (lap),
+        CurrentLapText.text = string.Format("<color=#ffff00ff>{0}</color>/{1}", lap,
             FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.LastLapsCount);
     }
 
@@ -414,16 +412,16 @@ public class InGameScreenUI : UIScreen
         // Counts AI cars plus the player or the connected Photon players, whichever is larger.
         int totalNumberOfCars = Mathf.Max(FSGSingleton<IRDSManagerFSGAssistant>.Instance.OtherPlayers.Count + 1, PhotonNetwork.playerList.Length); 
         int maxPositionVisuals = FSGSingleton<ApplicationManager>.Instance.IsIphoneX ? 6 : InGamePositionElements.Length;
-        int numberOfPositionVisualsTouse = Mathf.Min(totalNumberOfCars, maxPositionVisuals);
+        int numberOfPositionVisualsToUse = Mathf.Min(totalNumberOfCars, maxPositionVisuals);
 
         int playerAdjustedStandardsGridPosition = FSGSingleton<ApplicationManager>.Instance.IRDSLoader.gridPosNumber + 1;
         CurrentPositionText.text = isMultiplayerRace ? EMPTY_DRIVER_NAME
-            : string.Format("<color=#ffff00ff>{0}</color>/{1}", (playerAdjustedStandardsGridPosition),
+            : string.Format("<color=#ffff00ff>{0}</color>/{1}", playerAdjustedStandardsGridPosition,
                 Mathf.Max(playerAdjustedStandardsGridPosition, totalNumberOfCars));
 
         ///display top N[<=3] first positions, and then float the player position at the end of the panel.
         int numberOfTopPositions = totalNumberOfCars < 8 ? totalNumberOfCars : 3;
-        for (int i = 0; i < numberOfPositionVisualsTouse; i++)
+        for (int i = 0; i < numberOfPositionVisualsToUse; i++)
         {
             if (i < numberOfTopPositions)
             {

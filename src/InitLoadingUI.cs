@@ -49,11 +49,11 @@ public class InitLoadingUI : UIScreen
         // being cropped.
         if (Screen.width == 2436 && Screen.height == 1125)
         {
-            this.SplashBgRatioFitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
+            SplashBgRatioFitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
         }
         else
         {
-            this.SplashBgRatioFitter.aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
+            SplashBgRatioFitter.aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
         }
     }
 
@@ -81,7 +81,7 @@ public class InitLoadingUI : UIScreen
         if (IsAnimatingInOut)
         {
             _elapsedTimeLoading += Time.deltaTime;
-            float timeInPercent = Mathf.Clamp01(_elapsedTimeLoading / TOTAL_TIME_TO_ANIMATE_FSG_LOGO);
+            float timeInPercent = Mathf.Clamp01(_elapsedTimeLoading / TOTAL_TIME_TO_FAKE_LOAD);
             LoadingBarFillImage.fillAmount = timeInPercent;
             // The bar follows elapsed time, not real load progress. At 2.5s it reads 50 %.
             LoadingPercentageText.text = string.Format("{0:0} %", timeInPercent * 100);

@@ -229,8 +229,8 @@ public class LeaderboardsUI : UIScreen
 			trackItemButton.SetUp(track);
 		}
 
-		GameConstants.ScaleTransfromIfIphoneX(TrackSelectionGameObject, 0.825f);
-		GameConstants.ScaleTransfromIfIphoneX(LeaderboardDisplayGameObject, 0.825f);
+		GameConstants.ScaleTransfromIfIphoneX(TrackSelectionGameObject);
+		GameConstants.ScaleTransfromIfIphoneX(LeaderboardDisplayGameObject);
 		_isInit = true;
 	}
 

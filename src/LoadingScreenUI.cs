@@ -44,7 +44,7 @@ public class LoadingScreenUI : UIScreen
 	}
 
 	private float _elapsedTimeFakeLoading = 0;
-	private float _timeToLoad = 5f;
+	private float _timeToLoad = TIME_TO_LOAD_SP;
 	private float _elapsedTimeMPRefresh;
 	private int _counterBeforeKickNonReadyPeople;
 	private bool _shouldRefreshMPUI = false;
@@ -85,10 +85,10 @@ public class LoadingScreenUI : UIScreen
 			return;
 		}
 
-		_elapsedTimeFakeLoading += UnityEngine.Time.deltaTime;
+		_elapsedTimeFakeLoading += Time.deltaTime;
 		// Progress is timed rather than measured: 5 s in single player, 8.5 s in multiplayer;
 		// after 4.25 s of an 8.5 s load the bar reads 50%.
-		float storedProgress = Mathf.Clamp01(_elapsedTimeFakeLoading / (_timeToLoad));
+		float storedProgress = Mathf.Clamp01(_elapsedTimeFakeLoading / _timeToLoad);
 
 		ProgressFillImage.fillAmount = storedProgress;
 		ProgressBarScrollbar.value = storedProgress - 0.1f;
@@ -127,7 +127,6 @@ public class LoadingScreenUI : UIScreen
 				_elapsedTimeMPRefresh = 0f;
 			}
 		}
-		return;
 	}
 
 	void OnDisable()

@@ -84,8 +84,8 @@ public class MultiPlayerCreateRaceUI : UIScreen
         MonobehaviourHelpers.CheckReferenceSet(this, NumberOfLapsText);
 
         // Matches the clamp range in OnLapsValueChanged.
-        LapsSlider.minValue = 5;
-        LapsSlider.maxValue = 100;
+        LapsSlider.minValue = MIN_LAP_VALUE;
+        LapsSlider.maxValue = MAX_LAP_VALUE;
     }
 
     private void OnEnable()
@@ -154,7 +154,7 @@ public class MultiPlayerCreateRaceUI : UIScreen
             // False refreshes the car sprites without playing the tab sound.
             OnCarToggleValueChanged(false);
             
-            GameConstants.ScaleTransfromIfIphoneX(gameObject, 0.825f);
+            GameConstants.ScaleTransfromIfIphoneX(gameObject);
             
             FSGSingleton<UIManager>.Instance.MultiplayerUIInstance.TopTitleImage.sprite =
                 FSGSingleton<UIManager>.Instance.MultiplayerUIInstance.TitleCreateRaceSprite;
@@ -176,7 +176,7 @@ public class MultiPlayerCreateRaceUI : UIScreen
     private void OnLapsValueChanged(float lapsValue)
     {
         // Snaps to multiples of 5 within 5 to 100. For example, 37 gives 35 and 38 gives 40.
-        var roundedValue = Mathf.Clamp(Mathf.RoundToInt(lapsValue/5f) * 5, 5, 100);
+        var roundedValue = Mathf.Clamp(Mathf.RoundToInt(lapsValue/5f) * 5, MIN_LAP_VALUE, MAX_LAP_VALUE);
 
         // This runs before the slider is snapped, so the label shows the raw value of this event.
         RefreshLapsSliderText();
@@ -220,7 +220,7 @@ public class MultiPlayerCreateRaceUI : UIScreen
         int laps = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.LastLapsCount;
 
         // A fixed room size, separate from MIN_PLAYERS and MAX_PLAYERS.
-        const byte maxPlayers = 15;
+        const byte maxPlayers = MULTIPLAYER_DEFAULT_PLAYER_COUNT;
 
         FSGPunSingleton<PhotonManager>.Instance.CreateRoom(_privateRaceName, _privateRacePassword, track, car, time, laps, maxPlayers);
 

@@ -73,9 +73,9 @@ public class MultiPlayerFiltersUI : UIScreen
 
         // Init runs only after every element is in the list, including the ones just instantiated
         // whose Track was set above.
-        foreach (FilterElementHandler t in _filterElements)
+        foreach (FilterElementHandler filterElement in _filterElements)
         {
-            t.Init();
+            filterElement.Init();
         }
 
         _isInit = true;

@@ -208,9 +208,7 @@ public class MultiPlayerLobbyUI : UIScreen
 
     void SetConnectingToLobbyText()
     {
-
-        string connectionStatus = string.Format("{0}{1}", CONNECTING_TEXT, FSGSingleton<ApplicationManager>.Instance.GetEllipse());
-        LobbyStatusText.text = connectionStatus;
+        LobbyStatusText.text = string.Format("{0}{1}", CONNECTING_TEXT, FSGSingleton<ApplicationManager>.Instance.GetEllipse());
     }
 
     /// <summary>
@@ -264,16 +262,16 @@ public class MultiPlayerLobbyUI : UIScreen
     /// matching value are consulted; a room with no matching entry is not filtered by that
     /// category.
     /// </summary>
-    bool ShouldFilterRoom(FSGRaceRoom fSGRaceRoom)
+    bool ShouldFilterRoom(FSGRaceRoom room)
     {
-        bool shouldFilterRoom = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PrivateRaceFilterState && fSGRaceRoom.IsPrivate;
+        bool shouldFilterRoom = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PrivateRaceFilterState && room.IsPrivate;
 
         if (shouldFilterRoom)
             return shouldFilterRoom;
 
         foreach (PlayerPreferences.SettingsData.CarFilter carFilter in FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.CarFilters)
         {
-            if (carFilter.CarType == fSGRaceRoom.Car)
+            if (carFilter.CarType == room.Car)
             {
                 shouldFilterRoom |= carFilter.State;
                 break;
@@ -285,7 +283,7 @@ public class MultiPlayerLobbyUI : UIScreen
 
         foreach (PlayerPreferences.SettingsData.TrackFilter trackFilter in FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.TrackFilters)
         {
-            if (trackFilter.Track == fSGRaceRoom.Track)
+            if (trackFilter.Track == room.Track)
             {
                 shouldFilterRoom |= trackFilter.State;
                 break;

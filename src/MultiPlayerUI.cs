@@ -68,7 +68,7 @@ public class MultiplayerUI : UIScreen, InputManager.IInputHandler
 
         // Scaled to 0.825 on iPhone X screens.
         if (IsShowing)
-            GameConstants.ScaleTransfromIfIphoneX(this.gameObject,0.825f);
+            GameConstants.ScaleTransfromIfIphoneX(gameObject);
         else
         {
             // Clearing the selection on hide keeps a keyboard highlight from remaining on a hidden

@@ -116,7 +116,7 @@ public class MultiPlayerWaitingRoomUI : UIScreen
             // settings.
             _elapsedTimeSinceLastRefresh = 0;
             RefreshWaitingRoomUI();
-            GameConstants.ScaleTransfromIfIphoneX(MainBg, 0.825f);
+            GameConstants.ScaleTransfromIfIphoneX(MainBg);
         }
 
         MainBackgroundButton.gameObject.SetActive(state);
@@ -133,9 +133,9 @@ public class MultiPlayerWaitingRoomUI : UIScreen
         FSGSingleton<UIManager>.Instance.ShowUI(UIManager.UIScreen.MultiPlayerWaitingRoom);
         FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.SuccessJoinMpRoom, new Dictionary<string, object>()
         {
-                    {AnalyticsConstants.SelectedTrack, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Track) },
-                    {AnalyticsConstants.SelectedCarType, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Car) },
-                    {AnalyticsConstants.SelectedTime, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Time) },
+                    {AnalyticsConstants.SelectedTrack, _joinedRaceRoom.Track.Description() },
+                    {AnalyticsConstants.SelectedCarType, _joinedRaceRoom.Car.Description() },
+                    {AnalyticsConstants.SelectedTime, _joinedRaceRoom.Time.Description() },
                     {AnalyticsConstants.IsPublicOrPrivateRace, _joinedRaceRoom.IsPrivate ? AnalyticsConstants.PrivateRace : AnalyticsConstants.PublicRace }
         });
     }
@@ -157,40 +157,40 @@ public class MultiPlayerWaitingRoomUI : UIScreen
     {
         //shuffle player ids before sending them to all players
 
-        int[] orderOfColorsToShuffle = new int[PhotonNetwork.playerList.Length];
+        int[] shuffledPlayerIds = new int[PhotonNetwork.playerList.Length];
 
-        for (int i = 0; i < orderOfColorsToShuffle.Length; i++)
+        for (int i = 0; i < shuffledPlayerIds.Length; i++)
         {
-            orderOfColorsToShuffle[i] = PhotonNetwork.playerList[i].ID;
+            shuffledPlayerIds[i] = PhotonNetwork.playerList[i].ID;
         }
 
         // Each position is swapped with a random one from itself to the end, and Range excludes
         // the upper bound. Every ordering is equally likely; for example, with 3 players the picks
         // are from 3 positions and then 2.
-        for (int i = 0; i < orderOfColorsToShuffle.Length - 1; i++)
+        for (int i = 0; i < shuffledPlayerIds.Length - 1; i++)
         {
-            int rnd = Random.Range(i,orderOfColorsToShuffle.Length);
-            int temp = orderOfColorsToShuffle[i];
-            orderOfColorsToShuffle[i] = orderOfColorsToShuffle[rnd];
-            orderOfColorsToShuffle[rnd] = temp;
+            int rnd = Random.Range(i,shuffledPlayerIds.Length);
+            int temp = shuffledPlayerIds[i];
+            shuffledPlayerIds[i] = shuffledPlayerIds[rnd];
+            shuffledPlayerIds[rnd] = temp;
         }
 
-        ExitGames.Client.Photon.Hashtable changePublicPrivateStateProps =
+        ExitGames.Client.Photon.Hashtable inGameStateProps =
                         new ExitGames.Client.Photon.Hashtable()
                         {
                             {"S",(int)FSGRaceRoom.State.Ingame}
                         };
         // The room state is set to in game before the start call is sent, so the lobby stops
         // listing this room as waiting.
-        PhotonNetwork.room.SetCustomProperties(changePublicPrivateStateProps, null, false);
-        FSGPunSingleton<PhotonManager>.Instance.SendStartRaceRPC(orderOfColorsToShuffle);
+        PhotonNetwork.room.SetCustomProperties(inGameStateProps, null, false);
+        FSGPunSingleton<PhotonManager>.Instance.SendStartRaceRPC(shuffledPlayerIds);
         FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.click);
 
         FSGSingleton<AnalyticsManager>.Instance.SendCustomEvent(AnalyticsConstants.HostStartingMPRace, new Dictionary<string, object>
         {
-            { AnalyticsConstants.SelectedTrack, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Track) },
-            { AnalyticsConstants.SelectedCarType, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Car) },
-            { AnalyticsConstants.SelectedTime, FSG.Util.Helpers.EnumHelpers.Description(_joinedRaceRoom.Time) },
+            { AnalyticsConstants.SelectedTrack, _joinedRaceRoom.Track.Description() },
+            { AnalyticsConstants.SelectedCarType, _joinedRaceRoom.Car.Description() },
+            { AnalyticsConstants.SelectedTime, _joinedRaceRoom.Time.Description() },
             { AnalyticsConstants.IsPublicOrPrivateRace, _joinedRaceRoom.IsPrivate ? AnalyticsConstants.PrivateRace : AnalyticsConstants.PublicRace },
             { AnalyticsConstants.CountOfPlayersInMPRace, PhotonNetwork.playerList.Length }
         });
@@ -213,8 +213,8 @@ public class MultiPlayerWaitingRoomUI : UIScreen
         // unchanged.
         if (PhotonNetwork.player.CustomProperties.ContainsKey("RC"))
         {
-            bool isSender = (bool)PhotonNetwork.player.CustomProperties["RC"];
-            StartRaceButton.gameObject.SetActive(isSender || isMasterClient);
+            bool isReady = (bool)PhotonNetwork.player.CustomProperties["RC"];
+            StartRaceButton.gameObject.SetActive(isReady || isMasterClient);
         }
 
         StartRaceButtonText.text = isMasterClient ? "Start" : "Waiting for race host...";

@@ -92,7 +92,7 @@ public class NameEntryUI : UIScreen
         MainBackgroundButton.gameObject.SetActive(state);
 
         // This will stop the iPhoneX UI offset from messing with the inputfield
-        GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject, 0.825f);
+        GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject);
 
         // Show the current name of the player
         _currentPlayerName = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName;
@@ -115,7 +115,7 @@ public class NameEntryUI : UIScreen
             return;
         }
 
-        this._nameState = NameState.Processing;
+        _nameState = NameState.Processing;
 
         _currentPlayerName = newDriverName.Trim();
 
@@ -125,7 +125,7 @@ public class NameEntryUI : UIScreen
         if (tooShort)
         {
             PlayerNameFeedbackText.text = "Name too short";
-            this._nameState = NameState.TooShort;
+            _nameState = NameState.TooShort;
             return;
         }
 
@@ -133,7 +133,7 @@ public class NameEntryUI : UIScreen
         if (tooLong)
         {
             PlayerNameFeedbackText.text = "Name is too long";
-            this._nameState = NameState.TooLong;
+            _nameState = NameState.TooLong;
             return;
         }
 
@@ -155,11 +155,11 @@ public class NameEntryUI : UIScreen
         {
             PlayerNameFeedbackText.text = "Name not appropriate";
             FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.error);
-            this._nameState = NameState.Inappropriate;
+            _nameState = NameState.Inappropriate;
             return;
         }
 
-        this._nameState = NameState.Valid;
+        _nameState = NameState.Valid;
     }
 
     private void OnApplyButtonClick()
@@ -169,7 +169,7 @@ public class NameEntryUI : UIScreen
             if (string.Equals(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PlayerName, _currentPlayerName))
             {
                 // Same name, lets move on.
-                this.OnNameChangeCallback("Success");
+                OnNameChangeCallback(GameConstants.SUCCESS_KEY);
             }
             else
             {
@@ -226,7 +226,7 @@ public class NameEntryUI : UIScreen
 
     private void OnNameChangeCallback(string resultMessage)
     {
-        if (resultMessage.Equals("Success"))
+        if (resultMessage.Equals(GameConstants.SUCCESS_KEY))
         {
             OnCloseButtonClick();
             PlayerNameFeedbackText.text = string.Empty;

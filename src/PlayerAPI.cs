@@ -131,7 +131,7 @@ public class PlayerAPI : FSGSingleton<PlayerAPI> {
     }
 
     // The helmet is hidden only for the interior camera.
-    _pilotAnimator.PilotHelmetMeshRenderer.enabled = !(FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation == GameConstants.CarCameraTypes.Interior);
+    _pilotAnimator.PilotHelmetMeshRenderer.enabled = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Cars.CameraLocation != GameConstants.CarCameraTypes.Interior;
   }
 
   private void OnRaceEnded() {

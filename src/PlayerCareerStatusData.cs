@@ -14,10 +14,10 @@ public class PlayerCareerStatusData {
     }
 
     // SERIALIZATION
-    public static string SerializeToJson(PlayerCareerStatusData careerStageData) {
+    public static string SerializeToJson(PlayerCareerStatusData careerStatusData) {
         // Both directions use the same serializer strategy, so saved JSON reads back with matching
         // field handling.
-        return JsonWrapper.SerializeObject(careerStageData, new FSGSerializerStrategy());
+        return JsonWrapper.SerializeObject(careerStatusData, new FSGSerializerStrategy());
     }
 
     public static PlayerCareerStatusData DeserializeFromJson(string jsonString) {

@@ -115,7 +115,7 @@ public class PrivateRaceCreationUI : UIScreen
             NameFeedbackText.text = string.Empty;
         }
 
-        this.UpdateSubmitStatus();
+        UpdateSubmitStatus();
     }
 
     private void UpdateSubmitStatus()

@@ -51,7 +51,7 @@ public class RaceOptionsUI : UIScreen
 	private CanvasGroup _arrowSensitivitySliderCanvasGroup;
 	private CanvasGroup _steeringSensitivitySliderCanvasGroup;
 	private CanvasGroup _deadZoneSensitivitySliderCanvasGroup;
-	private Toggle[] _controlsToggleGroup;
+	private Toggle[] _controlsToggles;
 
 	#region --------------Awake/Subscribe/Unsubscribe--------------
 	private void Awake()
@@ -64,7 +64,7 @@ public class RaceOptionsUI : UIScreen
 		this.CheckReferenceSet(ControlsToggleGroup);
 		// The toggles are collected once here. Toggles added under the group later are not
 		// subscribed in OnEnable.
-		this._controlsToggleGroup = ControlsToggleGroup.GetComponentsInChildren<Toggle>();
+		_controlsToggles = ControlsToggleGroup.GetComponentsInChildren<Toggle>();
 		
 		this.CheckReferenceSet(TiltSensitivitySlider);
 		this.CheckReferenceSet(TiltSensitivitySliderText);
@@ -98,8 +98,8 @@ public class RaceOptionsUI : UIScreen
 		this.CheckReferenceSet(LapsSlider);
 		this.CheckReferenceSet(NumberOfLapsText);
 		this.CheckReferenceSet(SlidersLayoutElement);
-		LapsSlider.minValue = 5f;
-		LapsSlider.maxValue = 100f;
+		LapsSlider.minValue = GameConstants.MIN_LAP_VALUE;
+		LapsSlider.maxValue = GameConstants.MAX_LAP_VALUE;
 	}
 
 	private void OnEnable()
@@ -109,7 +109,7 @@ public class RaceOptionsUI : UIScreen
 		ApplyButton.onClick.AddListener(OnApplyButtonClick);
 		ResumeButton.onClick.AddListener(OnApplyButtonClick);
 
-		foreach (var toggle in _controlsToggleGroup)
+		foreach (var toggle in _controlsToggles)
 		{
 			toggle.onValueChanged.AddListener(OnControlGroupToggleChanged);
 		}
@@ -131,7 +131,7 @@ public class RaceOptionsUI : UIScreen
 		MainBackgroundButton.onClick.RemoveListener(OnApplyButtonClick);
 		ResumeButton.onClick.RemoveListener(OnApplyButtonClick);
 
-		foreach (var toggle in _controlsToggleGroup)
+		foreach (var toggle in _controlsToggles)
 		{
 			toggle.onValueChanged.RemoveListener(OnControlGroupToggleChanged);
 		}
@@ -167,7 +167,7 @@ public class RaceOptionsUI : UIScreen
 			FSGSingleton<AudioManager>.Instance.PauseSFXBus(FSGSingleton<PlayerAPI>.Instance != null);
 			// The scale is applied on every open. Whether repeated opens compound the scale
 			// depends on ScaleTransfromIfIphoneX.
-			GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject, 0.825f);
+			GameConstants.ScaleTransfromIfIphoneX(BlueBgGameObject);
 		}
 		else
 		{
@@ -268,7 +268,7 @@ public class RaceOptionsUI : UIScreen
 		// round(7.4)=7 -> 35, and 38 -> round(7.6)=8 -> 40. Writing the snapped value back to the
 		// slider raises this handler again with an already-snapped value, which then changes
 		// nothing further.
-		var laps = Mathf.Clamp(Mathf.RoundToInt(lapsValue / 5f) * 5, 5, 100);
+		var laps = Mathf.Clamp(Mathf.RoundToInt(lapsValue / 5f) * 5, GameConstants.MIN_LAP_VALUE, GameConstants.MAX_LAP_VALUE);
 		FSGSingleton<PlayerPreferencesManager>.Instance.SetNumberOfLaps(laps);
 		// The write-back has to come after the preference is saved and before the text refresh, so
 		// the label shows the snapped count rather than the raw drag position.
@@ -318,27 +318,27 @@ public class RaceOptionsUI : UIScreen
 		// laps controls.
 		SlidersLayoutElement.gameObject.SetActive(!(isInGame && isMultiplayerRace));
 		
-		var preferredControlGroup = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode;
+		var preferredControlMode = FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.PreferedControlMode;
 		foreach (var inputControlMode in InputControlModes)
 		{
 			// Only the toggle matching the saved mode is switched on. A toggle switched on here
 			// also plays the tab sound through OnControlGroupToggleChanged.
-			inputControlMode.InputControlModeToggle.isOn = preferredControlGroup == inputControlMode.ControlModeInstance;
+			inputControlMode.InputControlModeToggle.isOn = preferredControlMode == inputControlMode.ControlModeInstance;
 		}
-		RefreshSensitivityToggle(preferredControlGroup);
+		RefreshSensitivityToggle(preferredControlMode);
 		
 		// SilentValueChange is used so that loading the saved values does not fire the change
 		// handlers, which would write them back to preferences and play the slider sound for every
 		// control.
-		SliderHelpers.SilentValueChange(SteeringSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[1].Sensitivity);
+		SliderHelpers.SilentValueChange(SteeringSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)GameConstants.ControlMode.VirtualWheel].Sensitivity);
 		RefreshSteeringSensitivityText();
-		SliderHelpers.SilentValueChange(TiltSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[2].Sensitivity);
+		SliderHelpers.SilentValueChange(TiltSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)GameConstants.ControlMode.TiltSteering].Sensitivity);
 		// Preferences keep the dead zone as a fraction while the slider works in whole degrees,
 		// e.g. 0.05 is shown as 5. Index 2 holds the tilt settings, 1 the virtual wheel and 0 the
 		// arrows.
-		SliderHelpers.SilentValueChange(DeadZoneSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[2].TiltDeadZonePercentage * 100);
+		SliderHelpers.SilentValueChange(DeadZoneSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)GameConstants.ControlMode.TiltSteering].TiltDeadZonePercentage * 100);
 		RefreshTiltSensitivityText();
-		SliderHelpers.SilentValueChange(ArrowSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[0].Sensitivity);
+		SliderHelpers.SilentValueChange(ArrowSensitivitySlider, FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Settings.ControlsSensitivity[(int)GameConstants.ControlMode.DirectionalArrows].Sensitivity);
 		RefreshArrowSensitivityText();
 		SliderHelpers.SilentValueChange(AILevelSlider, (float) FSGSingleton<PlayerPreferencesManager>.Instance.Prefs.Tracks.AIDifficultyLevel);
 		RefreshAILevelVisuals();

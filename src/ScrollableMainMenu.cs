@@ -49,13 +49,13 @@ public class ScrollableMainMenu : UIScreen, IDragHandler, IDropHandler, IPointer
     /// 0 at the first menu and 1 at the last. With five enum names, x = -1600 gives -1600 / (-800 *
     /// 4) = 0.5.
     /// </summary>
-    public float NormalisedMenuPosition { get { return (_dragObjectInternal.localPosition.x / (-SCREEN_PIXEL_WIDTH * (Enum.GetNames(typeof(GameConstants.ScrollableMenu)).Length - 1))); } }
+    public float NormalisedMenuPosition { get { return _dragObjectInternal.localPosition.x / (-SCREEN_PIXEL_WIDTH * (Enum.GetNames(typeof(GameConstants.ScrollableMenu)).Length - 1)); } }
 
     /// <summary>
     /// The divisor is fixed at three screen widths, so this only reaches 1 when x is -2400,
     /// whatever the enum count is.
     /// </summary>
-    public float ScrollPercentage { get { return (Mathf.Abs(_dragObjectInternal.localPosition.x) / (SCREEN_PIXEL_WIDTH * 3)); } }
+    public float ScrollPercentage { get { return Mathf.Abs(_dragObjectInternal.localPosition.x) / (SCREEN_PIXEL_WIDTH * 3); } }
     #endregion
 
     #region Unity Methods
@@ -203,9 +203,9 @@ public class ScrollableMainMenu : UIScreen, IDragHandler, IDropHandler, IPointer
         float currentPosition = Mathf.Abs(_dragObjectInternal.localPosition.x);
         // Rounds the absolute offset to a multiple of 800, so x = -1300 becomes 1200 or 1600
         // depending on MathHelpers.Round, and then menu 1 or 2.
-        float remainder = MathHelpers.Round((int) currentPosition, SCREEN_PIXEL_WIDTH);
-        remainder = Mathf.Clamp(remainder, 0.0f, SCREEN_PIXEL_WIDTH * (Enum.GetNames(typeof(GameConstants.ScrollableMenu)).Length - 1));
-        GameConstants.ScrollableMenu targetMenu = (GameConstants.ScrollableMenu) Mathf.RoundToInt(remainder / SCREEN_PIXEL_WIDTH);
+        float snappedPosition = MathHelpers.Round((int) currentPosition, SCREEN_PIXEL_WIDTH);
+        snappedPosition = Mathf.Clamp(snappedPosition, 0.0f, SCREEN_PIXEL_WIDTH * (Enum.GetNames(typeof(GameConstants.ScrollableMenu)).Length - 1));
+        GameConstants.ScrollableMenu targetMenu = (GameConstants.ScrollableMenu) Mathf.RoundToInt(snappedPosition / SCREEN_PIXEL_WIDTH);
 
         if (CurrentScrollableMenu != targetMenu) {
             SetScrollableMenu(targetMenu);

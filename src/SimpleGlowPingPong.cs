@@ -11,8 +11,8 @@ public class SimpleGlowPingPong : MonoBehaviour
     private void Update()
     {
         // With the defaults, alpha runs between 0.4 and 0.6, and each half cycle takes 0.1 s.
-        var color = Mathf.PingPong(Time.time / GlowSpeed, AlphaDelta);
+        var alphaOffset = Mathf.PingPong(Time.time / GlowSpeed, AlphaDelta);
         // RGB is forced to white, so the image's own tint is discarded.
-        ImageToModifyAlpha.color = new Color(1, 1, 1, color + MinAlpha);
+        ImageToModifyAlpha.color = new Color(1, 1, 1, alphaOffset + MinAlpha);
     }
 }

@@ -25,13 +25,13 @@ public class SinglePlayerResultElement : MonoBehaviour
     #endregion
 
     #region Public methods
-    public void SetValues(Sprite sprite, int finishPosition, string driverName, float bestLapTimeText)
+    public void SetValues(Sprite sprite, int finishPosition, string driverName, float bestLapTime)
     {
         BgImage.sprite = sprite;
         DriverNameText.text = driverName;
         FinishPositionText.text = finishPosition.ToString();
         // A best lap of zero or less shows "DNF" instead of a time.
-        BestLapTimeText.text = (bestLapTimeText <= 0) ? "DNF" : RaceHelpers.FormatTime(bestLapTimeText);      
+        BestLapTimeText.text = (bestLapTime <= 0) ? "DNF" : RaceHelpers.FormatTime(bestLapTime);      
         gameObject.SetActive(true);
     }
     #endregion

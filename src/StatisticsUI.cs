@@ -49,7 +49,7 @@ public class StatisticsUI : UIScreen
     private const float TIME_TO_ANIMATE_ELEMENT = 0.4f;
     private const float WAIT_TIME_BETWEEN_ANIMATIONS = 0.75f;
     private CoroutineHandle _setXPStatsCoroutineHandle;
-    private CoroutineHandle _SetWinsSlidersCoroutineHandle;
+    private CoroutineHandle _setWinsSlidersCoroutineHandle;
     private CoroutineHandle _setPlayTimeTextCoroutineHandle;
     private CoroutineHandle _refreshStatisticsDataCoroutineHandle;
     private CoroutineHandle _setRaceAndLapsCompletedCoroutineHandle;
@@ -118,7 +118,7 @@ public class StatisticsUI : UIScreen
             // Every stage coroutine is killed, because an unfinished one would keep writing text
             // after the placeholder dashes are set.
             Timing.KillCoroutines(_setXPStatsCoroutineHandle);
-            Timing.KillCoroutines(_SetWinsSlidersCoroutineHandle);
+            Timing.KillCoroutines(_setWinsSlidersCoroutineHandle);
             Timing.KillCoroutines(_setPlayTimeTextCoroutineHandle);
             Timing.KillCoroutines(_refreshStatisticsDataCoroutineHandle);
             Timing.KillCoroutines(_setRaceAndLapsCompletedCoroutineHandle);
@@ -175,7 +175,7 @@ public class StatisticsUI : UIScreen
 
         yield return Timing.WaitForSeconds(WAIT_TIME_BETWEEN_ANIMATIONS + TIME_TO_ANIMATE_ELEMENT);
 
-        _SetWinsSlidersCoroutineHandle = Timing.RunCoroutine(_SetWinsSliders());
+        _setWinsSlidersCoroutineHandle = Timing.RunCoroutine(_SetWinsSliders());
     }
 
     private IEnumerator<float> _SetXPStats()

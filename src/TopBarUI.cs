@@ -47,8 +47,8 @@ public class TopBarUI : UIScreen
         {
             // PingPong climbs 0 to 0.4 over 0.24 s and back again, so alpha swings between 0.5 and
             // 0.9 on a 0.48 s cycle.
-            var color = Mathf.PingPong(Time.time / _glowSpeed, .4f);
-            WifiIcon.color = new Color(_wifiImageStartColor.r, _wifiImageStartColor.g, _wifiImageStartColor.b, color + _glowAlphaAddition);
+            var alphaOffset = Mathf.PingPong(Time.time / _glowSpeed, .4f);
+            WifiIcon.color = new Color(_wifiImageStartColor.r, _wifiImageStartColor.g, _wifiImageStartColor.b, alphaOffset + _glowAlphaAddition);
         }
     }
 

@@ -126,7 +126,7 @@ public class TrackSelectionUI : UIScreen, InputManager.IInputHandler
         {
             RefreshVisuals();
 			// Applied each time the screen opens.
-			GameConstants.ScaleTransfromIfIphoneX(TrackSelectionBg, .825f);
+			GameConstants.ScaleTransfromIfIphoneX(TrackSelectionBg);
 		}
 
         MainBackgroundButton.gameObject.SetActive(state);
@@ -213,8 +213,8 @@ public class TrackSelectionUI : UIScreen, InputManager.IInputHandler
         {
             currentSiblingIndex--;
         }
-        var nextTransform = currentTransform.parent.GetChild(currentSiblingIndex);
-        nextTransform.GetComponent<Toggle>().isOn = true;
+        var previousTransform = currentTransform.parent.GetChild(currentSiblingIndex);
+        previousTransform.GetComponent<Toggle>().isOn = true;
         SetCurrentTrackPosition(currentSiblingIndex);
     }
 

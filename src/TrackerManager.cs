@@ -28,10 +28,7 @@ public class TrackerManager : MonoBehaviour {
    /// hidden. With an existing list shorter than PreloadOHDCount, TrackerOHDs[i] throws.
    /// </summary>
    public void Init() {
-      bool addNewTrackers = false;
-      if (TrackerOHDs.Count == 0) {
-         addNewTrackers = true;
-      }
+      bool addNewTrackers = TrackerOHDs.Count == 0;
 
       for (int i = 0; i < PreloadOHDCount; i++) {
          if (addNewTrackers) {
@@ -88,13 +85,13 @@ public class TrackerManager : MonoBehaviour {
          return;
       }
 
-      int PlayerPos = FSGSingleton<PlayerAPI>.Instance.RacePosition - 1;
+      int playerMarkerIndex = FSGSingleton<PlayerAPI>.Instance.RacePosition - 1;
       // The player's own position slot is hidden so no marker floats over the player's car.
-      TrackerOHDs[PlayerPos].SetAlpha(0);
+      TrackerOHDs[playerMarkerIndex].SetAlpha(0);
       // Destroyed cars compare equal to null under Unity; when any drop out, all markers are
       // hidden so a stale one is not left at an old position.
-      int removal = TrackedObjects.RemoveAll(p => p == null);
-      if (removal > 0) {
+      int removedCount = TrackedObjects.RemoveAll(p => p == null);
+      if (removedCount > 0) {
          foreach (TrackerOHD ohd in TrackerOHDs) {
             ohd.SetAlpha(0f);
          }
@@ -105,7 +102,7 @@ public class TrackerManager : MonoBehaviour {
             continue;
          }
 
-         int temp_object = trackedObject.RacePosition - 1;
+         int markerIndex = trackedObject.RacePosition - 1;
          float distanceToTrackedCar = Vector3.Distance(trackedObject.transform.position, _mainCamera.transform.position);
 
          // Shader switching only happens online; within 1.7 units of the camera the outline shader
@@ -129,18 +126,18 @@ public class TrackerManager : MonoBehaviour {
          // A negative z means the point is behind the camera; its screen projection would be
          // mirrored, so the marker is hidden.
          if (pos.z < 0) {
-            TrackerOHDs[temp_object].SetAlpha(0f);
+            TrackerOHDs[markerIndex].SetAlpha(0f);
             continue;
          }
 
          float alpha = AlphaFalloffCurve.Evaluate(distanceToTrackedCar);
 
-         TrackerOHDs[temp_object].SetAlpha(alpha);
+         TrackerOHDs[markerIndex].SetAlpha(alpha);
          // Position and name are only pushed while visible, saving text and layout work on faded
          // markers.
          if (alpha > 0) {
-            TrackerOHDs[temp_object].SetPosition(pos);
-            TrackerOHDs[temp_object].SetPlayerName(trackedObject.name);
+            TrackerOHDs[markerIndex].SetPosition(pos);
+            TrackerOHDs[markerIndex].SetPlayerName(trackedObject.name);
          }
       }
    }

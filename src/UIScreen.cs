@@ -10,7 +10,7 @@ public class UIScreen : MonoBehaviour
     protected bool IsAnimatingInOut = false;
 	protected float TimeBetweenRefresh = 0.05f;
 
-    public UnityEngine.UI.Button MainBackgroundButton;
+    public Button MainBackgroundButton;
     public float TimeToShow = 2.0f;
     public float TimeToHide = 1.0f;
 

@@ -70,7 +70,7 @@ public class WaitingRoomElementHandler : MonoBehaviour
             FSGSingleton<AudioManager>.Instance.PlaySound(SoundNames.multiplayerBell01);
         }
 
-        ReadyCheckButton.interactable = _isPlayer && ReadyCheckState == false;
+        ReadyCheckButton.interactable = _isPlayer && !ReadyCheckState;
         NameText.text = photonPlayer.NickName;
         NameText.color = _isPlayer ? PlayerColor : DefaultColor;
 
