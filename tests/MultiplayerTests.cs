@@ -53,12 +53,14 @@ public sealed class MultiplayerTests : IDisposable
 
     private Peer NewPeer() { return new Peer(_server.GameEndPoint); }
 
-    /// <summary>Alice on the multiplayer page, in the lobby, its list shown (three refreshes).</summary>
-    private void EnterLobby()
+    /// <summary>Alice on the multiplayer page (of the given host, else this one), in the lobby, its list shown (three refreshes).</summary>
+    private void EnterLobby(HostSession host = null)
     {
-        Press("UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
-        Until(() => Current == Screens.MultiPlayerLobby);
-        Wait(3);
+        host ??= _host;
+        Assert.Equal("", host.Run("press UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle"));
+        Peer.Until(host, () => Current == Screens.MultiPlayerLobby);
+        Assert.Equal(Screens.MultiPlayerLobby, Current);
+        Peer.Until(host, () => false, 3);
     }
 
     private void CreateRace()
@@ -123,9 +125,7 @@ public sealed class MultiplayerTests : IDisposable
     private HostSession RestartOnFilters()
     {
         HostSession host = TestGame.Start(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), _server.GameEndPoint.ToString());
-        host.Run("press UIManager/BottomBarUI/MainBackgroundButton/Tabs/MultiPlayerCreateRaceToggle");
-        Peer.Until(host, () => Current == Screens.MultiPlayerLobby);
-        Peer.Until(host, () => false, 3);
+        EnterLobby(host);
         host.Run("press " + TABS + "ShowFiltersToggle");
         return host;
     }
